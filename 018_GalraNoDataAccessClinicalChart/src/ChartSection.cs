@@ -1,0 +1,33 @@
+using System;
+
+namespace GalraNo.DataAccess.ClinicalChart
+{
+    /// <summary>
+    /// Chart parts to load, combined as bit flags; bit 0 is not used by any section.
+    /// </summary>
+    [Flags]
+    public enum ChartSection
+    {
+        None = 0,
+        Person = 1 << 1,
+        Patient = 1 << 2,
+        Encounters = 1 << 3,
+        Allergies = 1 << 4,
+        Diagnosis = 1 << 5,
+        Procedures = 1 << 6,
+        Medications = 1 << 7,
+        Orders = 1 << 8,
+        EhrImages = 1 << 9,
+        EhrDocuments = 1 << 10,
+        IcsDocuments = 1 << 11,
+        Templates = 1 << 12,
+        Reports = 1 << 13,
+        Emails = 1 << 14,
+        EquipmentReports = 1 << 15,
+
+        /// <summary>
+        /// All sets bits 0 to 19, so it covers every section above and any later ones up to bit 19.
+        /// </summary>
+        All = (1 << 20) - 1
+    }
+}

@@ -11,7 +11,7 @@ namespace GalraNo.Manager.Mobile.UserSettings
 	using GalraNo.Contract.Providers;
 	using GalraNo.Contract.TimeZones;
 	using GalraNo.iFX.Cache;
-	using GalraNo.iFX.Cache.ListCache;
+	using static GalraNo.iFX.Cache.ListCache;
 	using GalraNo.iFX.Server.Core;
 
 	using Core.Logging;
@@ -118,7 +118,7 @@ namespace GalraNo.Manager.Mobile.UserSettings
 					(tlz, tzx) => new { tlz, tzx })
 				.Join(
 					Lists.CountryCodes,
-					e => e.tlz.ZoneName,
+					e => e.tlz.CountryCode,
 					cc => cc.Code,
 					(e, cc) => new { e, cc })
 				.OrderBy(e => e.cc.DisplayName)

@@ -1,0 +1,84 @@
+using System;
+using GalraNo.Core;
+using GalraNo.Data;
+using GalraNo.iFX.Core;
+
+namespace GalraNo.iFX.Client.Audit
+{
+    /// <summary>
+    /// The audit trail: AuditLog.Context[sessionId] gives the events a session can record, and
+    /// each event is written as a row of the table audit_events.
+    /// </summary>
+    public static class AuditLog
+    {
+        private static readonly AuditContexts Contexts = new AuditContexts();
+
+        public static AuditContexts Context
+        {
+            get { return Contexts; }
+        }
+
+        internal static void Write(string sessionId, string category, string eventName, params object[] details)
+        {
+            using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+            {
+                dbClient.ExecuteNonQuery(
+                    "INSERT INTO audit_events (session_id, category, event_name, details, create_timestamp) VALUES (@sessionId, @category, @eventName, @details, @now)",
+                    new SmartParam("@sessionId", sessionId),
+                    new SmartParam("@category", category),
+                    new SmartParam("@eventName", eventName),
+                    new SmartParam("@details", string.Join("|", details)),
+                    new SmartParam("@now", DateTime.Now));
+            }
+        }
+    }
+
+    public class AuditContexts
+    {
+        public AuditContext this[string sessionId]
+        {
+            get { return new AuditContext(sessionId); }
+        }
+    }
+
+    public class AuditContext
+    {
+        private readonly string sessionId;
+
+        internal AuditContext(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        public ApplicationAccessAudit ApplicationAccess
+        {
+            get { return new ApplicationAccessAudit(sessionId); }
+        }
+    }
+
+    public class ApplicationAccessAudit
+    {
+        private const string Category = "ApplicationAccess";
+        private readonly string sessionId;
+
+        internal ApplicationAccessAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        public void SuccessfulLogOn(string productId, string enterpriseId, string practiceId, int userId, int attemptNumber, string account)
+        {
+            AuditLog.Write(sessionId, Category, "SuccessfulLogOn", productId, enterpriseId, practiceId, userId, attemptNumber, account);
+        }
+
+        public void LogOnAttemptInvalidLoginIdOrPassword(string productId, string enterpriseId, string practiceId, int attemptNumber, string loginId, string detail)
+        {
+            AuditLog.Write(sessionId, Category, "LogOnAttemptInvalidLoginIdOrPassword", productId, enterpriseId, practiceId, attemptNumber, loginId, detail);
+        }
+
+        public void UserLogOff()
+        {
+            AuditLog.Write(sessionId, Category, "UserLogOff");
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Diagnostics;
+
+namespace GalraNo.Core
+{
+    /// <summary>
+    /// Names the running process; database clients are opened on behalf of this instance.
+    /// </summary>
+    public static class InstanceMgr
+    {
+        private static readonly string processInstance = Process.GetCurrentProcess().ProcessName + ":" + Process.GetCurrentProcess().Id;
+
+        public static string ProcessInstance
+        {
+            get { return processInstance; }
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using GalraNo.Core;
+using GalraNo.Data;
+using GalraNo.iFX.Core;
+
+namespace GalraNo.iFX.Cache
+{
+    /// <summary>
+    /// The reference lists of the main database, each read from its table on first use and kept
+    /// for the life of the process.
+    /// </summary>
+    public static class ListCache
+    {
+        private static readonly ConcurrentDictionary<string, object> Loaded = new ConcurrentDictionary<string, object>();
+
+        private static IEnumerable<T> Load<T>(string sql, Func<SmartRow, T> read)
+        {
+            return (IEnumerable<T>)Loaded.GetOrAdd(sql, s =>
+            {
+                using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+                using (var sdt = new SmartDataTable(s, dbClient))
+                {
+                    return sdt.Select(read).ToArray();
+                }
+            });
+        }
+
+        private static bool IsYes(SmartValue value)
+        {
+            return value.GetString() == "Y";
+        }
+
+        public static class Lists
+        {
+            public static IEnumerable<User> Users
+            {
+                get { return Load("SELECT user_id, first_name, last_name, mi FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString() }); }
+            }
+
+            public static IEnumerable<SecurityGroup> SecurityGroups
+            {
+                get { return Load("SELECT group_id, enterprise_id, practice_id FROM security_groups", r => new SecurityGroup { GroupId = r["group_id"].GetInt32Safe(), EnterpriseId = r["enterprise_id"].GetString(), PracticeId = r["practice_id"].GetString() }); }
+            }
+
+            public static IEnumerable<UserGroupXref> UserGroupXrefs
+            {
+                get { return Load("SELECT user_id, group_id FROM user_group_xref", r => new UserGroupXref { UserId = r["user_id"].GetInt32Safe(), GroupId = r["group_id"].GetInt32Safe() }); }
+            }
+
+            public static IEnumerable<GroupPerm> GroupPerms
+            {
+                get { return Load("SELECT group_id, seq_no, info FROM security_group_perms", r => new GroupPerm { GroupId = r["group_id"].GetInt32Safe(), SeqNo = r["seq_no"].GetInt32Safe(), Info = r["info"].GetString() }); }
+            }
+
+            public static IEnumerable<Enterprise> Enterprises
+            {
+                get { return Load("SELECT enterprise_id, enterprise_name, delete_ind FROM enterprise", r => new Enterprise { EnterpriseId = r["enterprise_id"].GetString(), EnterpriseName = r["enterprise_name"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
+            }
+
+            public static IEnumerable<Practice> Practices
+            {
+                get { return Load("SELECT practice_id, enterprise_id, practice_name, delete_ind FROM practice", r => new Practice { PracticeId = r["practice_id"].GetString(), EnterpriseId = r["enterprise_id"].GetString(), PracticeName = r["practice_name"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
+            }
+
+            public static IEnumerable<Location> Locations
+            {
+                get { return Load("SELECT location_id, location_name, delete_ind FROM location_mstr", r => new Location { LocationId = r["location_id"].GetSysGuid(), LocationName = r["location_name"].GetString(), DeleteIndicator = IsYes(r["delete_ind"]) }); }
+            }
+
+            public static IEnumerable<Provider> Providers
+            {
+                get { return Load("SELECT provider_id, first_name, last_name, middle_name, degree, description, delete_ind FROM provider_mstr", r => new Provider { ProviderId = r["provider_id"].GetSysGuid(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleName = r["middle_name"].GetString(), Degree = r["degree"].GetString(), Description = r["description"].GetString(), DeleteInd = IsYes(r["delete_ind"]) }); }
+            }
+
+            public static IEnumerable<ProviderPractice> ProviderPractices
+            {
+                get { return Load("SELECT provider_id, enterprise_id, practice_id, attending_ind, delete_ind FROM provider_practice_mstr", r => new ProviderPractice { ProviderId = r["provider_id"].GetSysGuid(), EnterpriseId = r["enterprise_id"].GetString(), PracticeId = r["practice_id"].GetString(), AttendingIndicator = IsYes(r["attending_ind"]), DeleteIndicator = IsYes(r["delete_ind"]) }); }
+            }
+
+            public static IEnumerable<ProviderLocationXref> ProviderLocationXrefs
+            {
+                get { return Load("SELECT provider_id, location_id FROM provider_location_xref", r => new ProviderLocationXref { ProviderId = r["provider_id"].GetSysGuid(), LocationId = r["location_id"].GetSysGuid() }); }
+            }
+
+            public static IEnumerable<PracticeLocationXref> PracticeLocationXrefs
+            {
+                get { return Load("SELECT practice_id, location_id FROM practice_location_xref", r => new PracticeLocationXref { PracticeId = r["practice_id"].GetString(), LocationId = r["location_id"].GetSysGuid() }); }
+            }
+
+            public static IEnumerable<TimezoneXref> TimezoneXrefs
+            {
+                get { return Load("SELECT zone_name, windows_zone_name FROM timezone_xref", r => new TimezoneXref { ZoneName = r["zone_name"].GetString(), WindowsZoneName = r["windows_zone_name"].GetString() }); }
+            }
+
+            public static IEnumerable<TimeZoneLocation> TimeZoneLocations
+            {
+                get { return Load("SELECT zone_name, country_code FROM timezone_locations", r => new TimeZoneLocation { ZoneName = r["zone_name"].GetString(), CountryCode = r["country_code"].GetString() }); }
+            }
+
+            public static IEnumerable<CountryCode> CountryCodes
+            {
+                get { return Load("SELECT code, display_name FROM country_codes", r => new CountryCode { Code = r["code"].GetString(), DisplayName = r["display_name"].GetString() }); }
+            }
+        }
+    }
+}

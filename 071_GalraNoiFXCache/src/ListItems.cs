@@ -1,0 +1,137 @@
+using System;
+
+namespace GalraNo.iFX.Cache
+{
+    public class User
+    {
+        public int UserId { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string MiddleInitial { get; set; }
+    }
+
+    public class SecurityGroup
+    {
+        public int GroupId { get; set; }
+
+        public string EnterpriseId { get; set; }
+
+        public string PracticeId { get; set; }
+    }
+
+    public class UserGroupXref
+    {
+        public int UserId { get; set; }
+
+        public int GroupId { get; set; }
+    }
+
+    /// <summary>
+    /// One permission string of a security group; SeqNo orders a group's strings.
+    /// </summary>
+    public class GroupPerm
+    {
+        public int GroupId { get; set; }
+
+        public int SeqNo { get; set; }
+
+        public string Info { get; set; }
+    }
+
+    public class Enterprise
+    {
+        public string EnterpriseId { get; set; }
+
+        public string EnterpriseName { get; set; }
+
+        public char DeleteIndicator { get; set; }
+    }
+
+    public class Practice
+    {
+        public string PracticeId { get; set; }
+
+        public string EnterpriseId { get; set; }
+
+        public string PracticeName { get; set; }
+
+        public char DeleteIndicator { get; set; }
+    }
+
+    public class Location
+    {
+        public Guid LocationId { get; set; }
+
+        public string LocationName { get; set; }
+
+        public bool DeleteIndicator { get; set; }
+    }
+
+    public class Provider
+    {
+        public Guid ProviderId { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string MiddleName { get; set; }
+
+        public string Degree { get; set; }
+
+        public string Description { get; set; }
+
+        public bool DeleteInd { get; set; }
+    }
+
+    public class ProviderPractice
+    {
+        public Guid ProviderId { get; set; }
+
+        public string EnterpriseId { get; set; }
+
+        public string PracticeId { get; set; }
+
+        public bool AttendingIndicator { get; set; }
+
+        public bool DeleteIndicator { get; set; }
+    }
+
+    public class ProviderLocationXref
+    {
+        public Guid ProviderId { get; set; }
+
+        public Guid LocationId { get; set; }
+    }
+
+    public class PracticeLocationXref
+    {
+        public string PracticeId { get; set; }
+
+        public Guid LocationId { get; set; }
+    }
+
+    public class TimezoneXref
+    {
+        public string ZoneName { get; set; }
+
+        public string WindowsZoneName { get; set; }
+    }
+
+    public class TimeZoneLocation
+    {
+        public string ZoneName { get; set; }
+
+        public string CountryCode { get; set; }
+    }
+
+    public class CountryCode
+    {
+        public string Code { get; set; }
+
+        public string DisplayName { get; set; }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.ComponentModel;
+using GalraNo.Core;
+using GalraNo.Data;
+using GalraNo.iFX.Core;
+
+namespace GalraNo.iFX.Cache
+{
+    public enum UniversalPreferenceKey
+    {
+        UsePracticeLocationXrefForSessionBuilding
+    }
+
+    /// <summary>
+    /// Reads preferences: universal ones from universal_preferences, a user's from user_pref. An
+    /// unset preference gives the default the caller passes; Y/N read as true/false.
+    /// </summary>
+    public static class PreferenceHelper
+    {
+        public static T GetUniversalPreference<T>(T defaultValue, UniversalPreferenceKey key)
+        {
+            return Read(defaultValue, "SELECT item_value FROM universal_preferences WHERE item_name = @name", new SmartParam("@name", key.ToString()));
+        }
+
+        public static T GetUserPreference<T>(T defaultValue, string name, int userId)
+        {
+            return Read(defaultValue, "SELECT item_value FROM user_pref WHERE item_name = @name AND user_id = @userId", new SmartParam("@name", name), new SmartParam("@userId", userId));
+        }
+
+        private static T Read<T>(T defaultValue, string sql, params SmartParam[] parameters)
+        {
+            using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+            using (var sdt = new SmartDataTable(sql, dbClient, parameters))
+            {
+                string value = sdt.Count == 0 ? null : sdt[0][0].GetString();
+                if (value == null)
+                {
+                    return defaultValue;
+                }
+
+                if (typeof(T) == typeof(bool))
+                {
+                    value = value == "Y" || value == "1" ? bool.TrueString : value == "N" || value == "0" ? bool.FalseString : value;
+                }
+
+                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value);
+            }
+        }
+    }
+}

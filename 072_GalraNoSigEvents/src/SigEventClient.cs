@@ -1,0 +1,79 @@
+using System;
+using GalraNo.Core;
+using GalraNo.Data;
+using GalraNo.iFX.Core;
+
+namespace GalraNo.SigEvents
+{
+    /// <summary>
+    /// Significant events: SigEventClient.Context[sessionId] gives the events a session can
+    /// raise, and each is written as a row of the table sig_events.
+    /// </summary>
+    public static class SigEventClient
+    {
+        private static readonly SigEventContexts Contexts = new SigEventContexts();
+
+        public static SigEventContexts Context
+        {
+            get { return Contexts; }
+        }
+
+        internal static void Raise(string sessionId, string category, string eventName, params object[] details)
+        {
+            using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+            {
+                dbClient.ExecuteNonQuery(
+                    "INSERT INTO sig_events (session_id, category, event_name, details, create_timestamp) VALUES (@sessionId, @category, @eventName, @details, @now)",
+                    new SmartParam("@sessionId", sessionId),
+                    new SmartParam("@category", category),
+                    new SmartParam("@eventName", eventName),
+                    new SmartParam("@details", string.Join("|", details)),
+                    new SmartParam("@now", DateTime.Now));
+            }
+        }
+    }
+
+    public class SigEventContexts
+    {
+        public SigEventContext this[string sessionId]
+        {
+            get { return new SigEventContext(sessionId); }
+        }
+    }
+
+    public class SigEventContext
+    {
+        private readonly string sessionId;
+
+        internal SigEventContext(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        public ApplicationAccessEvents ApplicationAccess
+        {
+            get { return new ApplicationAccessEvents(sessionId); }
+        }
+    }
+
+    public class ApplicationAccessEvents
+    {
+        private const string Category = "ApplicationAccess";
+        private readonly string sessionId;
+
+        internal ApplicationAccessEvents(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        public void ValidLogin(string enterpriseId, string practiceId, int userId, string account, string workstation, string detail)
+        {
+            SigEventClient.Raise(sessionId, Category, "ValidLogin", enterpriseId, practiceId, userId, account, workstation, detail);
+        }
+
+        public void ValidLogoutEHR()
+        {
+            SigEventClient.Raise(sessionId, Category, "ValidLogoutEHR");
+        }
+    }
+}

@@ -1,0 +1,27 @@
+-- The main database's schema: the tables and columns that the code's SQL names.
+-- Security and users
+CREATE TABLE user_mstr (user_id int PRIMARY KEY, login_id varchar(30), password varchar(100), first_name varchar(30), last_name varchar(30), mi varchar(1), delete_ind char(1));
+CREATE TABLE security_groups (group_id int PRIMARY KEY, enterprise_id char(5), practice_id char(4), group_name varchar(50));
+CREATE TABLE user_group_xref (user_id int, group_id int);
+CREATE TABLE security_group_perms (group_id int, seq_no int, info varchar(255));
+-- Organisation
+CREATE TABLE enterprise (enterprise_id char(5) PRIMARY KEY, enterprise_name varchar(40), delete_ind char(1));
+CREATE TABLE practice (practice_id char(4) PRIMARY KEY, enterprise_id char(5), practice_name varchar(40), delete_ind char(1));
+CREATE TABLE location_mstr (location_id uniqueidentifier PRIMARY KEY, location_name varchar(40), delete_ind char(1));
+CREATE TABLE practice_location_xref (practice_id char(4), location_id uniqueidentifier);
+CREATE TABLE provider_mstr (provider_id uniqueidentifier PRIMARY KEY, first_name varchar(30), last_name varchar(30), middle_name varchar(30), degree varchar(10), description varchar(80), delete_ind char(1));
+CREATE TABLE provider_practice_mstr (provider_id uniqueidentifier, enterprise_id char(5), practice_id char(4), attending_ind char(1), delete_ind char(1));
+CREATE TABLE provider_location_xref (provider_id uniqueidentifier, location_id uniqueidentifier);
+-- Time zones
+CREATE TABLE timezone_xref (zone_name varchar(64), windows_zone_name varchar(64));
+CREATE TABLE timezone_locations (zone_name varchar(64), country_code char(2));
+CREATE TABLE country_codes (code char(2) PRIMARY KEY, display_name varchar(64));
+-- Preferences and configuration
+CREATE TABLE universal_preferences (item_name varchar(64) PRIMARY KEY, item_value varchar(255));
+CREATE TABLE user_pref (user_id int, item_name varchar(64), item_value varchar(255));
+CREATE TABLE configuration_options (app_name varchar(30), key_name varchar(64), option_value varchar(255));
+CREATE TABLE version (product_id varchar(10), version varchar(20), delete_ind char(1), create_timestamp datetime);
+CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
+-- Audit trail and significant events
+CREATE TABLE audit_events (audit_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
+CREATE TABLE sig_events (event_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);

@@ -1,0 +1,124 @@
+// Stand-in for a SQL Server command: rewrites the T-SQL constructs that the project's SQL uses
+// into SQLite's dialect, then runs the statement on SQLite.
+using System.Data;
+using System.Data.Common;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace GalraNo.Stubs.SqlServer
+{
+    public sealed class TSqlCommand : DbCommand
+    {
+        private static readonly Regex Top = new Regex(@"\bSELECT\s+(DISTINCT\s+)?TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
+        private static readonly Regex NoLock = new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)|\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
+        private readonly SqliteCommand inner;
+        private DbConnection connection;
+
+        internal TSqlCommand(SqliteCommand inner)
+        {
+            this.inner = inner;
+        }
+
+        public override string CommandText { get; set; }
+
+        public override int CommandTimeout
+        {
+            get { return inner.CommandTimeout; }
+            set { inner.CommandTimeout = value; }
+        }
+
+        public override CommandType CommandType { get; set; }
+
+        public override bool DesignTimeVisible { get; set; }
+
+        public override UpdateRowSource UpdatedRowSource
+        {
+            get { return inner.UpdatedRowSource; }
+            set { inner.UpdatedRowSource = value; }
+        }
+
+        protected override DbConnection DbConnection
+        {
+            get { return connection; }
+            set
+            {
+                connection = value;
+                inner.Connection = ((TSqlConnection)value).Inner;
+            }
+        }
+
+        protected override DbParameterCollection DbParameterCollection
+        {
+            get { return inner.Parameters; }
+        }
+
+        protected override DbTransaction DbTransaction
+        {
+            get { return inner.Transaction; }
+            set { inner.Transaction = (SqliteTransaction)value; }
+        }
+
+        /// <summary>
+        /// Turns the T-SQL of the project's statements into SQLite's dialect.
+        /// </summary>
+        public static string Rewrite(string sql)
+        {
+            sql = NoLock.Replace(sql, string.Empty);
+            sql = IsNull.Replace(sql, "IFNULL(");
+            sql = GetDate.Replace(sql, "datetime('now', 'localtime')");
+            Match top = Top.Match(sql);
+            if (top.Success)
+            {
+                string rest = sql.Substring(top.Index + top.Length).TrimEnd().TrimEnd(';');
+                sql = sql.Substring(0, top.Index) + "SELECT " + top.Groups[1].Value + rest + " LIMIT " + top.Groups[2].Value;
+            }
+
+            return sql;
+        }
+
+        public override void Cancel()
+        {
+            inner.Cancel();
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            Prepare();
+            return inner.ExecuteNonQuery();
+        }
+
+        public override object ExecuteScalar()
+        {
+            Prepare();
+            return inner.ExecuteScalar();
+        }
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            Prepare();
+            return inner.ExecuteReader(behavior);
+        }
+
+        public override void Prepare()
+        {
+            inner.CommandText = Rewrite(CommandText);
+        }
+
+        protected override DbParameter CreateDbParameter()
+        {
+            return inner.CreateParameter();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                inner.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -15,6 +15,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
     {
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearDragDropOptions/Disable/*' />
         Disable = 0,
+        None = Disable, // the name ImGearThumbnailCtl uses
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearDragDropOptions/Drag/*' />
         Drag = 1,
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearDragDropOptions/Drop/*' />
@@ -28,6 +29,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
     {
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearSortOptions/NoSort/*' />
         NoSort = 0,
+        None = NoSort, // the name ImGearThumbnailCtl uses
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearSortOptions/TitleAscending/*' />
         TitleAscending = 1,
         /// <include file='WindowsForms.xml' path='doc/enum_ImageGear_Windows_Forms_Thumbnails_ImGearSortOptions/TitleDescending/*' />

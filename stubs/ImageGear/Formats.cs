@@ -283,7 +283,8 @@ namespace ImageGear.Formats
             if (FrameCount(image) > 1)
                 image.SelectActiveFrame(Frames(image), pageNumber);
             Bitmap bitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
-            bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+            // Files that give no resolution are taken to be at 96 dots per inch.
+            bitmap.SetResolution(image.HorizontalResolution > 0 ? image.HorizontalResolution : 96, image.VerticalResolution > 0 ? image.VerticalResolution : 96);
             using (Graphics g = Graphics.FromImage(bitmap))
                 g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height));
             ImGearRasterPage page = new ImGearRasterPage(bitmap, image.PixelFormat, format);

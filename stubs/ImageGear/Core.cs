@@ -47,20 +47,20 @@ namespace ImageGear.Core
 
     public struct ImGearRGBQuad
     {
-        public int Red;
-        public int Green;
-        public int Blue;
+        private readonly int red;
+        private readonly int green;
+        private readonly int blue;
 
         public ImGearRGBQuad(int red, int green, int blue)
         {
-            Red = red;
-            Green = green;
-            Blue = blue;
+            this.red = red;
+            this.green = green;
+            this.blue = blue;
         }
 
         internal System.Drawing.Color ToColor(int alpha)
         {
-            return System.Drawing.Color.FromArgb(Math.Max(0, Math.Min(255, alpha)), Red & 255, Green & 255, Blue & 255);
+            return System.Drawing.Color.FromArgb(Math.Max(0, Math.Min(255, alpha)), red & 255, green & 255, blue & 255);
         }
     }
 

@@ -39,7 +39,7 @@ namespace ImageGear.Core
         }
 
         /// <summary>Embedded ICC profile; the System.Drawing decoders expose none, so it stays null.</summary>
-        public ImGearColorProfile ColorProfile { get; internal set; }
+        public ImGearColorProfile ColorProfile { get; private set; }
     }
 
     public class ImGearDIB
@@ -112,7 +112,6 @@ namespace ImageGear.Core
             XNumerator = (int)Math.Round(dpiX * 100);
             YNumerator = (int)Math.Round(dpiY * 100);
             XDenominator = YDenominator = 100;
-            Units = ImGearResolutionUnits.DPI;
         }
 
         public int XNumerator { get; private set; }
@@ -123,12 +122,9 @@ namespace ImageGear.Core
 
         public int YDenominator { get; private set; }
 
-        public ImGearResolutionUnits Units { get; private set; }
-
         public void ConvertUnits(ImGearResolutionUnits units)
         {
-            // Every stored resolution is already in dots per inch, the only unit there is.
-            Units = units;
+            // Every resolution is held in dots per inch, the only unit there is: nothing to convert.
         }
     }
 

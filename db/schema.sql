@@ -25,3 +25,7 @@ CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
 -- Audit trail and significant events
 CREATE TABLE audit_events (audit_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
 CREATE TABLE sig_events (event_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
+CREATE TABLE practice_preferences (practice_id char(4), item_name varchar(64), item_value varchar(255));
+-- Diagnosis master
+CREATE TABLE diagnosis_code_mstr (code_lib_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), description varchar(255), user_description varchar(255), delete_ind char(1));
+CREATE TABLE icd9cm_code_mstr (icd9cm_code_id varchar(20) PRIMARY KEY, risk_adjust_code_ind char(1), delete_ind char(1));

@@ -11,6 +11,8 @@ using GalraNo.iFX.Server.SessionManagement;
 using GalraNo.ServiceHost;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The host's own composition on a free loopback port, with a fresh database made from db/ and
 /// the rows of seed.sql; clients call it as the mobile app does, naming their session.
@@ -21,7 +23,7 @@ public sealed class Host : IDisposable
 
     public Host()
     {
-        File.Delete("tests.db");
+        File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tests.db"));
         string seed = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.sql"));
         using (var db = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
         {

@@ -16,7 +16,7 @@ namespace GalraNo.iFX.Cache
     {
         private static readonly ConcurrentDictionary<string, object> Loaded = new ConcurrentDictionary<string, object>();
 
-        private static IEnumerable<T> Load<T>(string sql, Func<SmartRow, T> read)
+        internal static IEnumerable<T> Load<T>(string sql, Func<SmartRow, T> read)
         {
             return (IEnumerable<T>)Loaded.GetOrAdd(sql, s =>
             {
@@ -98,6 +98,16 @@ namespace GalraNo.iFX.Cache
             public static IEnumerable<TimeZoneLocation> TimeZoneLocations
             {
                 get { return Load("SELECT zone_name, country_code FROM timezone_locations", r => new TimeZoneLocation { ZoneName = r["zone_name"].GetString(), CountryCode = r["country_code"].GetString() }); }
+            }
+
+            public static IEnumerable<DiagnosisCode> DiagnosisCodes
+            {
+                get { return Load("SELECT code_lib_id, diagnosis_code_id, icd9cm_code_id, description, user_description, delete_ind FROM diagnosis_code_mstr", r => new DiagnosisCode { CodeLibraryId = r["code_lib_id"].GetSysGuid(), CodeId = r["diagnosis_code_id"].GetString(), ICD9CodeId = r["icd9cm_code_id"].GetString(), Description = r["description"].GetString(), UserDescription = r["user_description"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
+            }
+
+            public static IEnumerable<ICD9Code> ICD9Codes
+            {
+                get { return Load("SELECT icd9cm_code_id, risk_adjust_code_ind, delete_ind FROM icd9cm_code_mstr", r => new ICD9Code { ICD9CodeId = r["icd9cm_code_id"].GetString(), RiskAdjustCodeIndicator = r["risk_adjust_code_ind"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
             }
 
             public static IEnumerable<CountryCode> CountryCodes

@@ -134,4 +134,31 @@ namespace GalraNo.iFX.Cache
 
         public string DisplayName { get; set; }
     }
+
+    /// <summary>
+    /// A diagnosis of a code library, with the ICD-9-CM code it maps to.
+    /// </summary>
+    public class DiagnosisCode
+    {
+        public Guid CodeLibraryId { get; set; }
+
+        public string CodeId { get; set; }
+
+        public string ICD9CodeId { get; set; }
+
+        public string Description { get; set; }
+
+        public string UserDescription { get; set; }
+
+        public char DeleteIndicator { get; set; }
+    }
+
+    public class ICD9Code
+    {
+        public string ICD9CodeId { get; set; }
+
+        public string RiskAdjustCodeIndicator { get; set; }
+
+        public char DeleteIndicator { get; set; }
+    }
 }

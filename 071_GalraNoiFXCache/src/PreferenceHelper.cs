@@ -32,19 +32,26 @@ namespace GalraNo.iFX.Cache
             using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
             using (var sdt = new SmartDataTable(sql, dbClient, parameters))
             {
-                string value = sdt.Count == 0 ? null : sdt[0][0].GetString();
-                if (value == null)
-                {
-                    return defaultValue;
-                }
-
-                if (typeof(T) == typeof(bool))
-                {
-                    value = value == "Y" || value == "1" ? bool.TrueString : value == "N" || value == "0" ? bool.FalseString : value;
-                }
-
-                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value);
+                return Convert(sdt.Count == 0 ? null : sdt[0][0].GetString(), defaultValue);
             }
+        }
+
+        /// <summary>
+        /// A stored preference value as T; none gives the default, and Y/N read as true/false.
+        /// </summary>
+        internal static T Convert<T>(string value, T defaultValue)
+        {
+            if (value == null)
+            {
+                return defaultValue;
+            }
+
+            if (typeof(T) == typeof(bool))
+            {
+                value = value == "Y" || value == "1" ? bool.TrueString : value == "N" || value == "0" ? bool.FalseString : value;
+            }
+
+            return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value);
         }
     }
 }

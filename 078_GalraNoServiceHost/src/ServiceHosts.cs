@@ -5,6 +5,7 @@ using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
+using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
@@ -25,6 +26,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ApplicationInfoManager), typeof(IApplicationInfoManager) },
             new[] { typeof(UserSecurityManager), typeof(IUserSecurityManager) },
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
+            new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

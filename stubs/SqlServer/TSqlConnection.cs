@@ -1,4 +1,4 @@
-// Stand-in for a SQL Server connection: a SQLite file, made from the schema in db/ (beside the
+// Stand-in for a SQL Server connection: a SQLite file (beside the program), made from the schema in db/ (beside the
 // program) the first time it is opened.
 using System;
 using System.Data;
@@ -25,8 +25,12 @@ namespace GalraNo.Stubs.SqlServer
             get { return connectionString; }
             set
             {
+                // A relative file name is taken from the program's folder.
                 connectionString = value;
-                inner.ConnectionString = value + ";BinaryGUID=False";
+                var builder = new SqliteConnectionStringBuilder(value);
+                builder.DataSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, builder.DataSource);
+                builder.BinaryGUID = false;
+                inner.ConnectionString = builder.ConnectionString;
             }
         }
 
@@ -57,7 +61,7 @@ namespace GalraNo.Stubs.SqlServer
 
         public override void Open()
         {
-            string file = new SqliteConnectionStringBuilder(connectionString).DataSource;
+            string file = new SqliteConnectionStringBuilder(inner.ConnectionString).DataSource;
             lock (CreateLock)
             {
                 bool create = !File.Exists(file);

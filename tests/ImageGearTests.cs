@@ -157,20 +157,21 @@ namespace GalraNo.Tests
         [Fact]
         public void ColourProfileSettingsAndColourBookOpenWithTheirData()
         {
-            foreach (var profile in new[] { "ig_rgb_profile.icm:RGB ", "ig_cmyk_profile.icm:CMYK" })
+            // The settings dialog looks for its profiles beside the entry assembly, cutting that
+            // assembly's path at its last backslash. xunit's test domain has no entry assembly, so
+            // the dialog runs in a domain whose entry assembly is an empty program kept in a folder
+            // named "entry\"; the profiles are then the files "entry\ig_*_profile.icm".
+            foreach (var profile in new[] { "rgb:RGB ", "cmyk:CMYK" })
             {
                 var header = new byte[128];
                 System.Text.Encoding.ASCII.GetBytes(profile.Split(':')[1]).CopyTo(header, 16);
                 System.Text.Encoding.ASCII.GetBytes("acsp").CopyTo(header, 36);
-                File.WriteAllBytes(Path.Combine(dir, profile.Split(':')[0]), header);
+                File.WriteAllBytes(Path.Combine(dir, "entry\\ig_" + profile.Split(':')[0] + "_profile.icm"), header);
             }
-            // The settings dialog looks for its profiles beside the entry assembly, which xunit's
-            // test domain lacks: it runs in a domain whose entry assembly is an empty program.
             AppDomain domain = AppDomain.CreateDomain("colour", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.ExecuteAssembly(EmptyProgram());
-                domain.SetData("dir", dir);
+                domain.ExecuteAssembly(EmptyProgram(Path.Combine(dir, "entry\\")));
                 domain.DoCallBack(ShowColourDialogs);
             }
             finally
@@ -181,7 +182,6 @@ namespace GalraNo.Tests
 
         private static void ShowColourDialogs()
         {
-            Environment.CurrentDirectory = (string)AppDomain.CurrentDomain.GetData("dir");
             OnUiThread(() =>
             {
                 using (var settings = new ImGearColorProfileSettings(null))
@@ -205,16 +205,17 @@ namespace GalraNo.Tests
             });
         }
 
-        private string EmptyProgram()
+        private static string EmptyProgram(string folder)
         {
-            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("empty"), AssemblyBuilderAccess.Save, dir);
+            Directory.CreateDirectory(folder);
+            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("empty"), AssemblyBuilderAccess.Save, folder);
             TypeBuilder type = assembly.DefineDynamicModule("empty", "empty.exe").DefineType("Program");
             MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
             main.GetILGenerator().Emit(OpCodes.Ret);
             type.CreateType();
             assembly.SetEntryPoint(main);
             assembly.Save("empty.exe");
-            return Path.Combine(dir, "empty.exe");
+            return Path.Combine(folder, "empty.exe");
         }
 
         [Fact]

@@ -1,6 +1,6 @@
 -- The main database's schema: the tables and columns that the code's SQL names.
 -- Security and users
-CREATE TABLE user_mstr (user_id int PRIMARY KEY, login_id varchar(30), password varchar(100), first_name varchar(30), last_name varchar(30), mi varchar(1), delete_ind char(1));
+CREATE TABLE user_mstr (user_id int PRIMARY KEY, login_id varchar(30), password varchar(100), first_name varchar(30), last_name varchar(30), mi varchar(1), delete_ind char(1), privacy_level int);
 CREATE TABLE security_groups (group_id int PRIMARY KEY, enterprise_id char(5), practice_id char(4), group_name varchar(50));
 CREATE TABLE user_group_xref (user_id int, group_id int);
 CREATE TABLE security_group_perms (group_id int, seq_no int, info varchar(255));
@@ -18,7 +18,7 @@ CREATE TABLE timezone_locations (zone_name varchar(64), country_code char(2));
 CREATE TABLE country_codes (code char(2) PRIMARY KEY, display_name varchar(64));
 -- Preferences and configuration
 CREATE TABLE universal_preferences (item_name varchar(64) PRIMARY KEY, item_value varchar(255));
-CREATE TABLE user_pref (user_id int, item_name varchar(64), item_value varchar(255));
+CREATE TABLE user_pref (enterprise_id char(5), practice_id char(4), user_id int, item_name varchar(64), item_value varchar(255));
 CREATE TABLE configuration_options (app_name varchar(30), key_name varchar(64), option_value varchar(255));
 CREATE TABLE version (product_id varchar(10), version varchar(20), delete_ind char(1), create_timestamp datetime);
 CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
@@ -26,6 +26,17 @@ CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
 CREATE TABLE audit_events (audit_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
 CREATE TABLE sig_events (event_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
 CREATE TABLE practice_preferences (practice_id char(4), item_name varchar(64), item_value varchar(255));
+CREATE TABLE practice_defaults (practice_id char(4), item_name varchar(64), item_value varchar(255));
 -- Diagnosis master
 CREATE TABLE diagnosis_code_mstr (code_lib_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), description varchar(255), user_description varchar(255), delete_ind char(1));
 CREATE TABLE icd9cm_code_mstr (icd9cm_code_id varchar(20) PRIMARY KEY, risk_adjust_code_ind char(1), delete_ind char(1));
+-- Persons and patients
+CREATE TABLE person (person_id uniqueidentifier PRIMARY KEY, last_name varchar(60), first_name varchar(60), middle_name varchar(60));
+CREATE TABLE patient (enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, privacy_level int);
+CREATE TABLE user_person_filter (enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, user_id int, incl_ind char(1), excl_ind char(1));
+-- Appointment book
+CREATE TABLE resources (resource_id uniqueidentifier PRIMARY KEY, practice_id char(4), description varchar(40), resource_type varchar(10), details varchar(255), phys_id uniqueidentifier, user_id int, daily_template_ind char(1), avail_holiday_ind char(1), interval int, delete_ind char(1));
+CREATE TABLE events (event_id uniqueidentifier PRIMARY KEY, practice_id char(4), event varchar(40), event_short varchar(10), duration int, details varchar(255), suc_event_id uniqueidentifier, suppress_appt_reminder_ind char(1), def_class_id uniqueidentifier, require_linked_appt_ind char(1), print_og_ind char(1), delete_ind char(1), req_note_template_ind char(1), req_marketing_data char(1), color_code int, text_color int);
+CREATE TABLE appointments (appt_id uniqueidentifier PRIMARY KEY, practice_id char(4), event_id uniqueidentifier, person_id uniqueidentifier, appt_date char(8), begintime char(4), endtime char(4), duration int, cancel_ind char(1), details varchar(255), description varchar(255), workflow_room varchar(32), workflow_status varchar(32), rendering_provider_id uniqueidentifier, location_id uniqueidentifier, appt_type char(1), delete_ind char(1));
+CREATE TABLE appointment_members (appt_id uniqueidentifier, appt_date char(8), practice_id char(4), resource_id uniqueidentifier);
+CREATE TABLE pat_apt_hist (pat_apt_hist_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, provider_id uniqueidentifier, appointment_date datetime, date_cancelled datetime, reason varchar(255), appt_subject varchar(40), room varchar(32), status varchar(32), delete_ind char(1));

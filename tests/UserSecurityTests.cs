@@ -53,7 +53,7 @@ public class UserSecurityTests
     [Fact]
     public void UpdatePassword()
     {
-        host.Execute("INSERT INTO user_mstr VALUES (9, 'pwd', 'ENC-old', 'Pat', 'Word', NULL, 'N')");
+        host.Execute("INSERT INTO user_mstr VALUES (9, 'pwd', 'ENC-old', 'Pat', 'Word', NULL, 'N', 0)");
         var session = Guid.NewGuid();
         Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("pwd", "ENC-old")));
         Assert.Throws<FaultException>(() => host.Call<IUserSecurityManager>(session, s => s.UpdatePassword("ENC-bad", "ENC-new")));

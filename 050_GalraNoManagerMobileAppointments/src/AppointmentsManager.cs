@@ -11,6 +11,8 @@ using GalraNo.iFX.Cache;
 using GalraNo.Contract.Mobile;
 using GalraNo.Contract.Appointments;
 using GalraNo.Contract.Mobile.Appointments;
+using AppointmentsSettings = GalraNo.Contract.Mobile.Appointments.AppointmentsSettings;
+using IAppointmentsManager = GalraNo.Contract.Mobile.Appointments.IAppointmentsManager;
 
 using GalraNo.Engine.Appointments;
 using GalraNo.DataAccess.Appointments;

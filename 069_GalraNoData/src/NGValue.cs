@@ -40,6 +40,59 @@ namespace GalraNo.Data
         }
 
         /// <summary>
+        /// Gives Guid.Empty for a null value.
+        /// </summary>
+        public Guid GetSysGuidSafe()
+        {
+            return Value == null ? Guid.Empty : GetSysGuid();
+        }
+
+        public T ConvertTo<T>()
+        {
+            return (T)ConvertTo(typeof(T));
+        }
+
+        /// <summary>
+        /// The value as the given type. Null gives the type's default (DateTime.MinValue for a
+        /// date); Y/N read as true/false, and text is parsed into Guids, dates and numbers.
+        /// </summary>
+        public object ConvertTo(Type type)
+        {
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (Value == null)
+            {
+                return type.IsValueType && target == type ? Activator.CreateInstance(type) : null;
+            }
+
+            if (target.IsInstanceOfType(Value))
+            {
+                return Value;
+            }
+
+            if (target == typeof(Guid))
+            {
+                return GetSysGuid();
+            }
+
+            if (target == typeof(bool) && Value is string)
+            {
+                return GetString() == "Y" || GetString() == "1" || string.Equals(GetString(), bool.TrueString, StringComparison.OrdinalIgnoreCase);
+            }
+
+            if (target == typeof(char))
+            {
+                return GetChar();
+            }
+
+            if (target.IsEnum)
+            {
+                return Value is string ? Enum.Parse(target, GetString(), true) : Enum.ToObject(target, Value);
+            }
+
+            return Convert.ChangeType(Value, target, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Gives 0 for a null value.
         /// </summary>
         public int GetInt32Safe()

@@ -61,6 +61,11 @@ namespace GalraNo.Data
             get { return rows[index]; }
         }
 
+        public bool HasColumn(string column)
+        {
+            return columns.Exists(c => string.Equals(c, column, StringComparison.OrdinalIgnoreCase));
+        }
+
         internal int Ordinal(string column)
         {
             int index = columns.FindIndex(c => string.Equals(c, column, StringComparison.OrdinalIgnoreCase));

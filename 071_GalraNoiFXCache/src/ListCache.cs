@@ -37,7 +37,7 @@ namespace GalraNo.iFX.Cache
         {
             public static IEnumerable<User> Users
             {
-                get { return Load("SELECT user_id, first_name, last_name, mi FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString() }); }
+                get { return Load("SELECT user_id, first_name, last_name, mi, privacy_level FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString(), PrivacyLevel = r["privacy_level"].GetInt32Safe() }); }
             }
 
             public static IEnumerable<SecurityGroup> SecurityGroups
@@ -108,6 +108,11 @@ namespace GalraNo.iFX.Cache
             public static IEnumerable<ICD9Code> ICD9Codes
             {
                 get { return Load("SELECT icd9cm_code_id, risk_adjust_code_ind, delete_ind FROM icd9cm_code_mstr", r => new ICD9Code { ICD9CodeId = r["icd9cm_code_id"].GetString(), RiskAdjustCodeIndicator = r["risk_adjust_code_ind"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
+            }
+
+            public static IEnumerable<Resource> Resources
+            {
+                get { return Load("SELECT resource_id, practice_id, description, resource_type, details, phys_id, user_id, daily_template_ind, avail_holiday_ind, interval, delete_ind FROM resources", r => new Resource { ResourceId = r["resource_id"].GetSysGuid(), PracticeId = r["practice_id"].GetString(), Description = r["description"].GetString(), ResourceType = r["resource_type"].GetString(), Details = r["details"].GetString(), ProviderId = r["phys_id"].GetSysGuidSafe(), UserId = r["user_id"].GetInt32Safe(), DailyTemplateInd = IsYes(r["daily_template_ind"]), AvailHolidayInd = IsYes(r["avail_holiday_ind"]), Interval = r["interval"].GetInt32Safe(), DeleteInd = IsYes(r["delete_ind"]) }); }
             }
 
             public static IEnumerable<CountryCode> CountryCodes

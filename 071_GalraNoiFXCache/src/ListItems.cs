@@ -11,6 +11,8 @@ namespace GalraNo.iFX.Cache
         public string LastName { get; set; }
 
         public string MiddleInitial { get; set; }
+
+        public int PrivacyLevel { get; set; }
     }
 
     public class SecurityGroup
@@ -160,5 +162,33 @@ namespace GalraNo.iFX.Cache
         public string RiskAdjustCodeIndicator { get; set; }
 
         public char DeleteIndicator { get; set; }
+    }
+
+    /// <summary>
+    /// A resource of the appointment book: a person, place or thing that appointments book.
+    /// </summary>
+    public class Resource
+    {
+        public Guid ResourceId { get; set; }
+
+        public string PracticeId { get; set; }
+
+        public string Description { get; set; }
+
+        public string ResourceType { get; set; }
+
+        public string Details { get; set; }
+
+        public Guid ProviderId { get; set; }
+
+        public int UserId { get; set; }
+
+        public bool DailyTemplateInd { get; set; }
+
+        public bool AvailHolidayInd { get; set; }
+
+        public int Interval { get; set; }
+
+        public bool DeleteInd { get; set; }
     }
 }

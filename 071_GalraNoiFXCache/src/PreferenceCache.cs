@@ -5,37 +5,53 @@ namespace GalraNo.iFX.Cache
 {
     public enum PracticePreferenceKey
     {
-        DefaultCodeSet
+        DefaultCodeSet,
+        PatientShare,
+        CanSelectUserSpecificScheduleView
+    }
+
+    public enum PracticeDefaultsKey
+    {
+        SchedulerTimeRangeStart,
+        SchedulerTimeRangeEnd
     }
 
     /// <summary>
-    /// The preference groups, each read from its table on first use: the practice preferences
-    /// from practice_preferences, one group a practice.
+    /// The preference groups, each read from its table on first use, one group a practice: the
+    /// practice preferences from practice_preferences, the practice defaults from
+    /// practice_defaults.
     /// </summary>
     public static class PreferenceCache
     {
+        private static IEnumerable<KeyValuePair<string, IDictionary<string, string>>> Load(string table)
+        {
+            return ListCache.Load("SELECT practice_id, item_name, item_value FROM " + table, r => new { PracticeId = r["practice_id"].GetString(), Name = r["item_name"].GetString(), Value = r["item_value"].GetString() })
+                .GroupBy(p => p.PracticeId)
+                .Select(g => new KeyValuePair<string, IDictionary<string, string>>(g.Key, g.ToDictionary(p => p.Name, p => p.Value)));
+        }
+
         public static class Groups
         {
             public static IEnumerable<PracticePreference> Practice
             {
-                get
-                {
-                    return ListCache.Load("SELECT practice_id, item_name, item_value FROM practice_preferences", r => new { PracticeId = r["practice_id"].GetString(), Name = r["item_name"].GetString(), Value = r["item_value"].GetString() })
-                        .GroupBy(p => p.PracticeId)
-                        .Select(g => new PracticePreference(g.Key, g.ToDictionary(p => p.Name, p => p.Value)));
-                }
+                get { return Load("practice_preferences").Select(g => new PracticePreference(g.Key, g.Value)); }
+            }
+
+            public static IEnumerable<PracticeDefaultsPreference> PracticeDefaults
+            {
+                get { return Load("practice_defaults").Select(g => new PracticeDefaultsPreference(g.Key, g.Value)); }
             }
         }
     }
 
     /// <summary>
-    /// The preferences of one practice; an unset one reads as the type's default.
+    /// The preferences of one practice, by key; an unset one reads as the type's default.
     /// </summary>
-    public class PracticePreference
+    public abstract class PracticePreferenceGroup<TKey>
     {
         private readonly IDictionary<string, string> values;
 
-        public PracticePreference(string practiceId, IDictionary<string, string> values)
+        protected PracticePreferenceGroup(string practiceId, IDictionary<string, string> values)
         {
             PracticeId = practiceId;
             this.values = values;
@@ -43,10 +59,26 @@ namespace GalraNo.iFX.Cache
 
         public string PracticeId { get; private set; }
 
-        public T Preference<T>(PracticePreferenceKey key)
+        public T Preference<T>(TKey key)
         {
             string value;
             return PreferenceHelper.Convert(values.TryGetValue(key.ToString(), out value) ? value : null, default(T));
+        }
+    }
+
+    public class PracticePreference : PracticePreferenceGroup<PracticePreferenceKey>
+    {
+        public PracticePreference(string practiceId, IDictionary<string, string> values)
+            : base(practiceId, values)
+        {
+        }
+    }
+
+    public class PracticeDefaultsPreference : PracticePreferenceGroup<PracticeDefaultsKey>
+    {
+        public PracticeDefaultsPreference(string practiceId, IDictionary<string, string> values)
+            : base(practiceId, values)
+        {
         }
     }
 }

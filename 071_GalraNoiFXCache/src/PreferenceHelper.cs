@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using GalraNo.Core;
 using GalraNo.Data;
 using GalraNo.iFX.Core;
@@ -25,6 +27,25 @@ namespace GalraNo.iFX.Cache
         public static T GetUserPreference<T>(T defaultValue, string name, int userId)
         {
             return Read(defaultValue, "SELECT item_value FROM user_pref WHERE item_name = @name AND user_id = @userId", new SmartParam("@name", name), new SmartParam("@userId", userId));
+        }
+
+        public static T GetUserPreference<T>(T defaultValue, string name, string enterpriseId, string practiceId, int userId)
+        {
+            return GetUserPreferences<string>(name, enterpriseId, practiceId, userId).Select(v => Convert(v, defaultValue)).DefaultIfEmpty(defaultValue).First();
+        }
+
+        /// <summary>
+        /// Every value of a user's preference in the enterprise and practice; user id -1 holds
+        /// the practice's own.
+        /// </summary>
+        public static IEnumerable<T> GetUserPreferences<T>(string name, string enterpriseId, string practiceId, int userId)
+        {
+            const string Sql = "SELECT item_value FROM user_pref WHERE item_name = @name AND enterprise_id = @enterpriseId AND practice_id = @practiceId AND user_id = @userId";
+            using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+            using (var sdt = new SmartDataTable(Sql, dbClient, new SmartParam("@name", name), new SmartParam("@enterpriseId", enterpriseId), new SmartParam("@practiceId", practiceId), new SmartParam("@userId", userId)))
+            {
+                return sdt.Select(r => Convert(r[0].GetString(), default(T))).ToList();
+            }
         }
 
         private static T Read<T>(T defaultValue, string sql, params SmartParam[] parameters)

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
+using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
+using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.Manager.Mobile.ApplicationInfo;
+using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
 
@@ -26,7 +29,10 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ApplicationInfoManager), typeof(IApplicationInfoManager) },
             new[] { typeof(UserSecurityManager), typeof(IUserSecurityManager) },
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
+            new[] { typeof(AppointmentsManager), typeof(IAppointmentsManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
+            new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
+            new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

@@ -21,5 +21,10 @@ namespace GalraNo.iFX.Server.Security
         public string PracticeId { get; private set; }
 
         public PermissionSet Permissions { get; set; }
+
+        public bool HasPermission(PermissionType type, PermissionTokenType tokenType, int position)
+        {
+            return Permissions != null && Permissions.HasPermission(type, tokenType, position);
+        }
     }
 }

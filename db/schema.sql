@@ -40,3 +40,6 @@ CREATE TABLE events (event_id uniqueidentifier PRIMARY KEY, practice_id char(4),
 CREATE TABLE appointments (appt_id uniqueidentifier PRIMARY KEY, practice_id char(4), event_id uniqueidentifier, person_id uniqueidentifier, appt_date char(8), begintime char(4), endtime char(4), duration int, cancel_ind char(1), details varchar(255), description varchar(255), workflow_room varchar(32), workflow_status varchar(32), rendering_provider_id uniqueidentifier, location_id uniqueidentifier, appt_type char(1), delete_ind char(1));
 CREATE TABLE appointment_members (appt_id uniqueidentifier, appt_date char(8), practice_id char(4), resource_id uniqueidentifier);
 CREATE TABLE pat_apt_hist (pat_apt_hist_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, provider_id uniqueidentifier, appointment_date datetime, date_cancelled datetime, reason varchar(255), appt_subject varchar(40), room varchar(32), status varchar(32), delete_ind char(1));
+-- Document types and their security
+CREATE TABLE doc_type_mstr (doc_type_id uniqueidentifier PRIMARY KEY, description varchar(80));
+CREATE TABLE security_dynamic (group_id int, doc_type_id uniqueidentifier, perm_value int);

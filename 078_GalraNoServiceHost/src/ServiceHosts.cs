@@ -8,6 +8,7 @@ using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.DiagnosisMaster;
+using GalraNo.DataAccess.ICS;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.UserSecurity;
@@ -33,6 +34,12 @@ namespace GalraNo.ServiceHost
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
+            new[] { typeof(BatchDataAccess), typeof(IBatchDataAccess) },
+            new[] { typeof(DocumentDataAccess), typeof(IDocumentDataAccess) },
+            new[] { typeof(DocumentMasterDataAccess), typeof(IDocumentMasterDataAccess) },
+            new[] { typeof(IndexValueDataAccess), typeof(IIndexValueDataAccess) },
+            new[] { typeof(PageDataAccess), typeof(IPageDataAccess) },
+            new[] { typeof(Rules), typeof(IRules) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

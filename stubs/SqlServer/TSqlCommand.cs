@@ -101,9 +101,19 @@ namespace GalraNo.Stubs.SqlServer
             return inner.ExecuteReader(behavior);
         }
 
+        /// <summary>
+        /// Rewrites the text; a parameter named without its @, as SQL Server allows, gets it.
+        /// </summary>
         public override void Prepare()
         {
             inner.CommandText = Rewrite(CommandText);
+            foreach (SqliteParameter parameter in inner.Parameters)
+            {
+                if (!parameter.ParameterName.StartsWith("@"))
+                {
+                    parameter.ParameterName = "@" + parameter.ParameterName;
+                }
+            }
         }
 
         protected override DbParameter CreateDbParameter()

@@ -31,7 +31,7 @@ CREATE TABLE practice_defaults (practice_id char(4), item_name varchar(64), item
 CREATE TABLE diagnosis_code_mstr (code_lib_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), description varchar(255), user_description varchar(255), delete_ind char(1));
 CREATE TABLE icd9cm_code_mstr (icd9cm_code_id varchar(20) PRIMARY KEY, risk_adjust_code_ind char(1), delete_ind char(1));
 -- Persons and patients
-CREATE TABLE person (person_id uniqueidentifier PRIMARY KEY, last_name varchar(60), first_name varchar(60), middle_name varchar(60));
+CREATE TABLE person (person_id uniqueidentifier PRIMARY KEY, last_name varchar(60), first_name varchar(60), middle_name varchar(60), date_of_birth datetime, home_phone varchar(20), ssn varchar(11));
 CREATE TABLE patient (enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, privacy_level int);
 CREATE TABLE user_person_filter (enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, user_id int, incl_ind char(1), excl_ind char(1));
 -- Appointment book

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using GalraNo.Core;
+using GalraNo.iFX.Contract.Audit;
 using GalraNo.Data;
 using GalraNo.iFX.Core;
 
@@ -54,6 +56,11 @@ namespace GalraNo.iFX.Client.Audit
         {
             get { return new ApplicationAccessAudit(sessionId); }
         }
+
+        public SystemAudit SystemAudit
+        {
+            get { return new SystemAudit(sessionId); }
+        }
     }
 
     public class ApplicationAccessAudit
@@ -79,6 +86,24 @@ namespace GalraNo.iFX.Client.Audit
         public void UserLogOff()
         {
             AuditLog.Write(sessionId, Category, "UserLogOff");
+        }
+    }
+
+    public class SystemAudit
+    {
+        private readonly string sessionId;
+
+        internal SystemAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records the criteria of a person search, one field=value detail a criterion.
+        /// </summary>
+        public void PersonLookupSearchCriteria(DataTrail[] criteria)
+        {
+            AuditLog.Write(sessionId, "SystemAudit", "PersonLookupSearchCriteria", criteria.Select(c => (object)(c.FieldName + "=" + c.NewValue)).ToArray());
         }
     }
 }

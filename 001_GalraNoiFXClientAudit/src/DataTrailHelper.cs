@@ -28,7 +28,7 @@ namespace GalraNo.iFX.Client.Audit
         /// type name "Nullable`1", so they only reach the default case and are skipped. Location
         /// and description are left empty.
         /// </summary>
-        public static DataTrail[] ToDataTrail(object obj, OmitType omittedTypes)
+        public static DataTrail[] ToDataTrail(this object obj, OmitType omittedTypes = OmitType.StringType)
         {
             List<DataTrail> list = new List<DataTrail>();
             System.Reflection.PropertyInfo[] properties = obj.GetType().GetProperties();
@@ -104,7 +104,7 @@ namespace GalraNo.iFX.Client.Audit
             return dataTrials.ToArray();
         }
 
-        public static DataTrail[] ToDataTrail(IEnumerable<CompareResult> compareResults)
+        public static DataTrail[] ToDataTrail(this IEnumerable<CompareResult> compareResults)
         {
             return ToDataTrail(compareResults, string.Empty, string.Empty);
         }

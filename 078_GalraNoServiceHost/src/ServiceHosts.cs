@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
+using GalraNo.Contract.Mobile.PersonLookup;
 using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
@@ -11,6 +12,7 @@ using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
+using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
 
@@ -31,6 +33,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(UserSecurityManager), typeof(IUserSecurityManager) },
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
             new[] { typeof(AppointmentsManager), typeof(IAppointmentsManager) },
+            new[] { typeof(PersonLookupManager), typeof(IPersonLookupManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },

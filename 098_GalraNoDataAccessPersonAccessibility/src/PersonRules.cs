@@ -1,0 +1,35 @@
+using System.ServiceModel;
+using GalraNo.DataAccess.PersonLookup;
+using GalraNo.iFX.Cache;
+using GalraNo.iFX.Server.Core;
+
+namespace GalraNo.DataAccess.PersonAccessibility
+{
+    [ServiceContract(Namespace = "http://www.galrano.example")]
+    public interface IPersonRules
+    {
+        [OperationContract]
+        AccessRules Get(FilterCriteria criteria);
+    }
+
+    /// <summary>
+    /// Which persons a user may find: those above the user's privacy level only with the secure
+    /// lookup permission; and where the user's patient share type keeps to the patients shared
+    /// with them (Usual, ExcludeSensitive), the others only with the permission to add them to
+    /// the inclusion list.
+    /// </summary>
+    [InProcServiceBehavior]
+    public class PersonRules : InProcServiceBase, IPersonRules
+    {
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public AccessRules Get(FilterCriteria criteria)
+        {
+            PatientShareType share = UserFilterHelper.GetPatientShareType(Session.EnterpriseId, Session.PracticeId, Session.UserId);
+            return new AccessRules
+            {
+                MaxPrivacyLevel = criteria.HasSecureLookupPermission ? (int?)null : criteria.PrivacyLevel,
+                SharedOnly = (share == PatientShareType.Usual || share == PatientShareType.ExcludeSensitive) && !criteria.HasAdd2InclusionPermission
+            };
+        }
+    }
+}

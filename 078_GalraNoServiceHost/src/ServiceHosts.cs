@@ -49,6 +49,12 @@ namespace GalraNo.ServiceHost
 
         public ServiceHosts(Uri baseAddress)
         {
+            // Under Mono each open host keeps thread-pool threads waiting for requests; with
+            // enough threads from the start, the first calls don't wait for the pool to grow.
+            int workers, ports;
+            ThreadPool.GetMinThreads(out workers, out ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, Services.Length * 4), Math.Max(ports, Services.Length * 4));
+
             // Mono's ServiceHost leaves an ambient transaction on the thread that opens it, which
             // would swallow that thread's later database writes; so the hosts open on a thread of
             // their own.

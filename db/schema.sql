@@ -40,3 +40,14 @@ CREATE TABLE events (event_id uniqueidentifier PRIMARY KEY, practice_id char(4),
 CREATE TABLE appointments (appt_id uniqueidentifier PRIMARY KEY, practice_id char(4), event_id uniqueidentifier, person_id uniqueidentifier, appt_date char(8), begintime char(4), endtime char(4), duration int, cancel_ind char(1), details varchar(255), description varchar(255), workflow_room varchar(32), workflow_status varchar(32), rendering_provider_id uniqueidentifier, location_id uniqueidentifier, appt_type char(1), delete_ind char(1));
 CREATE TABLE appointment_members (appt_id uniqueidentifier, appt_date char(8), practice_id char(4), resource_id uniqueidentifier);
 CREATE TABLE pat_apt_hist (pat_apt_hist_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, provider_id uniqueidentifier, appointment_date datetime, date_cancelled datetime, reason varchar(255), appt_subject varchar(40), room varchar(32), status varchar(32), delete_ind char(1));
+-- Clinical tasks
+CREATE TABLE user_todo_list (task_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), user_id int, task_priority int, task_due_date datetime, task_subj varchar(30), task_desc varchar(1000), task_assgn char(1), task_owner int, task_completed char(1), task_deleted char(1), read_flag char(1), rejected_ind char(1), pat_acct_id uniqueidentifier, pat_enc_id uniqueidentifier, pat_item_type char(1), pat_item_id varchar(40), pat_item_desc varchar(40), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime);
+CREATE TABLE todo_assign (task_id uniqueidentifier, assigned_to int, responce_flag char(1), responce_date datetime);
+CREATE TABLE task_workgroup_mstr (workgroup_id int PRIMARY KEY, enterprise_id char(5), practice_id char(4), workgroup_name varchar(40), workgroup_desc varchar(255), workgroup_type int, delete_ind char(1));
+CREATE TABLE task_workgroup_user_xref (workgroup_id int, user_id int);
+CREATE TABLE group_assign (task_id uniqueidentifier, group_id int, response char(1), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime);
+CREATE TABLE user_response (task_id uniqueidentifier, user_id int, response char(1), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime);
+CREATE TABLE todo_categ_list (categ_id uniqueidentifier PRIMARY KEY, categ_name varchar(40), delete_ind char(1));
+CREATE TABLE todo_categ_xref (categ_id uniqueidentifier, task_id uniqueidentifier);
+CREATE TABLE todo_tabs (tab_id uniqueidentifier PRIMARY KEY, user_id int, tab_name varchar(40), tab_order int);
+CREATE TABLE todo_tab_xref (tab_id uniqueidentifier, categ_id uniqueidentifier);

@@ -11,7 +11,7 @@ using GalraNo.iFX.Data.Entity;
 
 using GalraNo.Core;
 using GalraNo.Data;
-using GalraNo.Data.DBCommand;
+using static GalraNo.Data.DBCommand;
 
 using GalraNo.Contract.ClinicalTasking;
 
@@ -558,7 +558,7 @@ namespace GalraNo.DataAccess.ClinicalTasking
 				
 				TaskResponse _response = ( acceptTask ? TaskResponse.Accepted : TaskResponse.Rejected );
 				_client.ExecuteNonQuery( _sqlTask,
-											new SmartParam( "@responce_flag", TaskEnumConverter.ToChar( _response, true ) ),
+											new SmartParam( "@responce_flag", TaskEnumConverter.ToChar( _response, false ) ),
 											new SmartParam( "@task_id", taskId ),
 											new SmartParam( "@assigned_to", taskOwnerId ) );
 

@@ -13,7 +13,7 @@ namespace GalraNo.Manager.Mobile.ClinicalTasking
 	using GalraNo.iFX.Server.Core;
 	using System.ServiceModel;
 
-	public class ClinicalTaskingManager : ServiceBase
+	public class ClinicalTaskingManager : ServiceBase, IClinicalTaskingManager
 	{
 		#region Dispose
 

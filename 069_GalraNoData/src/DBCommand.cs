@@ -9,6 +9,14 @@ namespace GalraNo.Data
     /// </summary>
     public class DBCommand : IDisposable
     {
+        /// <summary>
+        /// The database type a parameter is bound as.
+        /// </summary>
+        public enum DbDataTypes
+        {
+            GUIDType = DbType.Guid
+        }
+
         private readonly DbCommand command;
 
         internal DBCommand(DbCommand command)

@@ -50,6 +50,17 @@ namespace GalraNo.Data
             }
         }
 
+        /// <summary>
+        /// The first column of the first row the statement returns.
+        /// </summary>
+        public SmartValue ExecuteSmartValue(string sql, params SmartParam[] parameters)
+        {
+            using (DbCommand cmd = CreateCommand(sql, parameters))
+            {
+                return new SmartValue(cmd.ExecuteScalar());
+            }
+        }
+
         internal DbCommand CreateCommand(string sql, SmartParam[] parameters)
         {
             DbCommand cmd = Connection.CreateCommand();
@@ -58,8 +69,14 @@ namespace GalraNo.Data
             {
                 DbParameter p = cmd.CreateParameter();
                 p.ParameterName = param.Name;
-                p.Value = param.Value ?? DBNull.Value;
+                // A char binds as one-character text, as char(1) columns hold it.
+                p.Value = param.Value is char ? param.Value.ToString() : param.Value ?? DBNull.Value;
                 p.Direction = param.Direction;
+                if (param.DataType.HasValue)
+                {
+                    p.DbType = (DbType)param.DataType.Value;
+                }
+
                 cmd.Parameters.Add(p);
             }
 

@@ -92,6 +92,16 @@ namespace GalraNo.Data
             return Convert.ChangeType(Value, target, CultureInfo.InvariantCulture);
         }
 
+        public int GetInt32()
+        {
+            return ConvertTo<int>();
+        }
+
+        public DateTime GetDateTime()
+        {
+            return ConvertTo<DateTime>();
+        }
+
         /// <summary>
         /// Gives 0 for a null value.
         /// </summary>

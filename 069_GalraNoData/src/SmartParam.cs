@@ -19,10 +19,18 @@ namespace GalraNo.Data
             Direction = direction;
         }
 
+        public SmartParam(string name, object value, DBCommand.DbDataTypes dataType, ParameterDirection direction)
+            : this(name, value, direction)
+        {
+            DataType = dataType;
+        }
+
         public string Name { get; private set; }
 
         public object Value { get; set; }
 
         public ParameterDirection Direction { get; private set; }
+
+        public DBCommand.DbDataTypes? DataType { get; private set; }
     }
 }

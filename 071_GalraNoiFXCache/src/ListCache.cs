@@ -37,7 +37,7 @@ namespace GalraNo.iFX.Cache
         {
             public static IEnumerable<User> Users
             {
-                get { return Load("SELECT user_id, first_name, last_name, mi, privacy_level FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString(), PrivacyLevel = r["privacy_level"].GetInt32Safe() }); }
+                get { return Load("SELECT user_id, first_name, last_name, mi, privacy_level, delete_ind FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString(), PrivacyLevel = r["privacy_level"].GetInt32Safe(), DeleteIndicator = r["delete_ind"].GetChar() }); }
             }
 
             public static IEnumerable<SecurityGroup> SecurityGroups

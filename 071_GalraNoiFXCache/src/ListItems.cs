@@ -13,6 +13,8 @@ namespace GalraNo.iFX.Cache
         public string MiddleInitial { get; set; }
 
         public int PrivacyLevel { get; set; }
+
+        public char DeleteIndicator { get; set; }
     }
 
     public class SecurityGroup

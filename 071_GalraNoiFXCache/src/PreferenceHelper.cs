@@ -10,7 +10,9 @@ namespace GalraNo.iFX.Cache
 {
     public enum UniversalPreferenceKey
     {
-        UsePracticeLocationXrefForSessionBuilding
+        UsePracticeLocationXrefForSessionBuilding,
+        ClinicalTasksShowAllFacilities,
+        InProcUserLookupIncludeRestrictedUsers
     }
 
     /// <summary>

@@ -4,12 +4,16 @@ using System.ServiceModel;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.Appointments;
+using GalraNo.Contract.Mobile.ClinicalTasking;
+using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
+using GalraNo.Manager.Mobile.ClinicalTasking;
+using GalraNo.Manager.Mobile.ProviderDashboard;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
 
@@ -30,6 +34,8 @@ namespace GalraNo.ServiceHost
             new[] { typeof(UserSecurityManager), typeof(IUserSecurityManager) },
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
             new[] { typeof(AppointmentsManager), typeof(IAppointmentsManager) },
+            new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
+            new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },

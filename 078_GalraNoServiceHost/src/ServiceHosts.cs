@@ -5,6 +5,8 @@ using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.PersonLookup;
 using GalraNo.Contract.Mobile.Appointments;
+using GalraNo.Contract.Mobile.ClinicalTasking;
+using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
@@ -13,6 +15,8 @@ using GalraNo.DataAccess.ICS;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.PersonLookup;
+using GalraNo.Manager.Mobile.ClinicalTasking;
+using GalraNo.Manager.Mobile.ProviderDashboard;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
 
@@ -34,6 +38,8 @@ namespace GalraNo.ServiceHost
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
             new[] { typeof(AppointmentsManager), typeof(IAppointmentsManager) },
             new[] { typeof(PersonLookupManager), typeof(IPersonLookupManager) },
+            new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
+            new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },

@@ -9,7 +9,7 @@ namespace GalraNo.Manager.Mobile.MedicationMaster
     using GalraNo.iFX.Core;
     using GalraNo.iFX.Server.Core;
 
-    public class MedicationMasterManager : ServiceBase
+    public class MedicationMasterManager : ServiceBase, IMedicationMasterManager
     {
         [OperationBehavior(TransactionScopeRequired = false)]
         public override void Dispose()

@@ -12,5 +12,9 @@ namespace GalraNo.iFX.Server.Core
         {
             get { return SessionManager.Current; }
         }
+
+        public void Dispose()
+        {
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
+using GalraNo.Contract.Mobile.MedicationMaster;
 using GalraNo.Contract.Mobile.PersonLookup;
 using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.UserSecurity;
@@ -10,8 +11,11 @@ using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
+using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
+using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
+using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
@@ -34,6 +38,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(UserSettingsManager), typeof(IUserSettingsManager) },
             new[] { typeof(AppointmentsManager), typeof(IAppointmentsManager) },
             new[] { typeof(PersonLookupManager), typeof(IPersonLookupManager) },
+            new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
@@ -43,6 +48,8 @@ namespace GalraNo.ServiceHost
             new[] { typeof(IndexValueDataAccess), typeof(IIndexValueDataAccess) },
             new[] { typeof(PageDataAccess), typeof(IPageDataAccess) },
             new[] { typeof(Rules), typeof(IRules) },
+            new[] { typeof(StandardMedicationSearchEngine), typeof(IStandardMedicationSearchEngine) },
+            new[] { typeof(FavoriteMedicationSearchEngine), typeof(IFavoriteMedicationSearchEngine) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

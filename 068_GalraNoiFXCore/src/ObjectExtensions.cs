@@ -1,0 +1,76 @@
+using System.Globalization;
+using System.Linq;
+
+namespace GalraNo.iFX.Core
+{
+    /// <summary>
+    /// Copies a record between its contract type and its mobile type: MapUp from a mobile DTO to
+    /// its contract object, MapDown from a contract object to its mobile DTO. Each public property
+    /// of the target takes the value of the source's property of the same name and type; null
+    /// maps to null.
+    /// </summary>
+    public static class ObjectExtensions
+    {
+        public static TTo MapUp<TFrom, TTo>(this TFrom from) where TTo : new()
+        {
+            return Map<TFrom, TTo>(from);
+        }
+
+        public static TTo MapDown<TFrom, TTo>(this TFrom from) where TTo : new()
+        {
+            return Map<TFrom, TTo>(from);
+        }
+
+        private static TTo Map<TFrom, TTo>(TFrom from) where TTo : new()
+        {
+            if (from == null)
+            {
+                return default(TTo);
+            }
+
+            var to = new TTo();
+            foreach (var target in typeof(TTo).GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                var source = from.GetType().GetProperty(target.Name, target.PropertyType);
+                if (source != null && source.CanRead)
+                {
+                    target.SetValue(to, source.GetValue(from, null), null);
+                }
+            }
+
+            return to;
+        }
+    }
+
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// Reads a number that may be written as a fraction or a mixed number ("0.5", "1/2",
+        /// "1 1/2"); null, empty or unreadable text gives 0.
+        /// </summary>
+        public static double ConvertFractionToDouble(this string value)
+        {
+            double result = 0;
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return result;
+            }
+
+            foreach (string part in value.Trim().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] fraction = part.Split('/');
+                double numerator, denominator = 1;
+                if (fraction.Length > 2
+                    || !double.TryParse(fraction[0], NumberStyles.Float, CultureInfo.InvariantCulture, out numerator)
+                    || (fraction.Length == 2 && (!double.TryParse(fraction[1], NumberStyles.Float, CultureInfo.InvariantCulture, out denominator) || denominator == 0)))
+                {
+                    return 0;
+                }
+
+                result += numerator / denominator;
+            }
+
+            return result;
+        }
+    }
+}

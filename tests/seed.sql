@@ -83,3 +83,23 @@ INSERT INTO security_dynamic VALUES (2, 'aaaaaaaa-0000-0000-0000-000000000002', 
 INSERT INTO security_dynamic VALUES (3, 'aaaaaaaa-0000-0000-0000-000000000003', 2);
 INSERT INTO user_pref VALUES ('00001', '0001', 10, 'PatientShareType', 'Usual');
 INSERT INTO user_person_filter VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 10, 'Y', 'N');
+-- Medication master: two generic amoxicillin rows and a brand one, a controlled combination.
+INSERT INTO fdb_medication VALUES ('00001000001', 1001, 'Amoxicillin 500 mg capsule', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5001, 601, '500', 'mg', 11, 'capsule', 1, 'oral', '0');
+INSERT INTO fdb_medication VALUES ('00001000002', 1002, 'Amoxicillin 250 mg/5 mL suspension', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5002, 601, '250', 'mg/5 mL', 12, 'suspension', 1, 'oral', '0');
+INSERT INTO fdb_medication VALUES ('00001000003', 1003, 'Amoxbrand 500 mg tablet', 202, 'Amoxbrand', 301, 'amoxicillin', 'N', 5001, 601, '500', 'mg', 13, 'tablet', 1, 'oral', '0');
+INSERT INTO fdb_medication VALUES ('00001000004', 1004, 'Oxycodone-acetaminophen 10-325 mg tablet', 203, 'Oxycodone-acetaminophen', 302, 'oxycodone-acetaminophen', 'Y', 5003, 602, '10-325', 'mg', 13, 'tablet', 1, 'oral', '2');
+INSERT INTO medication_class_type VALUES (1, 'Antibiotics'), (2, 'Analgesics');
+-- GCN 5001: 500 mg three times a day (default), 250 mg every 6 hours; Lee's custom 1000 mg twice a day.
+INSERT INTO dosage_order VALUES (9001, 5001, 'Y', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 500, 0, 'mg', '', 3, 0, 1, 0, 'day', '', 10, 0, 'day', '', '');
+INSERT INTO dosage_order VALUES (9002, 5001, 'N', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 250, 0, 'mg', '', 1, 0, 6, 0, 'hour', '', 7, 0, 'day', '', '');
+INSERT INTO custom_dosage_order VALUES ('aaaaaaaa-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', 5001, 0, 'custom', '', 2, 'Take', '', 'oral', '2', '', 'capsule', '', 1000, 0, 'mg', '', 2, 0, 1, 0, 'day', '', 5, 0, 'day', '', '', '');
+INSERT INTO dosing_adult VALUES (5001, 250, 1000, 'mg/day');
+INSERT INTO dosing_geriatric VALUES (5001, 250, 500, 'mg/day');
+INSERT INTO dosing_pediatric VALUES (5001, 0, 365, 20, 100, 'mg/day', NULL, NULL, 'capsule', NULL, NULL, NULL, NULL), (5001, 365, 6570, 250, 2000, 'mg/day', NULL, NULL, 'capsule', NULL, NULL, NULL, NULL);
+-- Favourites: Lee's private group, Ames's shared group and Ames's private group.
+INSERT INTO favorite_order_group VALUES ('bbbbbbbb-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', 'Y', 'My antibiotics', 1, 'Y');
+INSERT INTO favorite_order_group VALUES ('bbbbbbbb-0000-0000-0000-000000000002', '22222222-0000-0000-0000-000000000002', 'N', 'Clinic favourites', 2, 'N');
+INSERT INTO favorite_order_group VALUES ('bbbbbbbb-0000-0000-0000-000000000003', '22222222-0000-0000-0000-000000000002', 'Y', 'Ames private', 3, 'N');
+INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000001', 'bbbbbbbb-0000-0000-0000-000000000001', '00001000001', 'Take 1 capsule three times a day');
+INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000002', 'bbbbbbbb-0000-0000-0000-000000000002', '00001000003', 'Take 1 tablet daily');
+INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000003', 'bbbbbbbb-0000-0000-0000-000000000003', '00001000002', 'Take 5 mL twice a day');

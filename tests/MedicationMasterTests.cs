@@ -101,6 +101,9 @@ public class MedicationMasterTests
         Assert.Equal("A dose of 500 mg exceeds the recommended maximum of 1000 mg/day.", ValidateDosing(session, 40, 14600, 9001));
         Assert.Null(ValidateDosing(session, 40, 14600, 9002));
 
+        // 7000 mg every 2 weeks is 500 mg a day.
+        Assert.Null(ValidateDosing(session, 40, 14600, 9003));
+
         // Geriatric patients: at most 500 mg a day.
         Assert.Equal("A dose of 250 mg exceeds the recommended maximum of 500 mg/day.", ValidateDosing(session, 70, 25550, 9002));
 

@@ -103,3 +103,5 @@ INSERT INTO favorite_order_group VALUES ('bbbbbbbb-0000-0000-0000-000000000003',
 INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000001', 'bbbbbbbb-0000-0000-0000-000000000001', '00001000001', 'Take 1 capsule three times a day');
 INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000002', 'bbbbbbbb-0000-0000-0000-000000000002', '00001000003', 'Take 1 tablet daily');
 INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000003', 'bbbbbbbb-0000-0000-0000-000000000003', '00001000002', 'Take 5 mL twice a day');
+-- GCN 5001: 7000 mg every 2 weeks, 500 mg a day.
+INSERT INTO dosage_order VALUES (9003, 5001, 'N', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 7000, 0, 'mg', '', 1, 0, 2, 0, 'week', '', 4, 0, 'week', '', '');

@@ -1681,10 +1681,10 @@ namespace GalraNo.Engine.MedicationMaster
                         timesPerDay = 1 / interval;
                         break;
                     case "week":
-                        timesPerDay = interval / 7;
+                        timesPerDay = 1 / (interval * 7);
                         break;
                     case "month":
-                        timesPerDay = interval / 30;
+                        timesPerDay = 1 / (interval * 30);
                         break;
                     default:
                         break;

@@ -1,28 +1,26 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace GalraNo.iFX.Core
 {
+    /// <summary>
+    /// Copies a record between its contract type and its mobile type: MapUp from a mobile DTO to
+    /// its contract object, MapDown from a contract object to its mobile DTO. Each public property
+    /// of the target takes the value of the source's property of the same name and type; null
+    /// maps to null.
+    /// </summary>
     public static class ObjectExtensions
     {
-        /// <summary>
-        /// A new TTo with the value of each public property of source that TTo has a settable
-        /// property of the same name for.
-        /// </summary>
-        public static TTo MapDown<TFrom, TTo>(this TFrom source) where TTo : new()
+        public static TTo MapUp<TFrom, TTo>(this TFrom from) where TTo : new()
         {
-            var target = new TTo();
-            foreach (var from in typeof(TFrom).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0))
-            {
-                var to = typeof(TTo).GetProperty(from.Name);
-                if (to != null && to.CanWrite && to.PropertyType.IsAssignableFrom(from.PropertyType))
-                {
-                    to.SetValue(target, from.GetValue(source, null), null);
-                }
-            }
+            return Map<TFrom, TTo>(from);
+        }
 
-            return target;
+        public static TTo MapDown<TFrom, TTo>(this TFrom from) where TTo : new()
+        {
+            return Map<TFrom, TTo>(from);
         }
 
         /// <summary>
@@ -39,6 +37,58 @@ namespace GalraNo.iFX.Core
         public static bool ContainsCaseInsensitive(this string value, string search)
         {
             return value != null && value.IndexOf(search ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        private static TTo Map<TFrom, TTo>(TFrom from) where TTo : new()
+        {
+            if (from == null)
+            {
+                return default(TTo);
+            }
+
+            var to = new TTo();
+            foreach (var target in typeof(TTo).GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                var source = from.GetType().GetProperty(target.Name, target.PropertyType);
+                if (source != null && source.CanRead)
+                {
+                    target.SetValue(to, source.GetValue(from, null), null);
+                }
+            }
+
+            return to;
+        }
+    }
+
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// Reads a number that may be written as a fraction or a mixed number ("0.5", "1/2",
+        /// "1 1/2"); null, empty or unreadable text gives 0.
+        /// </summary>
+        public static double ConvertFractionToDouble(this string value)
+        {
+            double result = 0;
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return result;
+            }
+
+            foreach (string part in value.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] fraction = part.Split('/');
+                double numerator, denominator = 1;
+                if (fraction.Length > 2
+                    || !double.TryParse(fraction[0], NumberStyles.Float, CultureInfo.InvariantCulture, out numerator)
+                    || (fraction.Length == 2 && (!double.TryParse(fraction[1], NumberStyles.Float, CultureInfo.InvariantCulture, out denominator) || denominator == 0)))
+                {
+                    return 0;
+                }
+
+                result += numerator / denominator;
+            }
+
+            return result;
         }
     }
 }

@@ -9,7 +9,7 @@ using GalraNo.Core;
 using GalraNo.Core.Logging;
 using GalraNo.Data;
 using GalraNo.Data.Entity;
-using GalraNo.Data.DBCommand;
+using static GalraNo.Data.DBCommand;
 using GalraNo.iFX.Cache;
 using GalraNo.iFX.Core;
 using GalraNo.iFX.Data;

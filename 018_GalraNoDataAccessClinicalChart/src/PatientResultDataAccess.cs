@@ -190,6 +190,14 @@ namespace GalraNo.DataAccess.ClinicalChart
 			}
 		}
 		#endregion
+		#region Add
+
+		public void AddPanel(ReportedPanel panel)
+		{
+			throw new NotImplementedException("");
+		}
+
+		#endregion
 		#region Access	
 		/// <summary>
 		/// Maps the current row's result columns onto a ReportedResult. It is called only when

@@ -228,12 +228,12 @@ namespace GalraNo.DataAccess.ClinicalChart
 	                                        EncounterId = v2["enc_id"].GetSysGuid(),
 	                                        MetricUnitsIndicator = metricUnits,
 	                                        Height = DynamicColumnValue<double>(client, templateTableName, v2, vitalsColumnNames[UniversalPreferenceKey.HeightInches]),
-	                                        HeightUnits = metricUnits ? HeightUnits.Centimeters : HeightUnits.Inches,
+	                                        HeightUnits = metricUnits ? HeightUnits.CentiMeters : HeightUnits.Inches,
 	                                        Weight = DynamicColumnValue<double>(client, templateTableName, v2, vitalsColumnNames[UniversalPreferenceKey.WeightPounds]),
-	                                        WeightUnits = metricUnits ? WeightUnits.Kilograms : WeightUnits.Pounds,
+	                                        WeightUnits = metricUnits ? WeightUnits.KiloGrams : WeightUnits.Pounds,
 	                                        BMI = DynamicColumnValue<double>(client, templateTableName, v2, vitalsColumnNames[UniversalPreferenceKey.BodyMassIndex]),
 	                                        HeadCircumference = DynamicColumnValue<double>(client, templateTableName, v2, vitalsColumnNames[UniversalPreferenceKey.HeadCircumferenceInches]),
-	                                        HeadCircumferenceUnits = metricUnits ? HeightUnits.Centimeters : HeightUnits.Inches,
+	                                        HeadCircumferenceUnits = metricUnits ? HeightUnits.CentiMeters : HeightUnits.Inches,
 	                                        MeasurementDate = DynamicColumnValue<DateTime>(client, templateTableName, v2, vitalsColumnNames[UniversalPreferenceKey.CreateTimestamp]),
 	                                    };
 	                                }

@@ -11,6 +11,16 @@ namespace GalraNo.Data
     {
         private readonly DbCommand command;
 
+        /// <summary>
+        /// The type a parameter is bound as, when the value alone does not tell it.
+        /// </summary>
+        public enum DbDataTypes
+        {
+            String,
+            VarChar,
+            Int
+        }
+
         internal DBCommand(DbCommand command)
         {
             this.command = command;

@@ -11,6 +11,7 @@ namespace GalraNo.Data
     public class DatabaseClient : IDisposable
     {
         private DbConnection connection;
+        private DbTransaction transaction;
 
         public DatabaseClient(object instance, string driver, string connectionString)
         {
@@ -37,6 +38,42 @@ namespace GalraNo.Data
             }
         }
 
+        /// <summary>
+        /// The kind of database the client speaks to: the main database is SQL Server.
+        /// </summary>
+        public DatabaseType DBType
+        {
+            get { return DatabaseType.SqlServer; }
+        }
+
+        /// <summary>
+        /// Reads the database server's clock and time zones.
+        /// </summary>
+        public TimeZoneDbHelper TimeZoneDbHelper
+        {
+            get { return new TimeZoneDbHelper(this); }
+        }
+
+        /// <summary>
+        /// Starts a transaction that the client's later statements run in, until it is committed.
+        /// </summary>
+        public void BeginSmartTransaction()
+        {
+            transaction = Connection.BeginTransaction();
+        }
+
+        public void CommitSmartTransaction()
+        {
+            transaction.Commit();
+            transaction = null;
+        }
+
+        public void RollbackSmartTransaction()
+        {
+            transaction.Rollback();
+            transaction = null;
+        }
+
         public DBCommand CreateDBCommand(string sql, params SmartParam[] parameters)
         {
             return new DBCommand(CreateCommand(sql, parameters));
@@ -50,9 +87,26 @@ namespace GalraNo.Data
             }
         }
 
+        public object ExecuteScalar(string sql, params SmartParam[] parameters)
+        {
+            using (DbCommand cmd = CreateCommand(sql, parameters))
+            {
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// The first column of the first row, as a SmartValue; no row reads as null.
+        /// </summary>
+        public SmartValue ExecuteSmartValue(string sql, params SmartParam[] parameters)
+        {
+            return new SmartValue(ExecuteScalar(sql, parameters));
+        }
+
         internal DbCommand CreateCommand(string sql, SmartParam[] parameters)
         {
             DbCommand cmd = Connection.CreateCommand();
+            cmd.Transaction = transaction;
             cmd.CommandText = sql;
             foreach (SmartParam param in parameters ?? new SmartParam[0])
             {
@@ -60,6 +114,11 @@ namespace GalraNo.Data
                 p.ParameterName = param.Name;
                 p.Value = param.Value ?? DBNull.Value;
                 p.Direction = param.Direction;
+                if (param.Type.HasValue)
+                {
+                    p.DbType = param.Type == DBCommand.DbDataTypes.Int ? DbType.Int32 : param.Type == DBCommand.DbDataTypes.VarChar ? DbType.AnsiString : DbType.String;
+                }
+
                 cmd.Parameters.Add(p);
             }
 
@@ -68,6 +127,11 @@ namespace GalraNo.Data
 
         public void Dispose()
         {
+            if (transaction != null)
+            {
+                transaction.Dispose();
+            }
+
             connection.Dispose();
         }
     }

@@ -20,6 +20,14 @@ namespace GalraNo.Data
             get { return Value == null; }
         }
 
+        /// <summary>
+        /// True for a null value or empty text.
+        /// </summary>
+        public bool IsNullOrEmpty
+        {
+            get { return string.IsNullOrEmpty(GetString()); }
+        }
+
         public string GetString()
         {
             return Value == null ? null : Convert.ToString(Value, CultureInfo.InvariantCulture);
@@ -79,6 +87,13 @@ namespace GalraNo.Data
                 return GetString() == "Y" || GetString() == "1" || string.Equals(GetString(), bool.TrueString, StringComparison.OrdinalIgnoreCase);
             }
 
+            if (target == typeof(DateTime) && Value is string)
+            {
+                // Dates kept as text: empty means none, eight digits are yyyyMMdd.
+                DateTime date;
+                return GetString().Length == 0 ? DateTime.MinValue : DateTime.TryParseExact(GetString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? date : DateTime.Parse(GetString(), CultureInfo.InvariantCulture);
+            }
+
             if (target == typeof(char))
             {
                 return GetChar();
@@ -90,6 +105,19 @@ namespace GalraNo.Data
             }
 
             return Convert.ChangeType(Value, target, CultureInfo.InvariantCulture);
+        }
+
+        public DateTime GetDateTime()
+        {
+            return (DateTime)ConvertTo(typeof(DateTime));
+        }
+
+        /// <summary>
+        /// Gives 0 for a null value.
+        /// </summary>
+        public double GetDoubleSafe()
+        {
+            return Value == null ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

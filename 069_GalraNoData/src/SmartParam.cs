@@ -19,7 +19,23 @@ namespace GalraNo.Data
             Direction = direction;
         }
 
+        public SmartParam(string name, object value, DBCommand.DbDataTypes type)
+            : this(name, value, type, ParameterDirection.Input)
+        {
+        }
+
+        public SmartParam(string name, object value, DBCommand.DbDataTypes type, ParameterDirection direction)
+            : this(name, value, direction)
+        {
+            Type = type;
+        }
+
         public string Name { get; private set; }
+
+        /// <summary>
+        /// The type the parameter is bound as; none lets the value decide.
+        /// </summary>
+        public DBCommand.DbDataTypes? Type { get; private set; }
 
         public object Value { get; set; }
 

@@ -14,5 +14,10 @@ namespace GalraNo.Data
             : base(value)
         {
         }
+
+        public static implicit operator SmartValue(string value)
+        {
+            return new SmartValue(value);
+        }
     }
 }

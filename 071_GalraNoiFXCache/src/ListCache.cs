@@ -35,6 +35,11 @@ namespace GalraNo.iFX.Cache
 
         public static class Lists
         {
+            public static IEnumerable<MasterLists> MasterLists
+            {
+                get { return Load("SELECT mstr_list_item_id, mstr_list_type, mstr_list_item_desc FROM mstr_lists", r => new MasterLists { MasterListItemId = r["mstr_list_item_id"].GetSysGuid(), MasterListType = r["mstr_list_type"].GetString(), MasterListsItemDescription = r["mstr_list_item_desc"].GetString() }); }
+            }
+
             public static IEnumerable<User> Users
             {
                 get { return Load("SELECT user_id, first_name, last_name, mi, privacy_level FROM user_mstr", r => new User { UserId = r["user_id"].GetInt32Safe(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleInitial = r["mi"].GetString(), PrivacyLevel = r["privacy_level"].GetInt32Safe() }); }

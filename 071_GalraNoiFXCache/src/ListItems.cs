@@ -191,4 +191,25 @@ namespace GalraNo.iFX.Cache
 
         public bool DeleteInd { get; set; }
     }
+
+    /// <summary>
+    /// An item of a master list (races, languages, religions, ethnicities), named by its list
+    /// type.
+    /// </summary>
+    public class MasterLists
+    {
+        public enum mstr_list_types
+        {
+            ethnicity_type,
+            language,
+            race,
+            religion
+        }
+
+        public Guid MasterListItemId { get; set; }
+
+        public string MasterListType { get; set; }
+
+        public string MasterListsItemDescription { get; set; }
+    }
 }

@@ -7,7 +7,8 @@ namespace GalraNo.iFX.Cache
     {
         DefaultCodeSet,
         PatientShare,
-        CanSelectUserSpecificScheduleView
+        CanSelectUserSpecificScheduleView,
+        DiagnosisDefaultCodeLibId
     }
 
     public enum PracticeDefaultsKey

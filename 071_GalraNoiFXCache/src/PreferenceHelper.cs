@@ -10,7 +10,17 @@ namespace GalraNo.iFX.Cache
 {
     public enum UniversalPreferenceKey
     {
-        UsePracticeLocationXrefForSessionBuilding
+        UsePracticeLocationXrefForSessionBuilding,
+        MetricUnits,
+        VitalsTableName,
+        HeightInches,
+        WeightPounds,
+        BodyMassIndex,
+        HeadCircumferenceInches,
+        CreateTimestamp,
+        GestationalAge,
+        VitalsProvidedTime,
+        VitalsPatientInterpretation
     }
 
     /// <summary>

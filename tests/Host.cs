@@ -45,7 +45,14 @@ public sealed class Host : IDisposable
     /// </summary>
     public TResult Call<TContract, TResult>(Guid session, Func<TContract, TResult> call)
     {
-        string name = typeof(TContract).Name.Substring(1);
+        return Call(typeof(TContract).Name.Substring(1), session, call);
+    }
+
+    /// <summary>
+    /// Calls the service of the given name, for contracts not named after their service.
+    /// </summary>
+    public TResult Call<TContract, TResult>(string name, Guid session, Func<TContract, TResult> call)
+    {
         var factory = new ChannelFactory<TContract>(ServiceHosts.Binding(), new EndpointAddress(new Uri(BaseAddress, name)));
         TContract channel = factory.CreateChannel();
         try

@@ -32,7 +32,7 @@ public class UserSecurityTests
         Assert.Equal("Eastern Standard Time", settings.WindowsTimeZone);
 
         host.Call<IUserSecurityManager>(session, s => s.Logout());
-        Assert.Equal(1L, host.Scalar("SELECT COUNT(*) FROM audit_events WHERE event_name = 'UserLogOff' AND session_id = '" + session + "'"));
+        Assert.Equal(1, host.Scalar("SELECT COUNT(*) FROM audit_events WHERE event_name = 'UserLogOff' AND session_id = '" + session + "'"));
         Assert.Throws<FaultException>(() => host.Call<IUserSettingsManager, UserSettings>(session, s => s.Get()));
     }
 

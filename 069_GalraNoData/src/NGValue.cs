@@ -28,6 +28,14 @@ namespace GalraNo.Data
             get { return string.IsNullOrEmpty(GetString()); }
         }
 
+        /// <summary>
+        /// The value as text; a null value gives an empty string.
+        /// </summary>
+        public override string ToString()
+        {
+            return GetString() ?? string.Empty;
+        }
+
         public string GetString()
         {
             return Value == null ? null : Convert.ToString(Value, CultureInfo.InvariantCulture);

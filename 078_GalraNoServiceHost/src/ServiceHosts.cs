@@ -7,6 +7,7 @@ using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
+using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
@@ -33,6 +34,14 @@ namespace GalraNo.ServiceHost
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
+            new[] { typeof(PatientEmailDataAccess), typeof(IPatientEmailGet) },
+            new[] { typeof(PatientEquipmentReportDataAccess), typeof(IPatientEquipmentReportGet) },
+            new[] { typeof(PatientExtendedDataAccess), typeof(IPatientExtendedGet) },
+            new[] { typeof(PatientHistoriesDataAccess), typeof(IPatientHistoriesGet) },
+            new[] { typeof(PatientOrderDataAccess), typeof(IPatientOrderGet) },
+            new[] { typeof(PatientReportDataAccess), typeof(IPatientReportGet) },
+            new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
+            new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

@@ -13,6 +13,8 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex NoLock = new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)|\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex InformationSchemaColumns = new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase);
+        private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
         private DbConnection connection;
 
@@ -68,6 +70,9 @@ namespace GalraNo.Stubs.SqlServer
             sql = NoLock.Replace(sql, string.Empty);
             sql = IsNull.Replace(sql, "IFNULL(");
             sql = GetDate.Replace(sql, "datetime('now', 'localtime')");
+            // The catalogue view of every table's columns, from SQLite's table info; names compare
+            // without regard to case, as under SQL Server's default collation.
+            sql = InformationSchemaColumns.Replace(sql, "(SELECT m.name COLLATE NOCASE AS TABLE_NAME, c.name COLLATE NOCASE AS COLUMN_NAME FROM sqlite_master m, pragma_table_info(m.name) c WHERE m.type = 'table')");
             Match top = Top.Match(sql);
             if (top.Success)
             {
@@ -92,7 +97,14 @@ namespace GalraNo.Stubs.SqlServer
         public override object ExecuteScalar()
         {
             Prepare();
-            return inner.ExecuteScalar();
+            object result = inner.ExecuteScalar();
+            // T-SQL's COUNT gives an int, where SQLite gives a 64-bit integer.
+            if (result is long && SelectCount.IsMatch(CommandText))
+            {
+                return (int)(long)result;
+            }
+
+            return result;
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 
 namespace GalraNo.iFX.Core
 {
@@ -13,6 +14,8 @@ namespace GalraNo.iFX.Core
     /// </summary>
     public static class ObjectExtensions
     {
+        private static readonly MethodInfo MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
         public static TTo MapUp<TFrom, TTo>(this TFrom from) where TTo : new()
         {
             return Map<TFrom, TTo>(from);
@@ -37,6 +40,15 @@ namespace GalraNo.iFX.Core
         public static bool ContainsCaseInsensitive(this string value, string search)
         {
             return value != null && value.IndexOf(search ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        /// <summary>
+        /// A member-by-member copy of the source, passed through change; the source is left as it
+        /// was.
+        /// </summary>
+        public static T Copy<T>(this T source, Func<T, T> change)
+        {
+            return change((T)MemberwiseClone.Invoke(source, null));
         }
 
         private static TTo Map<TFrom, TTo>(TFrom from) where TTo : new()

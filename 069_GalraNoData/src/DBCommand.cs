@@ -14,6 +14,9 @@ namespace GalraNo.Data
         /// </summary>
         public enum DbDataTypes
         {
+            String = DbType.String,
+            VarChar = DbType.AnsiString,
+            Int = DbType.Int32,
             GUIDType = DbType.Guid
         }
 

@@ -19,6 +19,11 @@ namespace GalraNo.Data
             Direction = direction;
         }
 
+        public SmartParam(string name, object value, DBCommand.DbDataTypes dataType)
+            : this(name, value, dataType, ParameterDirection.Input)
+        {
+        }
+
         public SmartParam(string name, object value, DBCommand.DbDataTypes dataType, ParameterDirection direction)
             : this(name, value, direction)
         {
@@ -31,6 +36,9 @@ namespace GalraNo.Data
 
         public ParameterDirection Direction { get; private set; }
 
+        /// <summary>
+        /// The type the parameter is bound as; none lets the value decide.
+        /// </summary>
         public DBCommand.DbDataTypes? DataType { get; private set; }
     }
 }

@@ -8,7 +8,8 @@ namespace GalraNo.iFX.Cache
         DefaultCodeSet,
         PatientShare,
         CanSelectUserSpecificScheduleView,
-        AppointmentBook_ResourcesActive
+        AppointmentBook_ResourcesActive,
+        DiagnosisDefaultCodeLibId
     }
 
     public enum PracticeDefaultsKey

@@ -12,7 +12,17 @@ namespace GalraNo.iFX.Cache
     {
         UsePracticeLocationXrefForSessionBuilding,
         ClinicalTasksShowAllFacilities,
-        InProcUserLookupIncludeRestrictedUsers
+        InProcUserLookupIncludeRestrictedUsers,
+        MetricUnits,
+        VitalsTableName,
+        HeightInches,
+        WeightPounds,
+        BodyMassIndex,
+        HeadCircumferenceInches,
+        CreateTimestamp,
+        GestationalAge,
+        VitalsProvidedTime,
+        VitalsPatientInterpretation
     }
 
     /// <summary>

@@ -11,6 +11,7 @@ using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.DataAccess.Appointments;
+using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
@@ -56,6 +57,14 @@ namespace GalraNo.ServiceHost
             new[] { typeof(Rules), typeof(IRules) },
             new[] { typeof(StandardMedicationSearchEngine), typeof(IStandardMedicationSearchEngine) },
             new[] { typeof(FavoriteMedicationSearchEngine), typeof(IFavoriteMedicationSearchEngine) },
+            new[] { typeof(PatientEmailDataAccess), typeof(IPatientEmailGet) },
+            new[] { typeof(PatientEquipmentReportDataAccess), typeof(IPatientEquipmentReportGet) },
+            new[] { typeof(PatientExtendedDataAccess), typeof(IPatientExtendedGet) },
+            new[] { typeof(PatientHistoriesDataAccess), typeof(IPatientHistoriesGet) },
+            new[] { typeof(PatientOrderDataAccess), typeof(IPatientOrderGet) },
+            new[] { typeof(PatientReportDataAccess), typeof(IPatientReportGet) },
+            new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
+            new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

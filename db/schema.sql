@@ -29,7 +29,7 @@ CREATE TABLE practice_preferences (practice_id char(4), item_name varchar(64), i
 CREATE TABLE practice_defaults (practice_id char(4), item_name varchar(64), item_value varchar(255));
 -- Diagnosis master
 CREATE TABLE diagnosis_code_mstr (code_lib_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), description varchar(255), user_description varchar(255), delete_ind char(1));
-CREATE TABLE icd9cm_code_mstr (icd9cm_code_id varchar(20) PRIMARY KEY, risk_adjust_code_ind char(1), delete_ind char(1), description varchar(255));
+CREATE TABLE icd9cm_code_mstr (icd9cm_code_id varchar(20) PRIMARY KEY, risk_adjust_code_ind char(1), delete_ind char(1), description varchar(255), icd9cm_code_type char(1));
 -- Persons and patients
 CREATE TABLE person (person_id uniqueidentifier PRIMARY KEY, last_name varchar(60), first_name varchar(60), middle_name varchar(60), date_of_birth datetime, home_phone varchar(20), ssn varchar(11));
 CREATE TABLE patient (enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, privacy_level int, first_office_enc_date char(8), last_office_enc_date char(8), next_office_enc_date char(8), pharmacy_code_1_id uniqueidentifier, pharmacy_code_2_id uniqueidentifier, default_location_id uniqueidentifier, suppress_billing_ind char(1), preferred_provider_id uniqueidentifier, financial_class uniqueidentifier, site_id char(3), med_rec_nbr varchar(12), guar_id uniqueidentifier, guar_type char(1), contact_person_id uniqueidentifier, user_defined1 varchar(75), user_defined2 varchar(75), user_defined3 varchar(75), user_defined4 varchar(75), user_defined5 varchar(75), user_defined6 varchar(75), user_defined7 varchar(75), user_defined8 varchar(75), print_stmt_ind char(1), last_letter_date char(8), rendering_prov_id uniqueidentifier, co_managed_ind char(1), co_managed_prov_id uniqueidentifier, mrkt_plan_id uniqueidentifier, mrkt_source_id uniqueidentifier, mrkt_source_type char(1), mrkt_comments varchar(255), referring_prov_id uniqueidentifier, last_print_statement_date char(8), privacy_notice_code_id uniqueidentifier, privacy_notice_issued char(8), privacy_notice_received char(8), nxmd_enrollment char(1), privacy_notice_notes varchar(255), head_of_household_id uniqueidentifier, outsource_exempt_ind char(1), mrkt_details varchar(255), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int);
@@ -55,7 +55,7 @@ CREATE TABLE todo_categ_xref (categ_id uniqueidentifier, task_id uniqueidentifie
 CREATE TABLE todo_tabs (tab_id uniqueidentifier PRIMARY KEY, user_id int, tab_name varchar(40), tab_order int);
 CREATE TABLE todo_tab_xref (tab_id uniqueidentifier, categ_id uniqueidentifier);
 -- Medication master: medications, their dosage orders and dose limits, sig units, favourites
-CREATE TABLE fdb_medication (ndc_id varchar(11) PRIMARY KEY, medid int, med_id_desc varchar(70), med_name_id int, med_name varchar(30), generic_med_id int, generic_name varchar(60), generic_indicator char(1), gcn_seqno int, hicl_seqno int, med_strength varchar(15), med_strength_uom varchar(15), med_dosage_form_id int, med_dosage_form_desc varchar(30), med_route_id int, med_route_desc varchar(30), med_ref_dea_cd char(1));
+CREATE TABLE fdb_medication (ndc_id varchar(11) PRIMARY KEY, medid int, med_id_desc varchar(70), med_name_id int, med_name varchar(30), generic_med_id int, generic_name varchar(60), generic_indicator char(1), gcn_seqno int, hicl_seqno int, med_strength varchar(15), med_strength_uom varchar(15), med_dosage_form_id int, med_dosage_form_desc varchar(30), med_route_id int, med_route_desc varchar(30), med_ref_dea_cd char(1), brand_name varchar(30));
 CREATE TABLE medication_class_type (class_type_id int PRIMARY KEY, description varchar(60));
 CREATE TABLE dosage_order (poe_ostr_id int PRIMARY KEY, gcn_seqno int, default_ind char(1), sig_category varchar(30), sig_desc varchar(255), route_desc_cd int, admin_direction varchar(30), admin_direction_2 varchar(30), route varchar(30), dose_form_amt_low varchar(10), dose_form_amt_high varchar(10), dose_form_unit_low varchar(30), dose_form_unit_high varchar(30), dose_low float, dose_high float, dose_unit_low varchar(15), dose_unit_high varchar(15), frequency_low float, frequency_high float, interval_low float, interval_high float, interval_unit_low varchar(15), interval_unit_high varchar(15), duration_low float, duration_high float, duration_unit_low varchar(15), duration_unit_high varchar(15), additional_text_fdb varchar(255));
 CREATE TABLE custom_dosage_order (dosage_order_id uniqueidentifier PRIMARY KEY, provider_id uniqueidentifier, gcn_seqno int, poe_ostr_id int, sig_category varchar(30), sig_desc varchar(255), route_desc_cd int, admin_direction varchar(30), admin_direction_2 varchar(30), route varchar(30), dose_form_amt_low varchar(10), dose_form_amt_high varchar(10), dose_form_unit_low varchar(30), dose_form_unit_high varchar(30), dose_low float, dose_high float, dose_unit_low varchar(15), dose_unit_high varchar(15), frequency_low float, frequency_high float, interval_low float, interval_high float, interval_unit_low varchar(15), interval_unit_high varchar(15), duration_low float, duration_high float, duration_unit_low varchar(15), duration_unit_high varchar(15), additional_text_fdb varchar(255), additional_text_custom varchar(255));
@@ -95,3 +95,26 @@ CREATE TABLE dur_audit (audit_id uniqueidentifier, uniq_id uniqueidentifier PRIM
 CREATE TABLE diagnosis_status_mstr (status_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE diagnosis_severity_mstr (severity_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE patient_diagnosis (uniq_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), diagnosis_code_lib_id uniqueidentifier, description varchar(255), date_onset_sympt char(8), date_diagnosed char(8), date_resolved char(8), location_id uniqueidentifier, provider_id uniqueidentifier, note varchar(255), status_id uniqueidentifier, severity_id uniqueidentifier, dx_priority int, encounter_dx_priority int, source_product_id varchar(20), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int, row_timestamp datetime);
+-- Medication list
+CREATE TABLE patient_medication (person_id uniqueidentifier, ndc_id varchar(11), gcn_seqno int, date_stopped char(8), selected_generic_ind char(1));
+-- Drug-utilisation review: the drug knowledge base (ingredients and their lists, allergy groups, interactions and their monographs, drug-condition contraindications, age precautions) and the providers' override reasons
+CREATE TABLE hictbl (hic_seqn int PRIMARY KEY, hic_root int, hic_desc varchar(60));
+CREATE TABLE hiclseqnohic (hicl_seqno int, hic_seqn int);
+CREATE TABLE dammstr (hic_seqn int, dam_agcsp int, dam_agccs int);
+CREATE TABLE damagcdesc (dam_agcsp int PRIMARY KEY, dam_agcspd varchar(60));
+CREATE TABLE damacsdesc (dam_agccs int PRIMARY KEY, dam_agccsd varchar(60));
+CREATE TABLE rdamapm0 (dam_concept_id int);
+CREATE TABLE rmedmhl0 (med_concept_id int, med_concept_id_typ int);
+CREATE TABLE fdb_allergy_type_mstr (legacy_type_id int, allergy_type_id int);
+CREATE TABLE drug_inter_master (di_code int PRIMARY KEY, di_desc varchar(60), sig_lvl int, mono_id int, clinical_effect varchar(3));
+CREATE TABLE drug_inter_codes (di_code int, gcn_seqno int);
+CREATE TABLE drug_inter_mono (mono_id int, mono_section char(1), mono_line int, mono_desc varchar(255));
+CREATE TABLE rfmldx0 (dxid int PRIMARY KEY, dxid_desc56 varchar(56));
+CREATE TABLE rfmlisr0 (search_icd9m varchar(20), related_dxid int, fml_clin_code char(2), fml_nav_code int);
+CREATE TABLE rddcmma1 (ddxcn int, dxid int, ddxcn_sl int);
+CREATE TABLE rddcmg0 (ddxcn int, gcn_seqno int);
+CREATE TABLE rgerima0 (geri_code int PRIMARY KEY, geri_desc varchar(60), geri_sl int, geri_rnl char(1), geri_hep char(1), geri_card char(1), geri_pulm char(1), geri_neur char(1), geri_end char(1), geri_cmnt varchar(255));
+CREATE TABLE rgerigc0 (gcn_seqno int, geri_code int);
+CREATE TABLE rpedima0 (pedi_code int PRIMARY KEY, pedi_desc varchar(60), pedi_sl int, pedi_minag int, pedi_maxag int, pedi_prctn varchar(255));
+CREATE TABLE rpedigc0 (gcn_seqno int, pedi_code int);
+CREATE TABLE dur_audit_override_xref (provider_id uniqueidentifier, sort_order int, comments varchar(255), in_use_ind char(1));

@@ -111,10 +111,10 @@ INSERT INTO user_todo_list VALUES ('eeeeeeee-0000-0000-0000-000000000007', '0000
 INSERT INTO todo_assign VALUES ('eeeeeeee-0000-0000-0000-000000000007', 10, NULL, NULL);
 INSERT INTO todo_categ_xref VALUES ('cccccccc-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001'), ('cccccccc-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002'), ('cccccccc-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000003'), ('cccccccc-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000004'), ('cccccccc-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000005'), ('cccccccc-0000-0000-0000-000000000002', 'eeeeeeee-0000-0000-0000-000000000006');
 -- Medication master: two generic amoxicillin rows and a brand one, a controlled combination.
-INSERT INTO fdb_medication VALUES ('00001000001', 1001, 'Amoxicillin 500 mg capsule', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5001, 601, '500', 'mg', 11, 'capsule', 1, 'oral', '0');
-INSERT INTO fdb_medication VALUES ('00001000002', 1002, 'Amoxicillin 250 mg/5 mL suspension', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5002, 601, '250', 'mg/5 mL', 12, 'suspension', 1, 'oral', '0');
-INSERT INTO fdb_medication VALUES ('00001000003', 1003, 'Amoxbrand 500 mg tablet', 202, 'Amoxbrand', 301, 'amoxicillin', 'N', 5001, 601, '500', 'mg', 13, 'tablet', 1, 'oral', '0');
-INSERT INTO fdb_medication VALUES ('00001000004', 1004, 'Oxycodone-acetaminophen 10-325 mg tablet', 203, 'Oxycodone-acetaminophen', 302, 'oxycodone-acetaminophen', 'Y', 5003, 602, '10-325', 'mg', 13, 'tablet', 1, 'oral', '2');
+INSERT INTO fdb_medication VALUES ('00001000001', 1001, 'Amoxicillin 500 mg capsule', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5001, 601, '500', 'mg', 11, 'capsule', 1, 'oral', '0', NULL);
+INSERT INTO fdb_medication VALUES ('00001000002', 1002, 'Amoxicillin 250 mg/5 mL suspension', 201, 'Amoxicillin', 301, 'amoxicillin', 'Y', 5002, 601, '250', 'mg/5 mL', 12, 'suspension', 1, 'oral', '0', NULL);
+INSERT INTO fdb_medication VALUES ('00001000003', 1003, 'Amoxbrand 500 mg tablet', 202, 'Amoxbrand', 301, 'amoxicillin', 'N', 5001, 601, '500', 'mg', 13, 'tablet', 1, 'oral', '0', NULL);
+INSERT INTO fdb_medication VALUES ('00001000004', 1004, 'Oxycodone-acetaminophen 10-325 mg tablet', 203, 'Oxycodone-acetaminophen', 302, 'oxycodone-acetaminophen', 'Y', 5003, 602, '10-325', 'mg', 13, 'tablet', 1, 'oral', '2', NULL);
 INSERT INTO medication_class_type VALUES (1, 'Antibiotics'), (2, 'Analgesics');
 -- GCN 5001: 500 mg three times a day (default), 250 mg every 6 hours; Lee's custom 1000 mg twice a day.
 INSERT INTO dosage_order VALUES (9001, 5001, 'Y', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 500, 0, 'mg', '', 3, 0, 1, 0, 'day', '', 10, 0, 'day', '', '');

@@ -934,7 +934,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.Cause = patMedItem.GCN_SeqNo.ToString();
             interactionProblem.CauseText = patMedItem.IsGenericSelected ? patMedItem.GenericName : patMedItem.BrandName;
             interactionProblem.Warning = Resources.DUR_DESC_DUPLICATE;
-            interactionProblem.WarningType = WarningType.Duplicate;
+            interactionProblem.WarningType = WarningType.DrugDuplicate;
             interactionProblem.EventType = EventType.DrugDuplicate;
             // Duplicates always sort at severity 2.
             interactionProblem.SeverityLevel = 2;
@@ -956,8 +956,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             // A null NDC is stored as "0" so the audit cause is never null.
             interactionProblem.Cause = ndc == null ? "0" : ndc;
             interactionProblem.CauseText = medName;
-            interactionProblem.WarningType = WarningType.AnyUdmU1;
-            interactionProblem.EventType = EventType.U1;
+            interactionProblem.WarningType = WarningType.UDMAlert;
+            interactionProblem.EventType = EventType.UDMAlert;
             interactionProblem.Warning = Resources.DUR_WARNING_UDM;
             interactionProblem.Description = Resources.DUR_DESC_UDM;
             interactionProblem.IsRequired = false;
@@ -976,8 +976,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.SeverityLevel = severityLevel;
             interactionProblem.Cause = pa.AllergyId;
             interactionProblem.CauseText = pa.Description;
-            interactionProblem.WarningType = WarningType.AnyUdmU2;
-            interactionProblem.EventType = EventType.U2;
+            interactionProblem.WarningType = WarningType.UDAAlert;
+            interactionProblem.EventType = EventType.UDAAlert;
             interactionProblem.Warning = Resources.DUR_WARNING_UDA;
             interactionProblem.Description = Resources.DUR_DESC_UDA;
             interactionProblem.IsRequired = false;
@@ -996,8 +996,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.SeverityLevel = severityLevel;
             interactionProblem.Cause = pa.AllergyId;
             interactionProblem.CauseText = string.Format(Resources.DUR_CAUSE_TEXT_INEFFECTIVE, pa.AllergyComment);
-            interactionProblem.WarningType = WarningType.Ineffective;
-            interactionProblem.EventType = EventType.AD2;
+            interactionProblem.WarningType = WarningType.IneffectiveMedAlert;
+            interactionProblem.EventType = EventType.IneffectiveMedAlert;
             interactionProblem.Warning = Resources.DUR_WARNING_INEFFECTIVE;
             interactionProblem.Description = Resources.DUR_DESC_INEFFECTIVE;
             interactionProblem.IsRequired = false;
@@ -1018,8 +1018,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.Cause = criteria.GcnSeqNo.ToString();
             interactionProblem.CauseText = criteria.GenericIndicator ? criteria.GenericName : criteria.BrandName;
             interactionProblem.IsRequired = false;
-            interactionProblem.WarningType = WarningType.PedPrecaution;
-            interactionProblem.EventType = EventType.PedPrecaution;
+            interactionProblem.WarningType = WarningType.PediatricPrecaution;
+            interactionProblem.EventType = EventType.PediatricPrecaution;
             interactionProblem.Description = Resources.DUR_DESC_PED_PRECAUTION;
 
             // generate warning based on severity level
@@ -1081,8 +1081,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.CauseText = criteria.GenericIndicator ? criteria.GenericName : criteria.BrandName;
             interactionProblem.Description = Resources.DUR_DESC_GER_PRECAUTION;
             interactionProblem.IsRequired = false;
-            interactionProblem.WarningType = WarningType.Geriatric;
-            interactionProblem.EventType = EventType.Geriatric;
+            interactionProblem.WarningType = WarningType.GeriatricPrecaution;
+            interactionProblem.EventType = EventType.GeriatricPrecaution;
 
             // generate warning based on severity level
             StringBuilder sbWarning = new StringBuilder();
@@ -1214,7 +1214,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
             // The warning text is fixed here rather than taken from Resources, and it is the same
             // for Rx, allergy and diagnosis cancels.
             dip.Warning = "Rx Cancelled in DUR";
-            dip.EventType = EventType.RxCancelForAudit;
+            dip.EventType = EventType.DURCancelled;
             dip.Cause = cause;
             dip.CauseText = causeText;
             dip.OverrideText = reasonText;
@@ -1406,8 +1406,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.IsRequired = textRequiredForDrugToDrugInteraction;
             interactionProblem.Cause = drugInteraction.GCNSeqNo.ToString();
             interactionProblem.CauseText = drugInteraction.MedicationName;
-            interactionProblem.WarningType = WarningType.DrugInteraction;
-            interactionProblem.EventType = EventType.DrugInteraction;
+            interactionProblem.WarningType = WarningType.DrugDrug;
+            interactionProblem.EventType = EventType.DrugDrug;
             interactionProblem.SeverityLevel = drugInteraction.Level;
             interactionProblem.MonographTitle = drugInteraction.MonographTitle;
             interactionProblem.MonographText = drugInteraction.Monograph;
@@ -1516,8 +1516,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.Description = Resources.DUR_DESC_CONTRAINDICATION;
             interactionProblem.IsRequired = prefs.TextRequiredForContraindication;
             interactionProblem.Cause = patContraInd.SearchICD9M;
-            interactionProblem.WarningType = WarningType.Contraindication;
-            interactionProblem.EventType = EventType.Contraindication;
+            interactionProblem.WarningType = WarningType.DrugCondition;
+            interactionProblem.EventType = EventType.DrugCondition;
             interactionProblem.SeverityLevel = patContraInd.SeverityLevel;
             string warningDetail = string.Empty;
             // The patient's diagnosis text is found by code. When no diagnosis has that code, the
@@ -1563,8 +1563,8 @@ namespace GalraNo.Engine.DrugUtilizationReview
             interactionProblem.IsRequired = prefs.TextRequiredForContraindication;
             // With no prescribing criteria, the brand name serves as both cause and cause text.
             interactionProblem.Cause = patContraInd.BrandName;
-            interactionProblem.WarningType = WarningType.Contraindication;
-            interactionProblem.EventType = EventType.Contraindication;
+            interactionProblem.WarningType = WarningType.DrugCondition;
+            interactionProblem.EventType = EventType.DrugCondition;
             interactionProblem.SeverityLevel = patContraInd.SeverityLevel;
             interactionProblem.CauseText = patContraInd.BrandName + " Rx";
             interactionProblem.Warning = string.Format(Resources.DUR_WARNING_CONTRAINDICATION, patContraInd.SearchICD9M);

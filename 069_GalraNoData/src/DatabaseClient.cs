@@ -103,6 +103,25 @@ namespace GalraNo.Data
             return new SmartValue(ExecuteScalar(sql, parameters));
         }
 
+        /// <summary>
+        /// Runs the stored procedure of that name; output parameters take the values it returns.
+        /// </summary>
+        public void ExecuteStoredProcedure(string name, params SmartParam[] parameters)
+        {
+            using (DbCommand cmd = CreateCommand(name, parameters))
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.ExecuteNonQuery();
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    if (parameters[i].Direction != ParameterDirection.Input)
+                    {
+                        parameters[i].Value = cmd.Parameters[i].Value;
+                    }
+                }
+            }
+        }
+
         internal DbCommand CreateCommand(string sql, SmartParam[] parameters)
         {
             DbCommand cmd = Connection.CreateCommand();

@@ -21,10 +21,18 @@ namespace GalraNo.Data
         private string baseTable;
 
         public SmartDataTable(string sql, DatabaseClient client, params SmartParam[] parameters)
+            : this(sql, client, true, parameters)
+        {
+        }
+
+        /// <summary>
+        /// keyInfo false reads the rows only, without the key information that Update() needs.
+        /// </summary>
+        public SmartDataTable(string sql, DatabaseClient client, bool keyInfo, params SmartParam[] parameters)
         {
             this.client = client;
             using (DbCommand cmd = client.CreateCommand(sql, parameters))
-            using (DbDataReader reader = cmd.ExecuteReader(CommandBehavior.KeyInfo))
+            using (DbDataReader reader = cmd.ExecuteReader(keyInfo ? CommandBehavior.KeyInfo : CommandBehavior.Default))
             {
                 DataTable schema = reader.GetSchemaTable();
                 for (int i = 0; i < reader.FieldCount; i++)

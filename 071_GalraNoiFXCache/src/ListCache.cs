@@ -124,6 +124,22 @@ namespace GalraNo.iFX.Cache
             {
                 get { return Load("SELECT code, display_name FROM country_codes", r => new CountryCode { Code = r["code"].GetString(), DisplayName = r["display_name"].GetString() }); }
             }
+
+            /// <summary>
+            /// The ingredients of each ingredient list (HICL), from the drug knowledge base.
+            /// </summary>
+            public static IEnumerable<IngredientToListEntry> IngredientToListEntries
+            {
+                get { return Load("SELECT hicl_seqno, hic_seqn FROM hiclseqnohic", r => new IngredientToListEntry { ListSequenceNumber = r["hicl_seqno"].GetInt32Safe(), IngredientCodeSequenceNumber = r["hic_seqn"].GetInt32Safe() }); }
+            }
+
+            /// <summary>
+            /// The ingredient codes (HIC) with the root code of their hierarchy.
+            /// </summary>
+            public static IEnumerable<IngredientCode> IngredientCodes
+            {
+                get { return Load("SELECT hic_seqn, hic_root FROM hictbl", r => new IngredientCode { SequenceNumber = r["hic_seqn"].GetInt32Safe(), IngredientCodeRoot = r["hic_root"].GetInt32Safe() }); }
+            }
         }
     }
 }

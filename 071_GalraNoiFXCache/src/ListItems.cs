@@ -214,4 +214,18 @@ namespace GalraNo.iFX.Cache
 
         public string MasterListsItemDescription { get; set; }
     }
+
+    public class IngredientToListEntry
+    {
+        public int ListSequenceNumber { get; set; }
+
+        public int IngredientCodeSequenceNumber { get; set; }
+    }
+
+    public class IngredientCode
+    {
+        public int SequenceNumber { get; set; }
+
+        public int IngredientCodeRoot { get; set; }
+    }
 }

@@ -22,7 +22,19 @@ namespace GalraNo.iFX.Cache
         CreateTimestamp,
         GestationalAge,
         VitalsProvidedTime,
-        VitalsPatientInterpretation
+        VitalsPatientInterpretation,
+        DURInteractionCheck,
+        DURContraindications,
+        DURDuplicateMed,
+        UseDrugInteractionU1Alerts,
+        MedsStoppedTodayOverride,
+        DURContraindicatedReasonRequired,
+        DURInteractionReasonRequired,
+        DURCrossTherapyReasonRequired,
+        DURDuplMedReasonRequired,
+        DurContraIndicationsDirectLevelDefault,
+        DurContraIndicationsRelatedLevelDefault,
+        DURGeriatricAge
     }
 
     /// <summary>

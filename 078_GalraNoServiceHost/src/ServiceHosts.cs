@@ -14,6 +14,7 @@ using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
+using GalraNo.Engine.DrugUtilizationReview;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Manager.Mobile.ApplicationInfo;
@@ -65,6 +66,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientReportDataAccess), typeof(IPatientReportGet) },
             new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
             new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
+            new[] { typeof(DrugUtilizationReviewEngine), typeof(IDrugUtilizationReviewEngine) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

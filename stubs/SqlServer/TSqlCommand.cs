@@ -1,7 +1,10 @@
 // Stand-in for a SQL Server command: rewrites the T-SQL constructs that the project's SQL uses
-// into SQLite's dialect, then runs the statement on SQLite.
+// into SQLite's dialect, then runs the statement on SQLite. A stored procedure (CommandType
+// StoredProcedure, or EXEC name) runs its body from db/procedures/<name>.sql.
+using System;
 using System.Data;
 using System.Data.Common;
+using System.IO;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -15,6 +18,7 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex InformationSchemaColumns = new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase);
         private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Exec = new Regex(@"^\s*EXEC(UTE)?\s+([\w.]+)", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
         private DbConnection connection;
 
@@ -88,10 +92,38 @@ namespace GalraNo.Stubs.SqlServer
             inner.Cancel();
         }
 
+        /// <summary>
+        /// A stored procedure's output parameters take the same-named columns of the last row its
+        /// body selects.
+        /// </summary>
         public override int ExecuteNonQuery()
         {
             Prepare();
-            return inner.ExecuteNonQuery();
+            if (Procedure() == null)
+            {
+                return inner.ExecuteNonQuery();
+            }
+
+            using (SqliteDataReader reader = inner.ExecuteReader())
+            {
+                do
+                {
+                    while (reader.Read())
+                    {
+                        foreach (SqliteParameter parameter in inner.Parameters)
+                        {
+                            string column = parameter.ParameterName.Substring(1);
+                            if (parameter.Direction != ParameterDirection.Input && reader.GetOrdinal(column) >= 0)
+                            {
+                                parameter.Value = reader[column];
+                            }
+                        }
+                    }
+                }
+                while (reader.NextResult());
+
+                return reader.RecordsAffected;
+            }
         }
 
         public override object ExecuteScalar()
@@ -118,7 +150,8 @@ namespace GalraNo.Stubs.SqlServer
         /// </summary>
         public override void Prepare()
         {
-            inner.CommandText = Rewrite(CommandText);
+            string procedure = Procedure();
+            inner.CommandText = procedure == null ? Rewrite(CommandText) : File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", procedure + ".sql"));
             foreach (SqliteParameter parameter in inner.Parameters)
             {
                 if (!parameter.ParameterName.StartsWith("@"))
@@ -126,6 +159,20 @@ namespace GalraNo.Stubs.SqlServer
                     parameter.ParameterName = "@" + parameter.ParameterName;
                 }
             }
+        }
+
+        /// <summary>
+        /// The name of the stored procedure the command runs; null for a plain statement.
+        /// </summary>
+        private string Procedure()
+        {
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                return CommandText.Trim();
+            }
+
+            Match exec = Exec.Match(CommandText);
+            return exec.Success ? exec.Groups[2].Value : null;
         }
 
         protected override DbParameter CreateDbParameter()

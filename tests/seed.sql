@@ -153,3 +153,27 @@ INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000001', 'vital_sig
 INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000002', 'progress_note', 'Progress Note', 'medical_records', 2, NULL);
 INSERT INTO template_audit VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', NULL, 'e6e6e6e6-0000-0000-0000-000000000001', 'medical_records');
 INSERT INTO template_audit VALUES ('00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', NULL, 'e6e6e6e6-0000-0000-0000-000000000002', 'medical_records');
+-- Drug-utilisation review. Ingredients: amoxicillin (7001) under penicillins (7000), warfarin, pseudoephedrine;
+-- penicillins are in allergy group 81, cross-sensitivity 91. Amoxicillin (GCN 5001) raises warfarin's effect (severity 2,
+-- monograph 501) and has a geriatric precaution; pseudoephedrine is contraindicated with hypertension (401.9).
+INSERT INTO fdb_medication VALUES ('00001000011', 1011, 'Warfarin 5 mg tablet', 211, 'Warfarin', 311, 'warfarin', 'Y', 5011, 611, '5', 'mg', 13, 'tablet', 1, 'oral', '0', 'Coumabrand');
+INSERT INTO fdb_medication VALUES ('00001000013', 1013, 'Pseudoephedrine 60 mg tablet', 213, 'Pseudoephedrine', 313, 'pseudoephedrine', 'N', 5013, 613, '60', 'mg', 13, 'tablet', 1, 'oral', '0', 'Sudabrand');
+INSERT INTO hictbl VALUES (7000, 7000, 'penicillins'), (7001, 7000, 'amoxicillin'), (7101, 7101, 'warfarin'), (7301, 7301, 'pseudoephedrine');
+INSERT INTO hiclseqnohic VALUES (601, 7001), (611, 7101), (613, 7301);
+INSERT INTO dammstr VALUES (7000, 81, 91);
+INSERT INTO damagcdesc VALUES (81, 'Penicillins');
+INSERT INTO damacsdesc VALUES (91, 'Beta-lactams');
+INSERT INTO drug_inter_master VALUES (100, 'WARFARIN/AMOXICILLIN', 2, 501, 'INL'), (31900, 'AMOXICILLIN/WARFARIN', 2, 501, 'INF');
+INSERT INTO drug_inter_codes VALUES (100, 5011), (31900, 5001);
+INSERT INTO drug_inter_mono VALUES (501, 'T', 1, 'Warfarin and penicillins'), (501, 'A', 2, 'Penicillins may'), (501, 'A', 3, 'raise the INR.'), (501, 'B', 4, ''), (501, 'B', 5, 'Monitor the INR.');
+INSERT INTO rfmldx0 VALUES (9001, 'Hypertension');
+INSERT INTO rfmlisr0 VALUES ('401.9', 9001, '03', 1);
+INSERT INTO rddcmma1 VALUES (301, 9001, 2);
+INSERT INTO rddcmg0 VALUES (301, 5013);
+INSERT INTO rgerima0 VALUES (801, 'Antibiotic in the elderly', 2, 'Y', 'N', 'N', 'N', 'Y', 'N', 'Adjust the dose to renal function.');
+INSERT INTO rgerigc0 VALUES (5001, 801);
+-- The patient takes warfarin and pseudoephedrine, and amoxicillin was recorded as ineffective for him.
+INSERT INTO patient_medication VALUES ('d1d1d1d1-0000-0000-0000-000000000001', '00001000011', 5011, '', 'N'), ('d1d1d1d1-0000-0000-0000-000000000001', '00001000013', 5013, '', 'N');
+INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, allergy_id, allergy_type, allergy_type_id, date_onset, allergy_comment) VALUES ('d1d1d1d1-0000-0000-0000-000000000011', '00001', '0001', 'd1d1d1d1-0000-0000-0000-000000000001', '601', 'I', 6, '20240102', 'No response');
+INSERT INTO universal_preferences VALUES ('DURDuplMedReasonRequired', 'Y');
+INSERT INTO dur_audit_override_xref VALUES ('22222222-0000-0000-0000-000000000001', 2, 'Patient tolerated it before', 'Y'), ('22222222-0000-0000-0000-000000000001', 1, 'Benefit outweighs the risk', 'Y'), ('22222222-0000-0000-0000-000000000001', 3, 'Old reason', 'N');

@@ -20,6 +20,7 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Exec = new Regex(@"^\s*EXEC(UTE)?\s+([\w.]+)", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
+        private readonly TSqlParameterCollection parameters = new TSqlParameterCollection();
         private DbConnection connection;
 
         internal TSqlCommand(SqliteCommand inner)
@@ -57,7 +58,7 @@ namespace GalraNo.Stubs.SqlServer
 
         protected override DbParameterCollection DbParameterCollection
         {
-            get { return inner.Parameters; }
+            get { return parameters; }
         }
 
         protected override DbTransaction DbTransaction
@@ -110,9 +111,9 @@ namespace GalraNo.Stubs.SqlServer
                 {
                     while (reader.Read())
                     {
-                        foreach (SqliteParameter parameter in inner.Parameters)
+                        foreach (TSqlParameter parameter in parameters)
                         {
-                            string column = parameter.ParameterName.Substring(1);
+                            string column = parameter.ParameterName.TrimStart('@');
                             if (parameter.Direction != ParameterDirection.Input && reader.GetOrdinal(column) >= 0)
                             {
                                 parameter.Value = reader[column];
@@ -146,18 +147,23 @@ namespace GalraNo.Stubs.SqlServer
         }
 
         /// <summary>
-        /// Rewrites the text; a parameter named without its @, as SQL Server allows, gets it.
+        /// Rewrites the text and binds the parameters' values; a parameter named without its @, as
+        /// SQL Server allows, gets it.
         /// </summary>
         public override void Prepare()
         {
             string procedure = Procedure();
             inner.CommandText = procedure == null ? Rewrite(CommandText) : File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", procedure + ".sql"));
-            foreach (SqliteParameter parameter in inner.Parameters)
+            inner.Parameters.Clear();
+            foreach (TSqlParameter parameter in parameters)
             {
-                if (!parameter.ParameterName.StartsWith("@"))
+                var bound = new SqliteParameter("@" + parameter.ParameterName.TrimStart('@'), parameter.Value);
+                if (parameter.HasDbType)
                 {
-                    parameter.ParameterName = "@" + parameter.ParameterName;
+                    bound.DbType = parameter.DbType;
                 }
+
+                inner.Parameters.Add(bound);
             }
         }
 
@@ -177,7 +183,7 @@ namespace GalraNo.Stubs.SqlServer
 
         protected override DbParameter CreateDbParameter()
         {
-            return inner.CreateParameter();
+            return new TSqlParameter();
         }
 
         protected override void Dispose(bool disposing)

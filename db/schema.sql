@@ -19,7 +19,7 @@ CREATE TABLE country_codes (code char(2) PRIMARY KEY, display_name varchar(64));
 -- Preferences and configuration
 CREATE TABLE universal_preferences (item_name varchar(64) PRIMARY KEY, item_value varchar(255));
 CREATE TABLE user_pref (enterprise_id char(5), practice_id char(4), user_id int, item_name varchar(64), item_value varchar(255));
-CREATE TABLE configuration_options (app_name varchar(30), key_name varchar(64), option_value varchar(255));
+CREATE TABLE configuration_options (app_name varchar(30), key_name varchar(64), option_value varchar(255), instance_name varchar(30));
 CREATE TABLE version (product_id varchar(10), version varchar(20), delete_ind char(1), create_timestamp datetime);
 CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
 -- Audit trail and significant events
@@ -70,7 +70,7 @@ CREATE TABLE provider_order (provider_order_id uniqueidentifier PRIMARY KEY, ord
 CREATE TABLE timezone_reference (reference_id int PRIMARY KEY, zone_name varchar(64));
 CREATE TABLE mstr_lists (mstr_list_item_id uniqueidentifier PRIMARY KEY, mstr_list_type varchar(30), mstr_list_item_desc varchar(80));
 -- Clinical chart: encounters and the chart sections
-CREATE TABLE patient_encounter (enc_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_timestamp datetime, enc_timestamp_tz int, case_id varchar(20), casemgt_case_id uniqueidentifier);
+CREATE TABLE patient_encounter (enc_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_timestamp datetime, enc_timestamp_tz int, case_id varchar(20), casemgt_case_id uniqueidentifier, enc_nbr numeric(12), enc_status char(1), billable_ind char(1), billable_timestamp datetime, clinical_ind char(1), optical_ind char(1), locked_ind char(1), cob1_payer_id uniqueidentifier, facility_location_id uniqueidentifier, location_id uniqueidentifier, rendering_provider_id uniqueidentifier, guar_id uniqueidentifier, guar_type char(1), remarks varchar(255), site_id char(3), source_product_id varchar(20), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime);
 CREATE TABLE patient_case (casemgt_case_id uniqueidentifier PRIMARY KEY);
 CREATE TABLE patient_email (email_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, email_desc varchar(80), email_file varchar(255), location varchar(255), sub_location varchar(255));
 CREATE TABLE patient_reports (report_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, report_desc varchar(80));
@@ -95,3 +95,7 @@ CREATE TABLE dur_audit (audit_id uniqueidentifier, uniq_id uniqueidentifier PRIM
 CREATE TABLE diagnosis_status_mstr (status_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE diagnosis_severity_mstr (severity_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE patient_diagnosis (uniq_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), diagnosis_code_lib_id uniqueidentifier, description varchar(255), date_onset_sympt char(8), date_diagnosed char(8), date_resolved char(8), location_id uniqueidentifier, provider_id uniqueidentifier, note varchar(255), status_id uniqueidentifier, severity_id uniqueidentifier, dx_priority int, encounter_dx_priority int, source_product_id varchar(20), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int, row_timestamp datetime);
+CREATE TABLE pharmacy_mstr (pharmacy_id uniqueidentifier PRIMARY KEY, name varchar(80), address_line_1 varchar(55), address_line_2 varchar(55), city varchar(35), state char(2), zip varchar(10), phone varchar(20), alt_phone varchar(20), alt_phone_desc varchar(35), fax varchar(20));
+CREATE TABLE local_site_info (site_id char(3));
+CREATE TABLE active_modules (person_id uniqueidentifier, session_id varchar(40), source_application varchar(20), create_timestamp datetime);
+CREATE TABLE erx_refill_request (request_id uniqueidentifier PRIMARY KEY, person_id uniqueidentifier, provider_id uniqueidentifier, status char(1));

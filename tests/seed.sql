@@ -39,7 +39,7 @@ INSERT INTO country_codes VALUES ('NO', 'Norway');
 INSERT INTO version VALUES ('PKG', '5.8.1.0', 'N', '2020-01-01 00:00:00');
 INSERT INTO version VALUES ('PKG', '5.9.0.0', 'N', '2021-01-01 00:00:00');
 INSERT INTO version VALUES ('PKG', '6.0.0.0', 'Y', '2022-01-01 00:00:00');
-INSERT INTO configuration_options VALUES ('Mobile', 'SiteID', '33333333-0000-0000-0000-000000000001');
+INSERT INTO configuration_options (app_name, key_name, option_value) VALUES ('Mobile', 'SiteID', '33333333-0000-0000-0000-000000000001');
 INSERT INTO license_mstr VALUES ('MOBILE', 'MOBILE-KEY-1');
 INSERT INTO practice_preferences VALUES ('0001', 'DefaultCodeSet', '44444444-0000-0000-0000-000000000001');
 INSERT INTO icd9cm_code_mstr (icd9cm_code_id, risk_adjust_code_ind, delete_ind) VALUES ('401.9', 'N', 'N');
@@ -133,8 +133,8 @@ INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000003', 'bbbb
 -- GCN 5001: 7000 mg every 2 weeks, 500 mg a day.
 INSERT INTO dosage_order VALUES (9003, 5001, 'N', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 7000, 0, 'mg', '', 1, 0, 2, 0, 'week', '', 4, 0, 'week', '', '');
 -- Chart sections of John Smith: an encounter in each practice of enterprise 00001
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Lab letter', 'letter.msg', 'vault', 'mail');
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'Reminder', 'reminder.msg', 'vault', 'mail');
 INSERT INTO patient_reports VALUES ('e2e2e2e2-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Discharge summary');

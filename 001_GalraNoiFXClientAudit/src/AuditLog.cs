@@ -61,6 +61,16 @@ namespace GalraNo.iFX.Client.Audit
         {
             get { return new SystemAudit(sessionId); }
         }
+
+        public ChartAudit Chart
+        {
+            get { return new ChartAudit(sessionId); }
+        }
+
+        public EncounterAudit Encounter
+        {
+            get { return new EncounterAudit(sessionId); }
+        }
     }
 
     public class ApplicationAccessAudit
@@ -104,6 +114,42 @@ namespace GalraNo.iFX.Client.Audit
         public void PersonLookupSearchCriteria(DataTrail[] criteria)
         {
             AuditLog.Write(sessionId, "SystemAudit", "PersonLookupSearchCriteria", criteria.Select(c => (object)(c.FieldName + "=" + c.NewValue)).ToArray());
+        }
+    }
+
+    public class ChartAudit
+    {
+        private readonly string sessionId;
+
+        internal ChartAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that the person's chart was opened.
+        /// </summary>
+        public void ChartAccessed(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, "Chart", "ChartAccessed", personId, name);
+        }
+    }
+
+    public class EncounterAudit
+    {
+        private readonly string sessionId;
+
+        internal EncounterAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that an encounter was created for the person.
+        /// </summary>
+        public void NewEncounterCreated(Guid personId, Guid encounterId, string name, string encounterNumber)
+        {
+            AuditLog.Write(sessionId, "Encounter", "NewEncounterCreated", personId, encounterId, name, encounterNumber);
         }
     }
 }

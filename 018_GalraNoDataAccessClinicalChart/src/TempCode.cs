@@ -148,7 +148,7 @@ namespace GalraNo.DataAccess.ClinicalChart
         GalraNo.Contract.ClinicalChart.ClinicalChart GetClinicalChart(GalraNo.Contract.ClinicalChart.ClinicalChart chart, ChartSection chartSection);
 
         [OperationContract]
-        GalraNo.Contract.ClinicalChart.ClinicalChart Load(Guid personId);
+        GalraNo.Contract.ClinicalChart.ClinicalChart Load(Guid personId, string enterpriseId, string practiceId, string userId);
     }
 
     /// <summary>

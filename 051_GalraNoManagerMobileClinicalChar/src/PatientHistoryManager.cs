@@ -5,11 +5,13 @@ using GalraNo.Common.ExceptionHandler;
 using GalraNo.Contract.Mobile.ClinicalChart;
 using GalraNo.Contract.ClinicalChart;
 using GalraNo.Contract.EHR;
+using GalraNo.Contract.Mobile;
 using GalraNo.Engine.PatientHistory;
 using GalraNo.iFX.Client.Audit;
 using GalraNo.iFX.Contract.Exceptions;
 using GalraNo.iFX.Contract.Services;
 using GalraNo.iFX.Server.Core;
+using GalraNo.iFX.PermissionSets;
 using GalraNo.iFX.SystemCore.Services.Core;
 
 namespace GalraNo.Manager.Mobile.ClinicalChart

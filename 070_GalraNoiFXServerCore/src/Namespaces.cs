@@ -17,3 +17,43 @@ namespace GalraNo.iFX.Server.ContractsDB
     {
     }
 }
+
+namespace GalraNo.Common.ExceptionHandler
+{
+    /// <summary>
+    /// Imported by the clinical chart managers; none of its types is called.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
+
+namespace GalraNo.iFX.Contract.Exceptions
+{
+    /// <summary>
+    /// Imported by the clinical chart managers; none of its types is called.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
+
+namespace GalraNo.iFX.Contract.Services
+{
+    /// <summary>
+    /// Imported by the clinical chart managers; none of its types is called.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
+
+namespace GalraNo.iFX.SystemCore.Services.Core
+{
+    /// <summary>
+    /// Imported by the clinical chart managers; none of its types is called.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -124,6 +124,21 @@ namespace GalraNo.iFX.Cache
             {
                 get { return Load("SELECT code, display_name FROM country_codes", r => new CountryCode { Code = r["code"].GetString(), DisplayName = r["display_name"].GetString() }); }
             }
+
+            public static IEnumerable<Pharmacy> Pharmacies
+            {
+                get { return Load("SELECT pharmacy_id, name, address_line_1, address_line_2, city, state, zip, phone, alt_phone, alt_phone_desc, fax FROM pharmacy_mstr", r => new Pharmacy { PharmacyId = r["pharmacy_id"].GetSysGuid(), Name = r["name"].GetString(), AddressLine1 = r["address_line_1"].GetString(), AddressLine2 = r["address_line_2"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), Zip = r["zip"].GetString(), Phone = r["phone"].GetString(), AlternatePhone = r["alt_phone"].GetString(), AltPhoneDesc = r["alt_phone_desc"].GetString(), Fax = r["fax"].GetString() }); }
+            }
+
+            public static IEnumerable<LocalSiteInfo> LocalSites
+            {
+                get { return Load("SELECT site_id FROM local_site_info", r => new LocalSiteInfo { SiteId = r["site_id"].GetString() }); }
+            }
+
+            public static IEnumerable<ConfigurationOption> ConfigOptions
+            {
+                get { return Load("SELECT app_name, key_name, instance_name, option_value FROM configuration_options", r => new ConfigurationOption { AppName = r["app_name"].GetString(), KeyName = r["key_name"].GetString(), InstanceName = r["instance_name"].GetString(), OptionValue = r["option_value"].GetString() }); }
+            }
         }
     }
 }

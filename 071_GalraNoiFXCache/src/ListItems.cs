@@ -214,4 +214,51 @@ namespace GalraNo.iFX.Cache
 
         public string MasterListsItemDescription { get; set; }
     }
+
+    public class Pharmacy
+    {
+        public Guid PharmacyId { get; set; }
+
+        public string Name { get; set; }
+
+        public string AddressLine1 { get; set; }
+
+        public string AddressLine2 { get; set; }
+
+        public string City { get; set; }
+
+        public string State { get; set; }
+
+        public string Zip { get; set; }
+
+        public string Phone { get; set; }
+
+        public string AlternatePhone { get; set; }
+
+        public string AltPhoneDesc { get; set; }
+
+        public string Fax { get; set; }
+    }
+
+    /// <summary>
+    /// The local site: the id new records are stamped with.
+    /// </summary>
+    public class LocalSiteInfo
+    {
+        public string SiteId { get; set; }
+    }
+
+    /// <summary>
+    /// A configuration option: its value for one application, key and instance (e.g. a practice).
+    /// </summary>
+    public class ConfigurationOption
+    {
+        public string AppName { get; set; }
+
+        public string KeyName { get; set; }
+
+        public string InstanceName { get; set; }
+
+        public string OptionValue { get; set; }
+    }
 }

@@ -15,7 +15,13 @@ namespace GalraNo.iFX.Cache
     public enum PracticeDefaultsKey
     {
         SchedulerTimeRangeStart,
-        SchedulerTimeRangeEnd
+        SchedulerTimeRangeEnd,
+        DefaultEncounterDetails,
+        DefaultEncounterInsurance,
+        DefaultEncounterDiags,
+        DefaultEncounterBillable,
+        DefaultEncounterClinical,
+        DefaultEncounterOptical
     }
 
     /// <summary>

@@ -54,6 +54,11 @@ namespace GalraNo.SigEvents
         {
             get { return new ApplicationAccessEvents(sessionId); }
         }
+
+        public ChartEvents Chart
+        {
+            get { return new ChartEvents(sessionId); }
+        }
     }
 
     public class ApplicationAccessEvents
@@ -74,6 +79,24 @@ namespace GalraNo.SigEvents
         public void ValidLogoutEHR()
         {
             SigEventClient.Raise(sessionId, Category, "ValidLogoutEHR");
+        }
+    }
+
+    public class ChartEvents
+    {
+        private readonly string sessionId;
+
+        internal ChartEvents(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Raised when the person's chart is opened, with the patient's medical record number.
+        /// </summary>
+        public void ChartAccessed(Guid personId, string name, string medRecNumber)
+        {
+            SigEventClient.Raise(sessionId, "Chart", "ChartAccessed", personId, name, medRecNumber);
         }
     }
 }

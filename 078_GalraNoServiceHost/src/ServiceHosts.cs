@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
+using GalraNo.Contract.Mobile.ClinicalChart;
 using GalraNo.Contract.Mobile.MedicationMaster;
 using GalraNo.Contract.Mobile.PersonLookup;
 using GalraNo.Contract.Mobile.Appointments;
@@ -18,6 +19,7 @@ using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
+using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.ClinicalTasking;
@@ -46,6 +48,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
             new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
+            new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },

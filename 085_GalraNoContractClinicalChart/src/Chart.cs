@@ -57,6 +57,15 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public GalraNo.Contract.VitalSigns.VitalSigns LatestVitalSigns { get; set; }
+
+        [DataMember]
+        public GalraNo.Contract.ElectronicContentLib.EHRPatientDocument[] EhrDocuments { get; set; }
+
+        [DataMember]
+        public GalraNo.Contract.ElectronicContentLib.EHRPatientImage[] EhrImages { get; set; }
+
+        [DataMember]
+        public GalraNo.Contract.ElectronicContentLib.ICSPatientDocument[] IcsDocuments { get; set; }
     }
 
     /// <summary>
@@ -316,21 +325,5 @@ namespace GalraNo.Contract.ClinicalChart
     [DataContract(Namespace = "GalraNo.Contract.ClinicalChart", Name = "ResultsMatchingMode")]
     public class ResultsMatchingMode
     {
-    }
-
-    /// <summary>
-    /// A configuration option's value.
-    /// </summary>
-    public class ConfigurationOption
-    {
-        public string OptionValue { get; set; }
-    }
-
-    /// <summary>
-    /// The local site.
-    /// </summary>
-    public class LocalSiteInfo
-    {
-        public string SiteId { get; set; }
     }
 }

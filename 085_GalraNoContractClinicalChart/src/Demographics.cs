@@ -140,6 +140,9 @@ namespace GalraNo.Contract.ClinicalChart
         public Guid SecondaryPharmacyId { get; set; }
 
         [DataMember]
+        public System.Collections.Generic.List<GalraNo.Contract.Pharmacies.Pharmacy> PharmacyList { get; set; }
+
+        [DataMember]
         public PregnancyStatus PregnancyStatus { get; set; }
 
         [DataMember]

@@ -70,7 +70,7 @@ CREATE TABLE provider_order (provider_order_id uniqueidentifier PRIMARY KEY, ord
 CREATE TABLE timezone_reference (reference_id int PRIMARY KEY, zone_name varchar(64));
 CREATE TABLE mstr_lists (mstr_list_item_id uniqueidentifier PRIMARY KEY, mstr_list_type varchar(30), mstr_list_item_desc varchar(80));
 -- Clinical chart: encounters and the chart sections
-CREATE TABLE patient_encounter (enc_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_timestamp datetime, enc_timestamp_tz int, case_id varchar(20), casemgt_case_id uniqueidentifier);
+CREATE TABLE patient_encounter (enc_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_timestamp datetime, enc_timestamp_tz int, case_id varchar(20), casemgt_case_id uniqueidentifier, parent_enc_id uniqueidentifier);
 CREATE TABLE patient_case (casemgt_case_id uniqueidentifier PRIMARY KEY);
 CREATE TABLE patient_email (email_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, email_desc varchar(80), email_file varchar(255), location varchar(255), sub_location varchar(255));
 CREATE TABLE patient_reports (report_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, report_desc varchar(80));
@@ -95,3 +95,26 @@ CREATE TABLE dur_audit (audit_id uniqueidentifier, uniq_id uniqueidentifier PRIM
 CREATE TABLE diagnosis_status_mstr (status_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE diagnosis_severity_mstr (severity_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
 CREATE TABLE patient_diagnosis (uniq_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, diagnosis_code_id varchar(20), icd9cm_code_id varchar(20), diagnosis_code_lib_id uniqueidentifier, description varchar(255), date_onset_sympt char(8), date_diagnosed char(8), date_resolved char(8), location_id uniqueidentifier, provider_id uniqueidentifier, note varchar(255), status_id uniqueidentifier, severity_id uniqueidentifier, dx_priority int, encounter_dx_priority int, source_product_id varchar(20), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int, row_timestamp datetime);
+-- Patient documents and images: EHR documents and images, scanned (ICS) documents and their pages,
+-- view categories, storages and the blob tables of database storage. The ICS document list compares
+-- document.enterprise_id and practice_id with unquoted ids, which SQL Server converts to numbers;
+-- numeric affinity makes SQLite compare them the same way.
+CREATE TABLE patient_documents (document_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, document_file varchar(255), document_desc varchar(80), file_format varchar(10), signoff_status char(1), app_created_by varchar(30), location varchar(255), sub_location varchar(255), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int);
+CREATE TABLE patient_images (image_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, image_desc varchar(80), image_file varchar(255), orig_image_file varchar(255), location varchar(255), sub_location varchar(255), signoff_status char(1));
+CREATE TABLE patient_ics_images (document_id uniqueidentifier, signoff_status char(1));
+CREATE TABLE document (document_id uniqueidentifier PRIMARY KEY, enterprise_id numeric(5), practice_id numeric(4), doc_type_id uniqueidentifier, doc_number int, description varchar(80), delete_ind char(1));
+CREATE TABLE page (page_id uniqueidentifier PRIMARY KEY, document_id uniqueidentifier, sequence_nbr int, location varchar(255), sub_location varchar(255), file_name varchar(255), delete_ind char(1), create_timestamp datetime);
+CREATE TABLE index_value (document_id uniqueidentifier, person_id uniqueidentifier, enc_id uniqueidentifier);
+CREATE TABLE ics_annotation (page_id uniqueidentifier, document_id uniqueidentifier, annotation_blob blob);
+CREATE TABLE view_categories_mstr (cat_id uniqueidentifier PRIMARY KEY, cat_desc varchar(80));
+CREATE TABLE view_history (view_history_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, cat_id uniqueidentifier, object_type char(1), object_desc varchar(80), object_id varchar(255), enc_timestamp datetime);
+CREATE TABLE security_items (description varchar(80), item_type char(1), perm_pos int, delete_ind char(1));
+CREATE TABLE storage (storage_id uniqueidentifier PRIMARY KEY, workgroup_id uniqueidentifier, description varchar(80), connection_info varchar(255), ip_address decimal(20), storage_type varchar(10), note varchar(255), import_ind char(1));
+CREATE TABLE pm_prctice_prefs (practice_id char(4) PRIMARY KEY, document_storage_id uniqueidentifier);
+CREATE TABLE system_preferences (item_name varchar(64) PRIMARY KEY, item_value varchar(255));
+CREATE TABLE binarydatadoc (binaryid uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), binarytype varchar(10), binarydescription varchar(80), binarydata blob, created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime);
+CREATE TABLE binarydataimg (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
+CREATE TABLE binarydataaudio (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
+CREATE TABLE binarydatanote (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
+CREATE TABLE binarydataemail (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
+CREATE TABLE binarydataequip (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);

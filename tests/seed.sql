@@ -133,8 +133,8 @@ INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000003', 'bbbb
 -- GCN 5001: 7000 mg every 2 weeks, 500 mg a day.
 INSERT INTO dosage_order VALUES (9003, 5001, 'N', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 7000, 0, 'mg', '', 1, 0, 2, 0, 'week', '', 4, 0, 'week', '', '');
 -- Chart sections of John Smith: an encounter in each practice of enterprise 00001
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
+INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL, NULL);
+INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL, NULL);
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Lab letter', 'letter.msg', 'vault', 'mail');
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'Reminder', 'reminder.msg', 'vault', 'mail');
 INSERT INTO patient_reports VALUES ('e2e2e2e2-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Discharge summary');
@@ -153,3 +153,25 @@ INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000001', 'vital_sig
 INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000002', 'progress_note', 'Progress Note', 'medical_records', 2, NULL);
 INSERT INTO template_audit VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', NULL, 'e6e6e6e6-0000-0000-0000-000000000001', 'medical_records');
 INSERT INTO template_audit VALUES ('00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', NULL, 'e6e6e6e6-0000-0000-0000-000000000002', 'medical_records');
+-- Patient documents and images (job 16): Dora is a patient of both practices (an enterprise chart),
+-- Ed of the first only.
+INSERT INTO person VALUES ('dddddddd-0000-0000-0000-000000000001', 'Dale', 'Dora', NULL, '1960-01-01 00:00:00', NULL, NULL);
+INSERT INTO person VALUES ('dddddddd-0000-0000-0000-000000000002', 'Eddy', 'Ed', NULL, '1965-01-01 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'dddddddd-0000-0000-0000-000000000001', 0), ('00001', '0002', 'dddddddd-0000-0000-0000-000000000001', 0), ('00001', '0001', 'dddddddd-0000-0000-0000-000000000002', 0);
+INSERT INTO patient_encounter VALUES ('dddddddd-eeee-0000-0000-000000000001', '00001', '0001', 'dddddddd-0000-0000-0000-000000000001', '2026-04-01 10:00:00', 1, NULL, NULL, NULL);
+INSERT INTO patient_encounter VALUES ('dddddddd-eeee-0000-0000-000000000002', '00001', '0002', 'dddddddd-0000-0000-0000-000000000001', '2026-04-02 10:00:00', 1, NULL, NULL, NULL);
+INSERT INTO patient_encounter VALUES ('dddddddd-eeee-0000-0000-000000000003', '00001', '0002', 'dddddddd-0000-0000-0000-000000000002', '2026-04-03 10:00:00', 1, NULL, NULL, NULL);
+INSERT INTO patient_documents (document_id, enterprise_id, practice_id, person_id, enc_id, document_file, document_desc, file_format, signoff_status, app_created_by) VALUES ('dddddddd-d0c0-0000-0000-000000000001', '00001', '0001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'visit.doc', 'Visit note', 'WRD', 'A', 'Mobile');
+INSERT INTO patient_documents (document_id, enterprise_id, practice_id, person_id, enc_id, document_file, document_desc, file_format, signoff_status) VALUES ('dddddddd-d0c0-0000-0000-000000000002', '00001', '0002', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000002', 'letter.doc', 'Referral letter', 'WRD', NULL);
+INSERT INTO patient_documents (document_id, enterprise_id, practice_id, person_id, enc_id, document_file, document_desc, file_format, signoff_status) VALUES ('dddddddd-d0c0-0000-0000-000000000003', '00001', '0002', 'dddddddd-0000-0000-0000-000000000002', 'dddddddd-eeee-0000-0000-000000000003', 'ed.doc', 'Consult', 'WRD', 'P');
+INSERT INTO security_items VALUES ('Visit note', 'D', 12, 'N');
+INSERT INTO view_categories_mstr VALUES ('dddddddd-ca70-0000-0000-000000000001', 'Notes'), ('dddddddd-ca70-0000-0000-000000000002', 'Photos'), ('dddddddd-ca70-0000-0000-000000000003', 'Insurance');
+INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_type, object_id) VALUES ('dddddddd-0000-0000-0000-0000000000a1', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'dddddddd-ca70-0000-0000-000000000001', 'D', 'Visit note');
+INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_type, object_id) VALUES ('dddddddd-0000-0000-0000-0000000000a2', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'dddddddd-ca70-0000-0000-000000000002', 'I', 'wound.jpg');
+INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_type, object_id) VALUES ('dddddddd-0000-0000-0000-0000000000a3', 'dddddddd-0000-0000-0000-000000000001', NULL, 'dddddddd-ca70-0000-0000-000000000003', 'I', 'dddddddd-1c50-0000-0000-000000000001');
+INSERT INTO patient_images (image_id, enterprise_id, practice_id, person_id, enc_id, image_desc, image_file, orig_image_file, signoff_status) VALUES ('dddddddd-1a60-0000-0000-000000000001', '00001', '0001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'Wound photo', 'wound1.jpg', 'wound.jpg', NULL);
+INSERT INTO document VALUES ('dddddddd-1c50-0000-0000-000000000001', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 2, 'Card front', 'N');
+INSERT INTO document VALUES ('dddddddd-1c50-0000-0000-000000000002', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 3, 'Old card', 'Y');
+INSERT INTO index_value VALUES ('dddddddd-1c50-0000-0000-000000000001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001'), ('dddddddd-1c50-0000-0000-000000000002', 'dddddddd-0000-0000-0000-000000000001', NULL);
+INSERT INTO page (page_id, document_id, sequence_nbr, file_name, delete_ind, create_timestamp) VALUES ('dddddddd-9a6e-0000-0000-000000000001', 'dddddddd-1c50-0000-0000-000000000001', 1, 'p1.png', 'N', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000002', 'dddddddd-1c50-0000-0000-000000000001', 2, 'p2.png', 'N', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000003', 'dddddddd-1c50-0000-0000-000000000001', 3, 'p3.png', 'Y', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000004', 'dddddddd-1c50-0000-0000-000000000002', 1, 'old.png', 'N', '2026-01-01 10:05:00');
+INSERT INTO patient_ics_images VALUES ('dddddddd-1c50-0000-0000-000000000001', 'P');

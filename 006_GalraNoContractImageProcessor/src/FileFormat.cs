@@ -35,6 +35,27 @@ namespace GalraNo.Contract.ImageProcessor
         [EnumMember(Value = "Png")]
         Png = 10,
         /// <summary>
+        /// A scanned (ICS) page as it is stored: asked for, it is fetched without conversion.
+        /// </summary>
+        [EnumMember(Value = "ICSPXML")]
+        ICSPXML = 12,
+        /// <summary>
+        /// ImageGear's own encoding of a page.
+        /// </summary>
+        [EnumMember(Value = "NativeEncoder")]
+        NativeEncoder = 13,
+        /// <summary>
+        /// The names the engines use: the stored formats WRD, HED, RTF and PDF, and the formats
+        /// that ImageGear writes.
+        /// </summary>
+        NativeDataFile = Doc,
+        HighEndDocument = Hed,
+        RichTextFormat = Rtf,
+        PortableDocumentFile = PDF,
+        Pdf = PDF,
+        JJ2000 = Jp2,
+        Default = Unknown,
+        /// <summary>
         /// Keep Unknown last and numbers fixed; existing values may be stored or compared
         /// numerically.
         /// </summary>

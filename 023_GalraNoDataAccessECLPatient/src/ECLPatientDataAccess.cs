@@ -981,6 +981,49 @@ where patimg.person_id = '{0}' AND patimg.enterprise_id = '{1}' AND patimg.pract
             return (fileProperty);
         }
 
+        /// <summary>
+        /// The document's pages that are not deleted, in sequence, each with its file.
+        /// </summary>
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public IEnumerable<GalraNo.Contract.ICS.Page> GetPagesForDocument(Guid docunmentId)
+        {
+            if (docunmentId == Guid.Empty)
+            {
+                throw new ArgumentNullException("DocumentID is NULL");
+            }
+
+            List<GalraNo.Contract.ICS.Page> pages = new List<GalraNo.Contract.ICS.Page>();
+            try
+            {
+                using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+                {
+                    using (DBCommand dbCmd = dbClient.CreateDBCommand(" SELECT page_id, sequence_nbr, location, sub_location, file_name from page WHERE document_id = @documentId and delete_ind <> 'Y' order by sequence_nbr", new SmartParam("@documentId", docunmentId)))
+                    {
+                        using (IDataReader dtrdPage = dbCmd.ExecuteReader(CommandBehavior.Default))
+                        {
+                            while (dtrdPage.Read())
+                            {
+                                GalraNo.Contract.ICS.Page page = new GalraNo.Contract.ICS.Page();
+                                page.DocumentID = docunmentId;
+                                page.PageID = dtrdPage.IsDBNull(0) ? Guid.Empty : dtrdPage.GetGuid(0);
+                                page.SequenceNbr = dtrdPage.IsDBNull(1) ? 0 : dtrdPage.GetInt32(1);
+                                page.Location = dtrdPage.IsDBNull(2) ? "" : dtrdPage.GetString(2);
+                                page.SubLocation = dtrdPage.IsDBNull(3) ? "" : dtrdPage.GetString(3);
+                                page.FileName = dtrdPage.IsDBNull(4) ? "" : dtrdPage.GetString(4);
+                                pages.Add(page);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new DataException("Error getting pages from database.", ex);
+            }
+
+            return pages;
+        }
+
         public IEnumerable<ICSPatientDocument> GetPatientDocuments(Guid personID, IEnumerable<Guid> allowedDocTypesIDs)
         {
             ICSPatientDocument patientDocument;

@@ -155,7 +155,7 @@ namespace GalraNo.DataAccess.FileVault
 				{
 					// Build the query based on the arguments
 					string queryText = String.Empty;
-					queryText = String.Format("SELECT binarydata, binarydescription from {0} where {1} = param_file_id", tableName,
+					queryText = String.Format("SELECT binarydata, binarydescription from {0} where {1} = @param_file_id", tableName,
 											  tableIdColumn);
 					SmartParam param = null;
 

@@ -5,8 +5,12 @@ namespace GalraNo.Core
     /// <summary>
     /// Names the running process; database clients are opened on behalf of this instance.
     /// </summary>
-    public static class InstanceMgr
+    public sealed class InstanceMgr
     {
+        private InstanceMgr()
+        {
+        }
+
         private static readonly string processInstance = Process.GetCurrentProcess().ProcessName + ":" + Process.GetCurrentProcess().Id;
 
         public static string ProcessInstance

@@ -102,5 +102,16 @@ namespace GalraNo.iFX.Core
 
             return result;
         }
+
+        /// <summary>
+        /// Applies the change to each element of the sequence.
+        /// </summary>
+        public static void Update<T>(this IEnumerable<T> source, Action<T> update)
+        {
+            foreach (T item in source)
+            {
+                update(item);
+            }
+        }
     }
 }

@@ -17,7 +17,9 @@ namespace GalraNo.Data
             String = DbType.String,
             VarChar = DbType.AnsiString,
             Int = DbType.Int32,
-            GUIDType = DbType.Guid
+            GUIDType = DbType.Guid,
+            INTEGER = DbType.Int32,
+            VARCHAR = DbType.AnsiString
         }
 
         private readonly DbCommand command;

@@ -13,6 +13,14 @@ namespace GalraNo.Data
         private DbConnection connection;
         private DbTransaction transaction;
 
+        /// <summary>
+        /// A client of the main database that the settings name.
+        /// </summary>
+        public DatabaseClient(object instance)
+            : this(instance, GalraNo.iFX.Core.Settings.MainDbDriver, GalraNo.iFX.Core.Settings.MainDbConnectionString)
+        {
+        }
+
         public DatabaseClient(object instance, string driver, string connectionString)
         {
             Instance = instance;

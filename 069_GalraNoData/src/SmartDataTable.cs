@@ -20,11 +20,22 @@ namespace GalraNo.Data
         private readonly List<string> keys = new List<string>();
         private string baseTable;
 
+        private readonly List<SmartRow> added = new List<SmartRow>();
+
         public SmartDataTable(string sql, DatabaseClient client, params SmartParam[] parameters)
+            : this(sql, client, true, parameters)
+        {
+        }
+
+        /// <summary>
+        /// Reads the rows; a table not meant for update is read without the key information that
+        /// Update() needs.
+        /// </summary>
+        public SmartDataTable(string sql, DatabaseClient client, bool updatable, params SmartParam[] parameters)
         {
             this.client = client;
             using (DbCommand cmd = client.CreateCommand(sql, parameters))
-            using (DbDataReader reader = cmd.ExecuteReader(CommandBehavior.KeyInfo))
+            using (DbDataReader reader = cmd.ExecuteReader(updatable ? CommandBehavior.KeyInfo : CommandBehavior.Default))
             {
                 DataTable schema = reader.GetSchemaTable();
                 for (int i = 0; i < reader.FieldCount; i++)
@@ -77,8 +88,43 @@ namespace GalraNo.Data
             return index;
         }
 
+        /// <summary>
+        /// A new empty row with the table's columns; Add puts it in the table for Update to insert.
+        /// </summary>
+        public SmartRow NewRow()
+        {
+            var values = new object[columns.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = DBNull.Value;
+            }
+
+            return new SmartRow(this, values);
+        }
+
+        public void Add(SmartRow row)
+        {
+            rows.Add(row);
+            added.Add(row);
+        }
+
         public void Update()
         {
+            foreach (SmartRow row in added)
+            {
+                if (baseTable == null)
+                {
+                    throw new InvalidOperationException("The query names no table to insert into.");
+                }
+
+                var set = row.Changed.OrderBy(i => i).ToList();
+                string sql = "INSERT INTO " + baseTable + " (" + string.Join(", ", set.Select(i => columns[i])) + ") VALUES (" + string.Join(", ", set.Select(i => "@v" + i)) + ")";
+                client.ExecuteNonQuery(sql, set.Select(i => new SmartParam("@v" + i, row.Values[i])).ToArray());
+                row.Changed.Clear();
+            }
+
+            added.Clear();
+
             foreach (SmartRow row in rows.Where(r => r.Changed.Count > 0))
             {
                 if (baseTable == null || keys.Count == 0)

@@ -40,5 +40,37 @@ namespace GalraNo.Data
             get { return this[table.Ordinal(column)]; }
             set { this[table.Ordinal(column)] = value; }
         }
+
+        /// <summary>
+        /// The row's own values, set as they are (e.g. a byte array) without a SmartValue.
+        /// </summary>
+        public SmartRowValues InnerDataRow
+        {
+            get { return new SmartRowValues(this); }
+        }
+
+        /// <summary>
+        /// The values of a row by column name, unwrapped.
+        /// </summary>
+        public class SmartRowValues
+        {
+            private readonly SmartRow row;
+
+            internal SmartRowValues(SmartRow row)
+            {
+                this.row = row;
+            }
+
+            public object this[string column]
+            {
+                get { return row.values[row.table.Ordinal(column)]; }
+                set
+                {
+                    int index = row.table.Ordinal(column);
+                    row.values[index] = value ?? DBNull.Value;
+                    row.Changed.Add(index);
+                }
+            }
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace GalraNo.iFX.Server.Core
 {
@@ -9,7 +11,23 @@ namespace GalraNo.iFX.Server.Core
     public class InProcService<TService, TContract> : IDisposable
         where TService : TContract, new()
     {
-        private readonly TService service = new TService();
+        private readonly TService service;
+
+        /// <summary>
+        /// Makes the service; a failure of its constructor comes out as itself.
+        /// </summary>
+        public InProcService()
+        {
+            try
+            {
+                service = new TService();
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
 
         public TContract Proxy
         {

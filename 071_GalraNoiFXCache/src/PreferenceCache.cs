@@ -12,6 +12,12 @@ namespace GalraNo.iFX.Cache
         DiagnosisDefaultCodeLibId
     }
 
+    public enum SystemInformationKey
+    {
+        DoEnableDbStorage,
+        BlobStorageInd
+    }
+
     public enum PracticeDefaultsKey
     {
         SchedulerTimeRangeStart,
@@ -21,7 +27,7 @@ namespace GalraNo.iFX.Cache
     /// <summary>
     /// The preference groups, each read from its table on first use, one group a practice: the
     /// practice preferences from practice_preferences, the practice defaults from
-    /// practice_defaults.
+    /// practice_defaults; and the one group of the system's settings from system_preferences.
     /// </summary>
     public static class PreferenceCache
     {
@@ -42,6 +48,11 @@ namespace GalraNo.iFX.Cache
             public static IEnumerable<PracticeDefaultsPreference> PracticeDefaults
             {
                 get { return Load("practice_defaults").Select(g => new PracticeDefaultsPreference(g.Key, g.Value)); }
+            }
+
+            public static IEnumerable<SystemPreference> System
+            {
+                get { return new[] { new SystemPreference(ListCache.Load("SELECT item_name, item_value FROM system_preferences", r => new { Name = r["item_name"].GetString(), Value = r["item_value"].GetString() }).ToDictionary(p => p.Name, p => p.Value)) }; }
             }
         }
     }
@@ -80,6 +91,14 @@ namespace GalraNo.iFX.Cache
     {
         public PracticeDefaultsPreference(string practiceId, IDictionary<string, string> values)
             : base(practiceId, values)
+        {
+        }
+    }
+
+    public class SystemPreference : PracticePreferenceGroup<SystemInformationKey>
+    {
+        public SystemPreference(IDictionary<string, string> values)
+            : base(null, values)
         {
         }
     }

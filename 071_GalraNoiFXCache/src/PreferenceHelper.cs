@@ -22,7 +22,10 @@ namespace GalraNo.iFX.Cache
         CreateTimestamp,
         GestationalAge,
         VitalsProvidedTime,
-        VitalsPatientInterpretation
+        VitalsPatientInterpretation,
+        BinaryDirectory,
+        PracticeBinaryDirectory,
+        MainDbConnectionString
     }
 
     /// <summary>

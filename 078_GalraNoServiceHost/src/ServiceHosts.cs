@@ -7,6 +7,7 @@ using GalraNo.Contract.Mobile.MedicationMaster;
 using GalraNo.Contract.Mobile.PersonLookup;
 using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.ClinicalTasking;
+using GalraNo.Contract.Mobile.ElectronicContentLib;
 using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
@@ -21,6 +22,7 @@ using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.ClinicalTasking;
+using GalraNo.Manager.Mobile.ElectronicContentLib;
 using GalraNo.Manager.Mobile.ProviderDashboard;
 using GalraNo.Manager.Mobile.UserSecurity;
 using GalraNo.Manager.Mobile.UserSettings;
@@ -46,6 +48,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
             new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
+            new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },

@@ -57,6 +57,15 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public GalraNo.Contract.VitalSigns.VitalSigns LatestVitalSigns { get; set; }
+
+        [DataMember]
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.EHRPatientDocument> EhrDocuments { get; set; }
+
+        [DataMember]
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.EHRPatientImage> EhrImages { get; set; }
+
+        [DataMember]
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.ICSPatientDocument> IcsDocuments { get; set; }
     }
 
     /// <summary>

@@ -1,9 +1,10 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace GalraNo.Contract.ICS
 {
     // The document-imaging records that the ICS services pass; no file reads or sets a member of
-    // them, so they carry only what a newer sender adds.
+    // them but the page's, so the others carry only what a newer sender adds.
 
     [DataContract(Namespace = "GalraNo.Contract.ICS")]
     public class Batch : IExtensibleDataObject
@@ -29,9 +30,30 @@ namespace GalraNo.Contract.ICS
         public ExtensionDataObject ExtensionData { get; set; }
     }
 
+    /// <summary>
+    /// A page of a scanned document: its place in the document and its file.
+    /// </summary>
     [DataContract(Namespace = "GalraNo.Contract.ICS")]
     public class Page : IExtensibleDataObject
     {
         public ExtensionDataObject ExtensionData { get; set; }
+
+        [DataMember]
+        public Guid PageID { get; set; }
+
+        [DataMember]
+        public Guid DocumentID { get; set; }
+
+        [DataMember]
+        public int SequenceNbr { get; set; }
+
+        [DataMember]
+        public string Location { get; set; }
+
+        [DataMember]
+        public string SubLocation { get; set; }
+
+        [DataMember]
+        public string FileName { get; set; }
     }
 }

@@ -1,6 +1,10 @@
+using System;
 using System.ServiceModel;
+using GalraNo.Core;
+using GalraNo.Data;
 using GalraNo.DataAccess.PersonLookup;
 using GalraNo.iFX.Cache;
+using GalraNo.iFX.Core;
 using GalraNo.iFX.Server.Core;
 
 namespace GalraNo.DataAccess.PersonAccessibility
@@ -10,6 +14,9 @@ namespace GalraNo.DataAccess.PersonAccessibility
     {
         [OperationContract]
         AccessRules Get(FilterCriteria criteria);
+
+        [OperationContract]
+        bool IsEnterpriseChart(string enterpriseId, Guid personId);
     }
 
     /// <summary>
@@ -30,6 +37,19 @@ namespace GalraNo.DataAccess.PersonAccessibility
                 MaxPrivacyLevel = criteria.HasSecureLookupPermission ? (int?)null : criteria.PrivacyLevel,
                 SharedOnly = (share == PatientShareType.Usual || share == PatientShareType.ExcludeSensitive) && !criteria.HasAdd2InclusionPermission
             };
+        }
+
+        /// <summary>
+        /// A person registered as a patient in more than one practice of the enterprise has one
+        /// chart across the enterprise.
+        /// </summary>
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public bool IsEnterpriseChart(string enterpriseId, Guid personId)
+        {
+            using (var db = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+            {
+                return Convert.ToInt32(db.ExecuteScalar("SELECT COUNT(DISTINCT practice_id) FROM patient WHERE enterprise_id = @enterpriseId AND person_id = @personId", new SmartParam("@enterpriseId", enterpriseId), new SmartParam("@personId", personId))) > 1;
+            }
         }
     }
 }

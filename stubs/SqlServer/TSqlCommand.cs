@@ -1,7 +1,9 @@
 // Stand-in for a SQL Server command: rewrites the T-SQL constructs that the project's SQL uses
 // into SQLite's dialect, then runs the statement on SQLite.
+using System;
 using System.Data;
 using System.Data.Common;
+using System.IO;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -15,6 +17,7 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex InformationSchemaColumns = new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase);
         private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex ProcedureCall = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(?:dbo\.)?(\w+)\s*;?\s*$", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
         private DbConnection connection;
 
@@ -118,7 +121,7 @@ namespace GalraNo.Stubs.SqlServer
         /// </summary>
         public override void Prepare()
         {
-            inner.CommandText = Rewrite(CommandText);
+            inner.CommandText = Rewrite(Procedure(CommandText) ?? CommandText);
             foreach (SqliteParameter parameter in inner.Parameters)
             {
                 if (!parameter.ParameterName.StartsWith("@"))
@@ -126,6 +129,23 @@ namespace GalraNo.Stubs.SqlServer
                     parameter.ParameterName = "@" + parameter.ParameterName;
                 }
             }
+        }
+
+        /// <summary>
+        /// The body of the stored procedure that the command calls (db/procedures/name.sql beside
+        /// the program), by CommandType.StoredProcedure, EXEC name or a batch that is only the
+        /// name; null when it calls none. The body reads the command's parameters.
+        /// </summary>
+        private string Procedure(string text)
+        {
+            Match call = ProcedureCall.Match(text);
+            if (!call.Success)
+            {
+                return null;
+            }
+
+            string body = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", call.Groups[1].Value + ".sql");
+            return CommandType == CommandType.StoredProcedure || File.Exists(body) ? File.ReadAllText(body) : null;
         }
 
         protected override DbParameter CreateDbParameter()

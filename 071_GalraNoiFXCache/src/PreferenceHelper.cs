@@ -34,7 +34,10 @@ namespace GalraNo.iFX.Cache
         DURDuplMedReasonRequired,
         DurContraIndicationsDirectLevelDefault,
         DurContraIndicationsRelatedLevelDefault,
-        DURGeriatricAge
+        DURGeriatricAge,
+        BinaryDirectory,
+        PracticeBinaryDirectory,
+        MainDbConnectionString
     }
 
     /// <summary>

@@ -59,13 +59,13 @@ namespace GalraNo.Contract.ClinicalChart
         public GalraNo.Contract.VitalSigns.VitalSigns LatestVitalSigns { get; set; }
 
         [DataMember]
-        public GalraNo.Contract.ElectronicContentLib.EHRPatientDocument[] EhrDocuments { get; set; }
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.EHRPatientDocument> EhrDocuments { get; set; }
 
         [DataMember]
-        public GalraNo.Contract.ElectronicContentLib.EHRPatientImage[] EhrImages { get; set; }
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.EHRPatientImage> EhrImages { get; set; }
 
         [DataMember]
-        public GalraNo.Contract.ElectronicContentLib.ICSPatientDocument[] IcsDocuments { get; set; }
+        public IEnumerable<GalraNo.Contract.ElectronicContentLib.ICSPatientDocument> IcsDocuments { get; set; }
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for a SQL Server command: rewrites the T-SQL constructs that the project's SQL uses
 // into SQLite's dialect, then runs the statement on SQLite. A stored procedure (CommandType
-// StoredProcedure, or EXEC name) runs its body from db/procedures/<name>.sql.
+// StoredProcedure, EXEC name, or a batch that is only the name) runs its body from
+// db/procedures/<name>.sql.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -18,7 +19,7 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex InformationSchemaColumns = new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase);
         private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
-        private static readonly Regex Exec = new Regex(@"^\s*EXEC(UTE)?\s+([\w.]+)", RegexOptions.IgnoreCase);
+        private static readonly Regex ProcedureCall = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(?:dbo\.)?(\w+)\s*;?\s*$", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
         private readonly TSqlParameterCollection parameters = new TSqlParameterCollection();
         private DbConnection connection;
@@ -152,8 +153,7 @@ namespace GalraNo.Stubs.SqlServer
         /// </summary>
         public override void Prepare()
         {
-            string procedure = Procedure();
-            inner.CommandText = procedure == null ? Rewrite(CommandText) : File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", procedure + ".sql"));
+            inner.CommandText = Rewrite(Procedure() ?? CommandText);
             inner.Parameters.Clear();
             foreach (TSqlParameter parameter in parameters)
             {
@@ -168,17 +168,20 @@ namespace GalraNo.Stubs.SqlServer
         }
 
         /// <summary>
-        /// The name of the stored procedure the command runs; null for a plain statement.
+        /// The body of the stored procedure that the command calls (db/procedures/name.sql beside
+        /// the program), by CommandType.StoredProcedure, EXEC name or a batch that is only the
+        /// name; null when it calls none. The body reads the command's parameters.
         /// </summary>
         private string Procedure()
         {
-            if (CommandType == CommandType.StoredProcedure)
+            Match call = ProcedureCall.Match(CommandText);
+            if (!call.Success)
             {
-                return CommandText.Trim();
+                return null;
             }
 
-            Match exec = Exec.Match(CommandText);
-            return exec.Success ? exec.Groups[2].Value : null;
+            string body = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", call.Groups[1].Value + ".sql");
+            return CommandType == CommandType.StoredProcedure || File.Exists(body) ? File.ReadAllText(body) : null;
         }
 
         protected override DbParameter CreateDbParameter()

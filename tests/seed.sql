@@ -18,9 +18,9 @@ INSERT INTO security_group_perms VALUES (1, 2, ''), (1, 3, ''), (1, 4, ''), (1, 
 INSERT INTO security_group_perms VALUES (1, 11, hex(zeroblob(34)) || '1');
 INSERT INTO security_group_perms VALUES (2, 1, '01');
 INSERT INTO security_group_perms VALUES (2, 2, '8');
-INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000001', 'Main Street', 'N');
-INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000002', 'Annex', 'N');
-INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000003', 'Closed Wing', 'Y');
+INSERT INTO location_mstr (location_id, location_name, delete_ind) VALUES ('11111111-0000-0000-0000-000000000001', 'Main Street', 'N');
+INSERT INTO location_mstr (location_id, location_name, delete_ind) VALUES ('11111111-0000-0000-0000-000000000002', 'Annex', 'N');
+INSERT INTO location_mstr (location_id, location_name, delete_ind) VALUES ('11111111-0000-0000-0000-000000000003', 'Closed Wing', 'Y');
 INSERT INTO practice_location_xref VALUES ('0001', '11111111-0000-0000-0000-000000000002');
 INSERT INTO provider_mstr VALUES ('22222222-0000-0000-0000-000000000001', 'Ann', 'Lee', '', 'MD', 'Lee, Ann MD', 'N');
 INSERT INTO provider_mstr VALUES ('22222222-0000-0000-0000-000000000002', 'Bob', 'Ames', 'K', 'DO', 'Ames, Bob DO', 'N');
@@ -133,8 +133,8 @@ INSERT INTO provider_order VALUES ('cccccccc-0000-0000-0000-000000000003', 'bbbb
 -- GCN 5001: 7000 mg every 2 weeks, 500 mg a day.
 INSERT INTO dosage_order VALUES (9003, 5001, 'N', 'standard', '', 2, 'Take', '', 'oral', '1', '', 'capsule', '', 7000, 0, 'mg', '', 1, 0, 2, 0, 'week', '', 4, 0, 'week', '', '');
 -- Chart sections of John Smith: an encounter in each practice of enterprise 00001
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
-INSERT INTO patient_encounter VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Lab letter', 'letter.msg', 'vault', 'mail');
 INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'Reminder', 'reminder.msg', 'vault', 'mail');
 INSERT INTO patient_reports VALUES ('e2e2e2e2-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Discharge summary');
@@ -153,3 +153,40 @@ INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000001', 'vital_sig
 INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000002', 'progress_note', 'Progress Note', 'medical_records', 2, NULL);
 INSERT INTO template_audit VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', NULL, 'e6e6e6e6-0000-0000-0000-000000000001', 'medical_records');
 INSERT INTO template_audit VALUES ('00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', NULL, 'e6e6e6e6-0000-0000-0000-000000000002', 'medical_records');
+-- Procedures and charges: practice 0001's service item library 7a..01 (also its category search
+-- library and its linked procedure library), places of service, service items, a group, categories
+-- and a fee exception for payer 7c..01 at the Annex
+INSERT INTO practice_preferences VALUES ('0001', 'SimLibId', '7a000000-0000-0000-0000-000000000001');
+INSERT INTO practice_preferences VALUES ('0001', 'service_item_category_ind', '7a000000-0000-0000-0000-000000000001');
+INSERT INTO practice_preferences VALUES ('0001', 'LinkedProcedureServiceItemLibId', '7a000000-0000-0000-0000-000000000001');
+INSERT INTO practice_preferences VALUES ('0001', 'LinkedProblemServiceItemLibId', '44444444-0000-0000-0000-000000000001');
+INSERT INTO practice_preferences VALUES ('0001', 'EncounterDerivesPos', 'Y');
+UPDATE location_mstr SET place_of_service = '11' WHERE location_id = '11111111-0000-0000-0000-000000000001';
+UPDATE location_mstr SET place_of_service = '22' WHERE location_id = '11111111-0000-0000-0000-000000000002';
+INSERT INTO code_tables VALUES ('place_serv', '11', 'Office', 'N', 'N');
+INSERT INTO code_tables VALUES ('place_serv', '22', 'Outpatient hospital', 'N', 'Y');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '99213', 'Office visit est. moderate', '99213', '11', 120, 80, 1, NULL, NULL, NULL, '20000101', '20991231', 'N');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '99214', 'Office visit est. high', '99214', NULL, 150, 100, 1, NULL, NULL, '7e000000-0000-0000-0000-000000000001', '20000101', '20991231', 'N');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '90471', 'Immunization admin', '90471', '11', 25, 20, 1, NULL, NULL, NULL, '20000101', '20991231', 'N');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '90658', 'Flu vaccine', '90658', '11', 30, 30, 1, NULL, NULL, NULL, '20000101', '20991231', 'N');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '99203', 'Office visit new (retired)', '99203', '11', 90, 60, 1, NULL, NULL, NULL, '20000101', '20191231', 'N');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000001', '99205', 'Office visit new (deleted)', '99205', '11', 90, 60, 1, NULL, NULL, NULL, '20000101', '20991231', 'Y');
+INSERT INTO service_item_mstr VALUES ('7a000000-0000-0000-0000-000000000002', '99215', 'Office visit (other library)', '99215', '11', 200, 150, 1, NULL, NULL, NULL, '20000101', '20991231', 'N');
+INSERT INTO sim_groups VALUES ('7a000000-0000-0000-0000-000000000001', 'FLUSHOT', 'Flu shot with administration', 'N');
+INSERT INTO sim_group_members VALUES ('7a000000-0000-0000-0000-000000000001', 'FLUSHOT', '90658', 1, 1);
+INSERT INTO sim_group_members VALUES ('7a000000-0000-0000-0000-000000000001', 'FLUSHOT', '90471', 2, 2);
+INSERT INTO svc_category_mstr VALUES ('7b000000-0000-0000-0000-000000000001', 'Visits', 'N');
+INSERT INTO svc_category_mstr VALUES ('7b000000-0000-0000-0000-000000000002', 'Vaccines', 'N');
+INSERT INTO svc_category_mstr VALUES ('7b000000-0000-0000-0000-000000000003', 'Retired', 'Y');
+INSERT INTO provider_svc_category_mstr VALUES ('22222222-0000-0000-0000-000000000001', '7b000000-0000-0000-0000-000000000001');
+INSERT INTO provider_svc_category_mstr VALUES ('22222222-0000-0000-0000-000000000001', '7b000000-0000-0000-0000-000000000002');
+INSERT INTO provider_svc_category_mstr VALUES ('22222222-0000-0000-0000-000000000001', '7b000000-0000-0000-0000-000000000003');
+INSERT INTO svc_xref_mstr VALUES ('7b000000-0000-0000-0000-000000000001', '99213');
+INSERT INTO svc_xref_mstr VALUES ('7b000000-0000-0000-0000-000000000001', '99214');
+INSERT INTO svc_xref_mstr VALUES ('7b000000-0000-0000-0000-000000000002', '90658');
+INSERT INTO svc_xref_mstr VALUES ('7b000000-0000-0000-0000-000000000002', '90471');
+INSERT INTO sim_exception VALUES ('7a000000-0000-0000-0000-000000000001', '7d000000-0000-0000-0000-000000000001', 'N');
+INSERT INTO sim_exception_detail VALUES ('7e000000-0000-0000-0000-000000000001', '7d000000-0000-0000-0000-000000000001', '7a000000-0000-0000-0000-000000000001', 140, NULL, '22', '25', NULL);
+INSERT INTO provider_practice_payers VALUES ('0001', '22222222-0000-0000-0000-000000000001', '7c000000-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000002', '7d000000-0000-0000-0000-000000000001', NULL, 'N', 'N', '2000-01-01', '2099-12-31');
+-- A pending charge whose id a test's procedure takes, so that adding its charge fails
+INSERT INTO pending_charges VALUES ('7f000000-0000-0000-0000-000000000001', '0001', 'eeeeeeee-0000-0000-0000-000000000001', 7, '2026-01-01 00:00:00', 7, '2026-01-01 00:00:00');

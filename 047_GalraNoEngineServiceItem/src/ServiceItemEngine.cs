@@ -39,8 +39,9 @@ namespace GalraNo.Engine.ServiceItem
                 var simgroup = new List<SimGroupMember>(this.GetSimGroup(procedure));
                 foreach (var group in simgroup)
                 {
-                    // SetupSim does not use the group member's data, so every member row repeats
-                    // the same lookups and pricing for the procedure's ServiceItemId.
+                    // SetupSim looks up and prices the procedure's ServiceItemId, so it is set to
+                    // the member's item first.
+                    procedure.ServiceItemId = group.ServiceItemId;
                     var smg = this.SetupSim(procedure);
                     smg.DefQuantity = group.Quantity;
                     smg.SimGroupMember = true;
@@ -202,7 +203,7 @@ namespace GalraNo.Engine.ServiceItem
                     // match this location and payer.
                     if (client.Proxy.SimGroupLocationPayerExists(procedure.ServiceItemLibId, procedure.ServiceItemId))
                     {
-                        simGroup = client.Proxy.GetSimGroupLocationPayer(procedure.ServiceItemLibId, procedure.ServiceItemId, procedure.LocationId, procedure.PayerId);
+                        simGroup = client.Proxy.GetSimGroupLocationPayer(procedure.ServiceItemLibId, procedure.ServiceItemId, procedure.PayerId, procedure.LocationId);
                     }
                     else
                     {
@@ -454,7 +455,7 @@ namespace GalraNo.Engine.ServiceItem
                         sim.PlaceOfService = procedure.PlaceOfService;
                     }
 
-                    if (!string.IsNullOrEmpty(sim.PlaceOfService))
+                    if (string.IsNullOrEmpty(sim.PlaceOfService))
                     {
                         sim.PlaceOfService = this.GetLocationMstrPos(procedure.LocationId);
                     }

@@ -10,7 +10,7 @@ namespace GalraNo.Manager.Mobile.ProcedureMaster
     using GalraNo.iFX.Contract.Data;
     using GalraNo.iFX.Server.Core;
 
-    public class ProcedureMasterManager : ServiceBase
+    public class ProcedureMasterManager : ServiceBase, IProcedureMasterManager
     {
         /// <summary>
         /// Disposes this instance.

@@ -50,6 +50,14 @@ namespace GalraNo.Data
             return string.IsNullOrEmpty(text) ? '\0' : text[0];
         }
 
+        /// <summary>
+        /// The id as text; a null value gives null.
+        /// </summary>
+        public string GetGuid()
+        {
+            return GetString();
+        }
+
         public Guid GetSysGuid()
         {
             return Value is Guid ? (Guid)Value : new Guid(GetString());
@@ -131,6 +139,14 @@ namespace GalraNo.Data
         public double GetDoubleSafe()
         {
             return Value == null ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Gives 0 for a null value.
+        /// </summary>
+        public decimal GetDecimalSafe()
+        {
+            return Value == null ? 0 : Convert.ToDecimal(Value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -9,7 +9,12 @@ namespace GalraNo.iFX.Cache
         PatientShare,
         CanSelectUserSpecificScheduleView,
         AppointmentBook_ResourcesActive,
-        DiagnosisDefaultCodeLibId
+        DiagnosisDefaultCodeLibId,
+        service_item_category_ind,
+        SimLibId,
+        EncounterDerivesPos,
+        LinkedProcedureServiceItemLibId,
+        LinkedProblemServiceItemLibId
     }
 
     public enum PracticeDefaultsKey

@@ -10,16 +10,20 @@ using GalraNo.Contract.Mobile.ClinicalTasking;
 using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
+using GalraNo.Contract.ProcedureMaster;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
+using GalraNo.Engine.ProcedureCharge;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
+using GalraNo.Engine.ServiceItem;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
+using GalraNo.Manager.Mobile.ProcedureMaster;
 using GalraNo.Manager.Mobile.ClinicalTasking;
 using GalraNo.Manager.Mobile.ProviderDashboard;
 using GalraNo.Manager.Mobile.UserSecurity;
@@ -46,6 +50,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
             new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
+            new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
@@ -65,6 +70,9 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientReportDataAccess), typeof(IPatientReportGet) },
             new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
             new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
+            new[] { typeof(ServiceItemEngine), typeof(IServiceItemEngine) },
+            new[] { typeof(ProcedureChargeEngine), typeof(IProcedureChargeEngine) },
+            new[] { typeof(PatientProcedureDataAccess), typeof(IPatientProcedureGet) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

@@ -97,6 +97,11 @@ public class ProceduresTests
         Sim[] sims = Sims(session, new PatientProcedure { ServiceItemId = "FLUSHOT", ProviderId = Lee }, encounter);
         Assert.Equal(new[] { "90658 1 30", "90471 2 25" }, sims.Select(s => s.ServiceItemId + " " + s.DefQuantity + " " + s.Price.ToString("0")));
         Assert.True(sims.All(s => s.SimGroupMember));
+
+        // A group with payer and location rows has the members of the rows that match.
+        Sim forPayer = Sims(session, new PatientProcedure { ServiceItemId = "VISITPAY", ProviderId = Lee, PayerId = Payer }, encounter).Single();
+        Assert.Equal("99213", forPayer.ServiceItemId);
+        Assert.True(forPayer.SimGroupMember);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ CREATE TABLE security_group_perms (group_id int, seq_no int, info varchar(255));
 -- Organisation
 CREATE TABLE enterprise (enterprise_id char(5) PRIMARY KEY, enterprise_name varchar(40), delete_ind char(1));
 CREATE TABLE practice (practice_id char(4) PRIMARY KEY, enterprise_id char(5), practice_name varchar(40), delete_ind char(1));
-CREATE TABLE location_mstr (location_id uniqueidentifier PRIMARY KEY, location_name varchar(40), delete_ind char(1));
+CREATE TABLE location_mstr (location_id uniqueidentifier PRIMARY KEY, location_name varchar(40), delete_ind char(1), place_of_service varchar(10));
 CREATE TABLE practice_location_xref (practice_id char(4), location_id uniqueidentifier);
 CREATE TABLE provider_mstr (provider_id uniqueidentifier PRIMARY KEY, first_name varchar(30), last_name varchar(30), middle_name varchar(30), degree varchar(10), description varchar(80), delete_ind char(1));
 CREATE TABLE provider_practice_mstr (provider_id uniqueidentifier, enterprise_id char(5), practice_id char(4), attending_ind char(1), delete_ind char(1));
@@ -89,7 +89,7 @@ CREATE TABLE lab_results_obx (unique_obr_num uniqueidentifier, obs_id varchar(20
 -- Allergies and problem list
 CREATE TABLE allergy_mstr (allergy_id varchar(20), allergy_type_id int, description varchar(80));
 CREATE TABLE allergy_rxns_mstr (id int PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
-CREATE TABLE code_tables (code_type varchar(30), code varchar(10), description varchar(80), delete_ind char(1));
+CREATE TABLE code_tables (code_type varchar(30), code varchar(10), description varchar(80), delete_ind char(1), attribute1 varchar(10));
 CREATE TABLE patient_allergy (uniq_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, allergy_id varchar(20), allergy_type varchar(10), allergy_type_id int, date_onset char(8), date_resolved char(8), allergy_comment varchar(255), location_id uniqueidentifier, provider_id uniqueidentifier, rxn_desc varchar(255), source_product_id varchar(20), created_by varchar(20), create_timestamp datetime, create_timestamp_tz int, modified_by varchar(20), modify_timestamp datetime, modify_timestamp_tz int, severity_code varchar(10), intolerance_ind varchar(1), causative_agent varchar(80), audit_id uniqueidentifier, row_timestamp datetime);
 CREATE TABLE dur_audit (audit_id uniqueidentifier, uniq_id uniqueidentifier PRIMARY KEY, created_by int, modified_by int, event_type_id int, event_data varchar(36), event_text varchar(255), dur_source int, dur_action int, causative_agent varchar(80), override_text varchar(255), create_timestamp datetime DEFAULT CURRENT_TIMESTAMP, create_timestamp_tz int, modify_timestamp_tz int);
 CREATE TABLE diagnosis_status_mstr (status_id uniqueidentifier PRIMARY KEY, description varchar(80), note varchar(255), delete_ind char(1));
@@ -145,3 +145,18 @@ CREATE TABLE binarydataaudio (binaryid uniqueidentifier PRIMARY KEY, binarydescr
 CREATE TABLE binarydatanote (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
 CREATE TABLE binarydataemail (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
 CREATE TABLE binarydataequip (binaryid uniqueidentifier PRIMARY KEY, binarydescription varchar(80), binarydata blob);
+-- Procedures and charges: the service item master (eff_date and exp_date hold yyyyMMdd text), its
+-- groups, categories and fee exceptions, the provider's payers, the patient's procedures and the
+-- pending charges
+CREATE TABLE service_item_mstr (service_item_lib_id uniqueidentifier, service_item_id varchar(30), description varchar(80), cpt4_code_id varchar(20), place_of_service varchar(10), current_price decimal(10,2), current_price_facility decimal(10,2), def_quantity int, modifier_1 varchar(10), modifier_2 varchar(10), sim_exception_detail_id uniqueidentifier, eff_date char(8), exp_date char(8), delete_ind char(1));
+CREATE TABLE sim_groups (service_item_lib_id uniqueidentifier, service_item_group_name varchar(30), description varchar(80), delete_ind char(1));
+CREATE TABLE sim_group_members (service_item_lib_id uniqueidentifier, service_item_group_name varchar(30), service_item_id varchar(30), quantity int, seq_nbr int);
+CREATE TABLE sim_group_location_payer (service_item_lib_id uniqueidentifier, service_item_group_name varchar(30), payer_id uniqueidentifier, location_id uniqueidentifier, all_payer_ind char(1), all_loc_ind char(1));
+CREATE TABLE svc_category_mstr (svc_category_id uniqueidentifier PRIMARY KEY, description varchar(80), delete_ind char(1));
+CREATE TABLE provider_svc_category_mstr (provider_id uniqueidentifier, svc_category_id uniqueidentifier);
+CREATE TABLE svc_xref_mstr (svc_category_id uniqueidentifier, service_item_id varchar(30));
+CREATE TABLE sim_exception (service_item_lib_id uniqueidentifier, sim_exception_id uniqueidentifier, delete_ind char(1));
+CREATE TABLE sim_exception_detail (sim_exception_detail_id uniqueidentifier, sim_exception_id uniqueidentifier, service_item_lib_id uniqueidentifier, amt decimal(10,2), fac_amt decimal(10,2), place_of_service varchar(10), modifier_1 varchar(10), modifier_2 varchar(10));
+CREATE TABLE provider_practice_payers (practice_id char(4), provider_id uniqueidentifier, payer_id uniqueidentifier, location_id uniqueidentifier, sim_exception_id uniqueidentifier, contract_exception_id uniqueidentifier, default_payer_ind char(1), default_location_ind char(1), eff_date datetime, exp_date datetime);
+CREATE TABLE patient_procedure (uniq_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, enc_timestamp datetime, provider_id uniqueidentifier, location_id uniqueidentifier, payer_id uniqueidentifier, place_of_service varchar(10), service_date char(8), service_item_lib_id uniqueidentifier, service_item_id varchar(30), service_item_desc varchar(80), cpt4_code_id varchar(20), modifier_1 varchar(10), modifier_2 varchar(10), units int, amount decimal(10,2), suppress_billing_ind char(1), delete_ind char(1), source_product_id varchar(20), created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime, diagnosis_code_id_1 varchar(20), diagnosis_code_id_2 varchar(20), diagnosis_code_id_3 varchar(20), diagnosis_code_id_4 varchar(20), diagnosis_code_id_5 varchar(20), diagnosis_code_id_6 varchar(20), diagnosis_code_id_7 varchar(20), diagnosis_code_id_8 varchar(20), diagnosis_code_lib_id_1 uniqueidentifier, diagnosis_code_lib_id_2 uniqueidentifier, diagnosis_code_lib_id_3 uniqueidentifier, diagnosis_code_lib_id_4 uniqueidentifier, diagnosis_code_lib_id_5 uniqueidentifier, diagnosis_code_lib_id_6 uniqueidentifier, diagnosis_code_lib_id_7 uniqueidentifier, diagnosis_code_lib_id_8 uniqueidentifier);
+CREATE TABLE pending_charges (uniq_id uniqueidentifier PRIMARY KEY, practice_id char(4), enc_id uniqueidentifier, created_by int, create_timestamp datetime, modified_by int, modify_timestamp datetime);

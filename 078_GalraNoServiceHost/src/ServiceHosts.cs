@@ -12,18 +12,22 @@ using GalraNo.Contract.Mobile.ElectronicContentLib;
 using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
+using GalraNo.Contract.ProcedureMaster;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
 using GalraNo.Engine.DrugUtilizationReview;
+using GalraNo.Engine.ProcedureCharge;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
+using GalraNo.Engine.ServiceItem;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
+using GalraNo.Manager.Mobile.ProcedureMaster;
 using GalraNo.Manager.Mobile.ClinicalTasking;
 using GalraNo.Manager.Mobile.ElectronicContentLib;
 using GalraNo.Manager.Mobile.ProviderDashboard;
@@ -53,6 +57,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
+            new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
             new[] { typeof(ResourcesDataAccess), typeof(IResourcesDataAccess) },
@@ -73,6 +78,9 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
             new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
             new[] { typeof(DrugUtilizationReviewEngine), typeof(IDrugUtilizationReviewEngine) },
+            new[] { typeof(ServiceItemEngine), typeof(IServiceItemEngine) },
+            new[] { typeof(ProcedureChargeEngine), typeof(IProcedureChargeEngine) },
+            new[] { typeof(PatientProcedureDataAccess), typeof(IPatientProcedureGet) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();
@@ -129,7 +137,8 @@ namespace GalraNo.ServiceHost
         /// </summary>
         public static BasicHttpBinding Binding()
         {
-            return new BasicHttpBinding { MaxReceivedMessageSize = 64 * 1024 * 1024 };
+            // A first call waits while Mono's dispatchers of every host come up.
+            return new BasicHttpBinding { MaxReceivedMessageSize = 64 * 1024 * 1024, SendTimeout = TimeSpan.FromMinutes(5) };
         }
 
         public void Dispose()

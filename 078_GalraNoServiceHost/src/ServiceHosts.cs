@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.ClinicalChart;
@@ -124,6 +125,7 @@ namespace GalraNo.ServiceHost
                 var address = new Uri(baseAddress, service[0].Name);
                 var host = new System.ServiceModel.ServiceHost(service[0], address);
                 host.AddServiceEndpoint(service[1], Binding(), string.Empty);
+                host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
                 host.Open();
                 hosts.Add(host);
                 Addresses.Add(address);

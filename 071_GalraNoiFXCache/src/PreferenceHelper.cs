@@ -22,7 +22,8 @@ namespace GalraNo.iFX.Cache
         CreateTimestamp,
         GestationalAge,
         VitalsProvidedTime,
-        VitalsPatientInterpretation
+        VitalsPatientInterpretation,
+        MedShowCurrentOrMostRecentlyStoppedMedicationsOnly
     }
 
     /// <summary>

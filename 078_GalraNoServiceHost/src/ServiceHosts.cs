@@ -48,6 +48,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ClinicalTaskingManager), typeof(IClinicalTaskingManager) },
             new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
+            new[] { typeof(ClinicalChartManager), typeof(IClinicalChartManager) },
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },

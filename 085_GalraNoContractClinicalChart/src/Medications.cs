@@ -14,6 +14,54 @@ namespace GalraNo.Contract.ClinicalChart
         {
         }
 
+        /// <summary>
+        /// A copy of another medication; the sig and the note are shared with it, not copied.
+        /// </summary>
+        public PatientMedication(PatientMedication other)
+        {
+            UniqueId = other.UniqueId;
+            EnterpriseId = other.EnterpriseId;
+            PracticeId = other.PracticeId;
+            PersonId = other.PersonId;
+            EncounterId = other.EncounterId;
+            ProviderId = other.ProviderId;
+            LocationId = other.LocationId;
+            MedicationName = other.MedicationName;
+            BrandName = other.BrandName;
+            GenericName = other.GenericName;
+            GenericIndicator = other.GenericIndicator;
+            IsGenericAllowed = other.IsGenericAllowed;
+            IsGenericSelected = other.IsGenericSelected;
+            MedIdFromPatientMedication = other.MedIdFromPatientMedication;
+            GCN_SeqNo = other.GCN_SeqNo;
+            HICLSeqNo = other.HICLSeqNo;
+            NDC_ID = other.NDC_ID;
+            POEOStrId = other.POEOStrId;
+            CustomDosageId = other.CustomDosageId;
+            CustomSig = other.CustomSig;
+            SigDescription = other.SigDescription;
+            RxSpecialInstruction = other.RxSpecialInstruction;
+            RXQuantity = other.RXQuantity;
+            RXRefills = other.RXRefills;
+            OrgRefills = other.OrgRefills;
+            RefillsLeft = other.RefillsLeft;
+            DiagnosisCode = other.DiagnosisCode;
+            StartDate = other.StartDate;
+            StopDate = other.StopDate;
+            ExpirationDate = other.ExpirationDate;
+            CreatedWhen = other.CreatedWhen;
+            DispenseAsWritten = other.DispenseAsWritten;
+            IsPrescribedElse = other.IsPrescribedElse;
+            IsSample = other.IsSample;
+            PRNIndicator = other.PRNIndicator;
+            PriorAuthorizationIndicator = other.PriorAuthorizationIndicator;
+            PriorAuthorizationDate = other.PriorAuthorizationDate;
+            LastAuditType = other.LastAuditType;
+            RenewParentId = other.RenewParentId;
+            SourceProductId = other.SourceProductId;
+            Note = other.Note;
+        }
+
         [DataMember]
         public Guid UniqueId { get; set; }
 
@@ -70,6 +118,12 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public Guid CustomDosageId { get; set; }
+
+        /// <summary>
+        /// The sig as the prescriber built it, when it is not one of the drug database's orders.
+        /// </summary>
+        [DataMember]
+        public GalraNo.Contract.MedicationMaster.CustomDosageOrder CustomSig { get; set; }
 
         [DataMember]
         public string SigDescription { get; set; }
@@ -149,6 +203,9 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public string Note { get; set; }
+
+        [DataMember]
+        public GalraNo.Contract.MedicationMaster.RxNoteTypeId NoteType { get; set; }
     }
 
     /// <summary>

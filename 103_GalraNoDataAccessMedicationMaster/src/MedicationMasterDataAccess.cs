@@ -7,6 +7,7 @@ using GalraNo.Contract.MedicationMaster;
 using GalraNo.Core;
 using GalraNo.Data;
 using GalraNo.iFX.Core;
+using GalraNo.iFX.Data;
 using GalraNo.iFX.Data.Entity;
 using GalraNo.iFX.Server.Core;
 
@@ -53,6 +54,9 @@ namespace GalraNo.DataAccess.MedicationMaster
 
         [OperationContract]
         string GetDeaId(int medId, int gcnSeqNo);
+
+        [OperationContract]
+        Guid SaveCustomDosageOrder(CustomDosageOrder customDosageOrder, Guid transactionId);
     }
 
     /// <summary>
@@ -207,6 +211,77 @@ namespace GalraNo.DataAccess.MedicationMaster
                 object dea = cmd.ExecuteScalar();
                 return dea == null || dea is DBNull ? null : Convert.ToString(dea, CultureInfo.InvariantCulture);
             }
+        }
+
+        /// <summary>
+        /// Stores a provider's custom dosage order in custom_dosage_order, in the columns
+        /// GetCustomDosageOrder reads, and returns its id: a new one when the order has none,
+        /// otherwise the order's own id, whose row is replaced. The interval goes to the
+        /// frequency columns for doses per unit and to the interval columns for one dose every so
+        /// many units. A non-empty transaction id runs the write in that smart transaction.
+        /// </summary>
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public Guid SaveCustomDosageOrder(CustomDosageOrder customDosageOrder, Guid transactionId)
+        {
+            Guid id = customDosageOrder.UniqueId == Guid.Empty ? Guid.NewGuid() : customDosageOrder.UniqueId;
+            double quantityLow = 0, quantityHigh = 0, intervalLow = 0, intervalHigh = 0, durationLow = 0, durationHigh = 0;
+            if (!string.IsNullOrEmpty(customDosageOrder.Quantity))
+                ParseHighLowValues(customDosageOrder.Quantity, ref quantityLow, ref quantityHigh);
+            if (!string.IsNullOrEmpty(customDosageOrder.Interval))
+                ParseHighLowValues(customDosageOrder.Interval, ref intervalLow, ref intervalHigh);
+            if (!string.IsNullOrEmpty(customDosageOrder.Duration))
+                ParseHighLowValues(customDosageOrder.Duration, ref durationLow, ref durationHigh);
+            bool frequency = customDosageOrder.IntervalType == Interval.FrequencyInterval;
+            int gcnSeqNo;
+            int.TryParse(customDosageOrder.GcnSeqNo, out gcnSeqNo);
+
+            var parameters = new[]
+            {
+                new SmartParam("@dosage_order_id", id),
+                new SmartParam("@provider_id", customDosageOrder.ProviderId),
+                new SmartParam("@gcn_seqno", gcnSeqNo),
+                new SmartParam("@admin_direction", customDosageOrder.Admin ?? string.Empty),
+                new SmartParam("@route", customDosageOrder.Route ?? string.Empty),
+                new SmartParam("@dose_form_amt_low", quantityLow.ToString(CultureInfo.InvariantCulture)),
+                new SmartParam("@dose_form_amt_high", quantityHigh.ToString(CultureInfo.InvariantCulture)),
+                new SmartParam("@dose_form_unit_low", customDosageOrder.QuantityUnit ?? string.Empty),
+                new SmartParam("@dose_low", customDosageOrder.Dosage),
+                new SmartParam("@dose_unit_low", customDosageOrder.DosageUnit ?? string.Empty),
+                new SmartParam("@frequency_low", frequency ? intervalLow : 0),
+                new SmartParam("@frequency_high", frequency ? intervalHigh : 0),
+                new SmartParam("@interval_low", frequency ? 0 : intervalLow),
+                new SmartParam("@interval_high", frequency ? 0 : intervalHigh),
+                new SmartParam("@interval_unit_low", customDosageOrder.IntervalUnit.ToString().ToLower()),
+                new SmartParam("@duration_low", durationLow),
+                new SmartParam("@duration_high", durationHigh),
+                new SmartParam("@duration_unit_low", string.IsNullOrEmpty(customDosageOrder.Duration) ? string.Empty : customDosageOrder.DurationUnit.ToString().ToLower()),
+                new SmartParam("@additional_text_custom", customDosageOrder.AdditionalText ?? string.Empty)
+            };
+            const string delete = "DELETE FROM custom_dosage_order WHERE dosage_order_id = @dosage_order_id";
+            const string insert = "INSERT INTO custom_dosage_order (dosage_order_id, provider_id, gcn_seqno, admin_direction, route, " +
+                "dose_form_amt_low, dose_form_amt_high, dose_form_unit_low, dose_low, dose_unit_low, frequency_low, frequency_high, " +
+                "interval_low, interval_high, interval_unit_low, duration_low, duration_high, duration_unit_low, additional_text_custom) " +
+                "VALUES (@dosage_order_id, @provider_id, @gcn_seqno, @admin_direction, @route, @dose_form_amt_low, @dose_form_amt_high, " +
+                "@dose_form_unit_low, @dose_low, @dose_unit_low, @frequency_low, @frequency_high, @interval_low, @interval_high, " +
+                "@interval_unit_low, @duration_low, @duration_high, @duration_unit_low, @additional_text_custom)";
+            if (transactionId == Guid.Empty)
+            {
+                using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
+                {
+                    dbClient.BeginSmartTransaction();
+                    dbClient.ExecuteNonQuery(delete, parameters[0]);
+                    dbClient.ExecuteNonQuery(insert, parameters);
+                    dbClient.CommitSmartTransaction();
+                }
+            }
+            else
+            {
+                var dbClient = SmartTransactionManager.GetDatabaseClient(transactionId);
+                dbClient.ExecuteNonQuery(delete, parameters[0]);
+                dbClient.ExecuteNonQuery(insert, parameters);
+            }
+
+            return id;
         }
 
         /// <summary>

@@ -59,9 +59,9 @@ INSERT INTO user_pref VALUES ('00001', '0001', 7, 'ApptResources', '55555555-000
 INSERT INTO user_pref VALUES ('00001', '0001', 7, 'ApptProviders', '22222222-0000-0000-0000-000000000001 22222222-0000-0000-0000-000000000002');
 INSERT INTO user_pref VALUES ('00001', '0001', -1, 'ApptColorMap', 'Arrived | Green');
 INSERT INTO user_pref VALUES ('00001', '0001', -1, 'ApptColorMap', 'Broken');
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000001', 'Smith', 'John', 'A', '1970-01-02 00:00:00', '555-0101', '123-45-6789');
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000002', 'Brown', 'Amy', NULL, '1980-05-06 00:00:00', '555-0202', NULL);
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000003', 'Smithers', 'Wayland', NULL, '1950-07-08 00:00:00', NULL, NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000001', 'Smith', 'John', 'A', '1970-01-02 00:00:00', '555-0101', '123-45-6789');
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000002', 'Brown', 'Amy', NULL, '1980-05-06 00:00:00', '555-0202', NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000003', 'Smithers', 'Wayland', NULL, '1950-07-08 00:00:00', NULL, NULL);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 0);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000002', 2);
 INSERT INTO resources VALUES ('55555555-0000-0000-0000-000000000001', '0001', 'Room 1', 'Place', 'Front', '22222222-0000-0000-0000-000000000001', 0, 'Y', 'N', 15, 'N');
@@ -142,7 +142,7 @@ INSERT INTO Equip_Report_Types VALUES (1, 'ECG');
 INSERT INTO Patient_Equip_Rpt VALUES ('e3e3e3e3-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 1, '2026-03-01 09:30:00', 'Done', 'N');
 INSERT INTO Patient_Equip_Rpt VALUES ('e3e3e3e3-0000-0000-0000-000000000002', '00001', '0001', '66666666-0000-0000-0000-000000000001', 1, '2026-03-01 09:40:00', 'Done', 'y');
 INSERT INTO Patient_Equip_Rpt VALUES ('e3e3e3e3-0000-0000-0000-000000000003', '00001', '0002', '66666666-0000-0000-0000-000000000001', 1, '2026-02-01 14:30:00', 'Done', 'N');
-INSERT INTO patient_ VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 7, '2026-01-01 00:00:00', 7, '2026-01-01 00:00:00', 'Wife', 'Smith', 'Mary', NULL, '1 Main St', NULL, 'Springfield', 'IL', '62701', '555-0100', NULL, NULL, 'A+', 'N');
+INSERT INTO patient_ VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 7, '2026-01-01 00:00:00', 7, '2026-01-01 00:00:00', 'Wife', 'Smith', 'Mary', NULL, '1 Main St', NULL, 'Springfield', 'IL', '62701', '555-0100', NULL, NULL, 'A+', 'N', NULL);
 INSERT INTO Histories_ VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 7, '2026-03-01 09:10:00', 7, '2026-03-01 09:10:00', 1, 1, NULL, 2, 1, 1, 1, 0, 1, 1);
 INSERT INTO lab_nor (order_num, enterprise_id, practice_id, person_id, enc_id, ufo_num, delete_ind, generated_by, order_type, test_location, ordering_provider, sign_off_person, test_status, test_desc, create_timestamp, created_by, modified_by, signoff_comments_ind, documents_ind) VALUES ('e4e4e4e4-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'U1', 'N', NULL, 'D', '11111111-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', 7, 'Signed', 'Lipid panel', '2026-03-01 09:20:00', 7, 7, 'Y', 'N');
 INSERT INTO lab_nor (order_num, enterprise_id, practice_id, person_id, enc_id, ufo_num, delete_ind, order_type, create_timestamp, created_by, modified_by, signoff_comments_ind, documents_ind) VALUES ('e4e4e4e4-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'U2', 'N', '', '2026-02-01 14:20:00', 7, 7, 'N', 'N');
@@ -153,3 +153,32 @@ INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000001', 'vital_sig
 INSERT INTO templates VALUES ('e6e6e6e6-0000-0000-0000-000000000002', 'progress_note', 'Progress Note', 'medical_records', 2, NULL);
 INSERT INTO template_audit VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', NULL, 'e6e6e6e6-0000-0000-0000-000000000001', 'medical_records');
 INSERT INTO template_audit VALUES ('00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', NULL, 'e6e6e6e6-0000-0000-0000-000000000002', 'medical_records');
+-- Charts and encounters: cdoc's group 5 grants every item of the All token (seq_no 14);
+-- Rita Quill's medications: one current, one stopped, one of the other practice.
+INSERT INTO user_mstr VALUES (12, 'cdoc', 'ENC-cdoc', 'Eve', 'Doe', NULL, 'N', 0);
+INSERT INTO security_groups VALUES (5, '00001', '0001', 'Charts');
+INSERT INTO user_group_xref VALUES (12, 5);
+INSERT INTO security_group_perms VALUES (5, 1, ''), (5, 2, ''), (5, 3, ''), (5, 4, ''), (5, 5, ''), (5, 6, ''), (5, 7, ''), (5, 8, ''), (5, 9, ''), (5, 10, ''), (5, 11, ''), (5, 12, ''), (5, 13, '');
+INSERT INTO security_group_perms VALUES (5, 14, '1111111111111111111111111111111111111111111111111111111111111111111111');
+INSERT INTO local_site_info VALUES ('001');
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000004', 'Quill', 'Rita', NULL, '1960-04-05 00:00:00', NULL, NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000005', 'Yates', 'Otto', NULL, '1955-09-10 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000004', 0);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000005', 0);
+INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, medication_name, ndc_id, gcn_seqno, medid, start_date, date_stopped, renew_parent_id) VALUES ('f1f1f1f1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000004', 'Amoxicillin 500 mg capsule', '00001000001', 5001, 1001, '2026-01-01 00:00:00', NULL, 'f1f1f1f1-0000-0000-0000-000000000001');
+INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, medication_name, ndc_id, gcn_seqno, medid, start_date, date_stopped, renew_parent_id) VALUES ('f1f1f1f1-0000-0000-0000-000000000002', '00001', '0001', '66666666-0000-0000-0000-000000000004', 'Amoxbrand 500 mg tablet', '00001000003', 5001, 1003, '2025-01-01 00:00:00', '2025-02-01 00:00:00', 'f1f1f1f1-0000-0000-0000-000000000002');
+INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, medication_name, ndc_id, gcn_seqno, medid, start_date, date_stopped, renew_parent_id) VALUES ('f1f1f1f1-0000-0000-0000-000000000003', '00001', '0002', '66666666-0000-0000-0000-000000000004', 'Amoxicillin 250 mg/5 mL suspension', '00001000002', 5002, 1002, '2026-01-01 00:00:00', NULL, 'f1f1f1f1-0000-0000-0000-000000000003');
+-- Encounters: shared encounters are on for the mobile product in practice 0001. Vera Ulm has
+-- only a past encounter, with an allergy; Ida Voss has today an unlocked and a locked mobile
+-- encounter and a later unlocked one of another product.
+INSERT INTO configuration_options (app_name, key_name, option_value, instance_name) VALUES ('Mobile', 'AllowSharedEncounters', 'true', '0001');
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000006', 'Ulm', 'Vera', NULL, '1966-06-06 00:00:00', NULL, NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000007', 'Voss', 'Ida', NULL, '1977-07-07 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000006', 0);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000007', 0);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('e7e7e7e7-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000006', '2026-01-10 10:00:00', 901, 'N', 'Mobile');
+INSERT INTO allergy_mstr VALUES ('A901', 1, 'Penicillin');
+INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, enc_id, allergy_id, allergy_type_id) VALUES ('e8e8e8e8-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000006', 'e7e7e7e7-0000-0000-0000-000000000001', 'A901', 1);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('e7e7e7e7-0000-0000-0000-000000000002', '00001', '0001', '66666666-0000-0000-0000-000000000007', datetime('now', 'localtime', 'start of day', '+1 minutes'), 902, 'N', 'Mobile');
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('e7e7e7e7-0000-0000-0000-000000000003', '00001', '0001', '66666666-0000-0000-0000-000000000007', datetime('now', 'localtime', 'start of day', '+2 minutes'), 903, 'Y', 'Mobile');
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('e7e7e7e7-0000-0000-0000-000000000004', '00001', '0001', '66666666-0000-0000-0000-000000000007', datetime('now', 'localtime', 'start of day', '+3 minutes'), 904, 'N', 'BFM');

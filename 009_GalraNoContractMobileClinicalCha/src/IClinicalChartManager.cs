@@ -24,6 +24,12 @@ namespace GalraNo.Contract.Mobile.ClinicalChart {
     [OperationContract] 
     ClinicalChartSummary GetSummary();
 
+    [OperationContract]
+    bool EditMode(Guid personId);
+
+    [OperationContract]
+    bool ReadOnlyMode(Guid personId);
+
     #endregion
     #endregion
   }

@@ -15,6 +15,7 @@ namespace GalraNo.Stubs.SqlServer
         private static readonly Regex GetDate = new Regex(@"\bgetdate\s*\(\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex InformationSchemaColumns = new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase);
         private static readonly Regex SelectCount = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex ProcedureName = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(\w+)\s*$", RegexOptions.IgnoreCase);
         private readonly SqliteCommand inner;
         private DbConnection connection;
 
@@ -114,11 +115,17 @@ namespace GalraNo.Stubs.SqlServer
         }
 
         /// <summary>
-        /// Rewrites the text; a parameter named without its @, as SQL Server allows, gets it.
+        /// Rewrites the text; a parameter named without its @, as SQL Server allows, gets it. A
+        /// text that names a stored procedure runs the procedure's body, from
+        /// db/procedures/&lt;name&gt;.sql beside the program, with the command's parameters.
         /// </summary>
         public override void Prepare()
         {
-            inner.CommandText = Rewrite(CommandText);
+            Match procedure = ProcedureName.Match(CommandText);
+            string body = procedure.Success
+                ? System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "db", "procedures", procedure.Groups[1].Value + ".sql")
+                : null;
+            inner.CommandText = body != null && System.IO.File.Exists(body) ? Rewrite(System.IO.File.ReadAllText(body)) : Rewrite(CommandText);
             foreach (SqliteParameter parameter in inner.Parameters)
             {
                 if (!parameter.ParameterName.StartsWith("@"))

@@ -37,7 +37,8 @@ namespace GalraNo.iFX.Cache
         DURGeriatricAge,
         BinaryDirectory,
         PracticeBinaryDirectory,
-        MainDbConnectionString
+        MainDbConnectionString,
+        MedShowCurrentOrMostRecentlyStoppedMedicationsOnly
     }
 
     /// <summary>

@@ -34,7 +34,8 @@ namespace GalraNo.iFX.Cache
         DURDuplMedReasonRequired,
         DurContraIndicationsDirectLevelDefault,
         DurContraIndicationsRelatedLevelDefault,
-        DURGeriatricAge
+        DURGeriatricAge,
+        MedShowCurrentOrMostRecentlyStoppedMedicationsOnly
     }
 
     /// <summary>

@@ -22,10 +22,10 @@ INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000001', 'Main 
 INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000002', 'Annex', 'N');
 INSERT INTO location_mstr VALUES ('11111111-0000-0000-0000-000000000003', 'Closed Wing', 'Y');
 INSERT INTO practice_location_xref VALUES ('0001', '11111111-0000-0000-0000-000000000002');
-INSERT INTO provider_mstr VALUES ('22222222-0000-0000-0000-000000000001', 'Ann', 'Lee', '', 'MD', 'Lee, Ann MD', 'N');
-INSERT INTO provider_mstr VALUES ('22222222-0000-0000-0000-000000000002', 'Bob', 'Ames', 'K', 'DO', 'Ames, Bob DO', 'N');
-INSERT INTO provider_practice_mstr VALUES ('22222222-0000-0000-0000-000000000001', '00001', '0001', 'Y', 'N');
-INSERT INTO provider_practice_mstr VALUES ('22222222-0000-0000-0000-000000000002', '00001', '0001', 'Y', 'N');
+INSERT INTO provider_mstr (provider_id, first_name, last_name, middle_name, degree, description, delete_ind) VALUES ('22222222-0000-0000-0000-000000000001', 'Ann', 'Lee', '', 'MD', 'Lee, Ann MD', 'N');
+INSERT INTO provider_mstr (provider_id, first_name, last_name, middle_name, degree, description, delete_ind) VALUES ('22222222-0000-0000-0000-000000000002', 'Bob', 'Ames', 'K', 'DO', 'Ames, Bob DO', 'N');
+INSERT INTO provider_practice_mstr (provider_id, enterprise_id, practice_id, attending_ind, delete_ind) VALUES ('22222222-0000-0000-0000-000000000001', '00001', '0001', 'Y', 'N');
+INSERT INTO provider_practice_mstr (provider_id, enterprise_id, practice_id, attending_ind, delete_ind) VALUES ('22222222-0000-0000-0000-000000000002', '00001', '0001', 'Y', 'N');
 INSERT INTO provider_location_xref VALUES ('22222222-0000-0000-0000-000000000002', '11111111-0000-0000-0000-000000000001');
 INSERT INTO user_pref VALUES ('00001', '0001', 7, 'Use Provider Location XRef', 'N');
 INSERT INTO timezone_xref VALUES ('America/New_York', 'Eastern Standard Time');
@@ -59,9 +59,9 @@ INSERT INTO user_pref VALUES ('00001', '0001', 7, 'ApptResources', '55555555-000
 INSERT INTO user_pref VALUES ('00001', '0001', 7, 'ApptProviders', '22222222-0000-0000-0000-000000000001 22222222-0000-0000-0000-000000000002');
 INSERT INTO user_pref VALUES ('00001', '0001', -1, 'ApptColorMap', 'Arrived | Green');
 INSERT INTO user_pref VALUES ('00001', '0001', -1, 'ApptColorMap', 'Broken');
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000001', 'Smith', 'John', 'A', '1970-01-02 00:00:00', '555-0101', '123-45-6789');
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000002', 'Brown', 'Amy', NULL, '1980-05-06 00:00:00', '555-0202', NULL);
-INSERT INTO person VALUES ('66666666-0000-0000-0000-000000000003', 'Smithers', 'Wayland', NULL, '1950-07-08 00:00:00', NULL, NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000001', 'Smith', 'John', 'A', '1970-01-02 00:00:00', '555-0101', '123-45-6789');
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000002', 'Brown', 'Amy', NULL, '1980-05-06 00:00:00', '555-0202', NULL);
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000003', 'Smithers', 'Wayland', NULL, '1950-07-08 00:00:00', NULL, NULL);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000001', 0);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-000000000002', 2);
 INSERT INTO resources VALUES ('55555555-0000-0000-0000-000000000001', '0001', 'Room 1', 'Place', 'Front', '22222222-0000-0000-0000-000000000001', 0, 'Y', 'N', 15, 'N');
@@ -135,8 +135,8 @@ INSERT INTO dosage_order VALUES (9003, 5001, 'N', 'standard', '', 2, 'Take', '',
 -- Chart sections of John Smith: an encounter in each practice of enterprise 00001
 INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', '2026-03-01 09:00:00', 1, 'C1', NULL);
 INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_timestamp_tz, case_id, casemgt_case_id) VALUES ('eeeeeeee-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', '2026-02-01 14:00:00', 1, NULL, NULL);
-INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Lab letter', 'letter.msg', 'vault', 'mail');
-INSERT INTO patient_email VALUES ('e1e1e1e1-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'Reminder', 'reminder.msg', 'vault', 'mail');
+INSERT INTO patient_email (email_id, enterprise_id, practice_id, person_id, enc_id, email_desc, email_file, location, sub_location) VALUES ('e1e1e1e1-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Lab letter', 'letter.msg', 'vault', 'mail');
+INSERT INTO patient_email (email_id, enterprise_id, practice_id, person_id, enc_id, email_desc, email_file, location, sub_location) VALUES ('e1e1e1e1-0000-0000-0000-000000000002', '00001', '0002', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000002', 'Reminder', 'reminder.msg', 'vault', 'mail');
 INSERT INTO patient_reports VALUES ('e2e2e2e2-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 'eeeeeeee-0000-0000-0000-000000000001', 'Discharge summary');
 INSERT INTO Equip_Report_Types VALUES (1, 'ECG');
 INSERT INTO Patient_Equip_Rpt VALUES ('e3e3e3e3-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000001', 1, '2026-03-01 09:30:00', 'Done', 'N');
@@ -173,7 +173,7 @@ INSERT INTO rddcmg0 VALUES (301, 5013);
 INSERT INTO rgerima0 VALUES (801, 'Antibiotic in the elderly', 2, 'Y', 'N', 'N', 'N', 'Y', 'N', 'Adjust the dose to renal function.');
 INSERT INTO rgerigc0 VALUES (5001, 801);
 -- The patient takes warfarin and pseudoephedrine, and amoxicillin was recorded as ineffective for him.
-INSERT INTO patient_medication VALUES ('d1d1d1d1-0000-0000-0000-000000000001', '00001000011', 5011, '', 'N'), ('d1d1d1d1-0000-0000-0000-000000000001', '00001000013', 5013, '', 'N');
+INSERT INTO patient_medication (person_id, ndc_id, gcn_seqno, date_stopped, selected_generic_ind) VALUES ('d1d1d1d1-0000-0000-0000-000000000001', '00001000011', 5011, '', 'N'), ('d1d1d1d1-0000-0000-0000-000000000001', '00001000013', 5013, '', 'N');
 INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, allergy_id, allergy_type, allergy_type_id, date_onset, allergy_comment) VALUES ('d1d1d1d1-0000-0000-0000-000000000011', '00001', '0001', 'd1d1d1d1-0000-0000-0000-000000000001', '601', 'I', 6, '20240102', 'No response');
 INSERT INTO universal_preferences VALUES ('DURDuplMedReasonRequired', 'Y');
 INSERT INTO dur_audit_override_xref VALUES ('22222222-0000-0000-0000-000000000001', 2, 'Patient tolerated it before', 'Y'), ('22222222-0000-0000-0000-000000000001', 1, 'Benefit outweighs the risk', 'Y'), ('22222222-0000-0000-0000-000000000001', 3, 'Old reason', 'N');

@@ -77,12 +77,12 @@ namespace GalraNo.iFX.Cache
 
             public static IEnumerable<Provider> Providers
             {
-                get { return Load("SELECT provider_id, first_name, last_name, middle_name, degree, description, delete_ind FROM provider_mstr", r => new Provider { ProviderId = r["provider_id"].GetSysGuid(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleName = r["middle_name"].GetString(), Degree = r["degree"].GetString(), Description = r["description"].GetString(), DeleteInd = IsYes(r["delete_ind"]) }); }
+                get { return Load("SELECT provider_id, first_name, last_name, middle_name, degree, description, delete_ind, national_provider_id, address_line_1, city, state, zip FROM provider_mstr", r => new Provider { ProviderId = r["provider_id"].GetSysGuid(), FirstName = r["first_name"].GetString(), LastName = r["last_name"].GetString(), MiddleName = r["middle_name"].GetString(), Degree = r["degree"].GetString(), Description = r["description"].GetString(), DeleteInd = IsYes(r["delete_ind"]), NationalProviderId = r["national_provider_id"].GetString(), AddressLine1 = r["address_line_1"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), ZipCode = r["zip"].GetString() }); }
             }
 
             public static IEnumerable<ProviderPractice> ProviderPractices
             {
-                get { return Load("SELECT provider_id, enterprise_id, practice_id, attending_ind, delete_ind FROM provider_practice_mstr", r => new ProviderPractice { ProviderId = r["provider_id"].GetSysGuid(), EnterpriseId = r["enterprise_id"].GetString(), PracticeId = r["practice_id"].GetString(), AttendingIndicator = IsYes(r["attending_ind"]), DeleteIndicator = IsYes(r["delete_ind"]) }); }
+                get { return Load("SELECT provider_id, enterprise_id, practice_id, attending_ind, delete_ind, dea_nbr FROM provider_practice_mstr", r => new ProviderPractice { ProviderId = r["provider_id"].GetSysGuid(), EnterpriseId = r["enterprise_id"].GetString(), PracticeId = r["practice_id"].GetString(), AttendingIndicator = IsYes(r["attending_ind"]), DeleteIndicator = IsYes(r["delete_ind"]), DeaNumber = r["dea_nbr"].GetString() }); }
             }
 
             public static IEnumerable<ProviderLocationXref> ProviderLocationXrefs
@@ -143,7 +143,15 @@ namespace GalraNo.iFX.Cache
 
             public static IEnumerable<Pharmacy> Pharmacies
             {
-                get { return Load("SELECT pharmacy_id, name, address_line_1, address_line_2, city, state, zip, phone, alt_phone, alt_phone_desc, fax FROM pharmacy_mstr", r => new Pharmacy { PharmacyId = r["pharmacy_id"].GetSysGuid(), Name = r["name"].GetString(), AddressLine1 = r["address_line_1"].GetString(), AddressLine2 = r["address_line_2"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), Zip = r["zip"].GetString(), Phone = r["phone"].GetString(), AlternatePhone = r["alt_phone"].GetString(), AltPhoneDesc = r["alt_phone_desc"].GetString(), Fax = r["fax"].GetString() }); }
+                get { return Load("SELECT pharmacy_id, name, address_line_1, address_line_2, city, state, zip, phone, alt_phone, alt_phone_desc, fax, ncpdp_id, chief_pharm_name, surescripts_enroll_date, surescripts_unenroll_date, rxhub_enroll_date, rxhub_unenroll_date, mail_order_ind, delete_ind FROM pharmacy_mstr", r => new Pharmacy { PharmacyId = r["pharmacy_id"].GetSysGuid(), Name = r["name"].GetString(), AddressLine1 = r["address_line_1"].GetString(), AddressLine2 = r["address_line_2"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), Zip = r["zip"].GetString(), Phone = r["phone"].GetString(), AlternatePhone = r["alt_phone"].GetString(), AltPhoneDesc = r["alt_phone_desc"].GetString(), Fax = r["fax"].GetString(), NcpdpId = r["ncpdp_id"].GetString(), ChiefPharmName = r["chief_pharm_name"].GetString(), SurescriptsEnrollDate = r["surescripts_enroll_date"].GetDateTime(), SurescriptsUnenrollDate = r["surescripts_unenroll_date"].GetDateTime(), RxhubEnrollDate = r["rxhub_enroll_date"].GetDateTime(), RxhubUnenrollDate = r["rxhub_unenroll_date"].GetDateTime(), MailOrderInd = r["mail_order_ind"].GetString(), DeleteInd = r["delete_ind"].GetString() }); }
+            }
+
+            /// <summary>
+            /// The providers enrolled for e-prescribing, one row a provider and practice.
+            /// </summary>
+            public static IEnumerable<ErxProvider> ErxProviders
+            {
+                get { return Load("SELECT provider_id, practice_id, spi_nbr, phone, fax, enroll_date, unenroll_date, service_level, require_supervisor_ind, supervising_provider_id FROM erx_provider_mstr", r => new ErxProvider { ProviderId = r["provider_id"].GetSysGuid(), PracticeId = r["practice_id"].GetString(), SpiNbr = r["spi_nbr"].GetString(), Phone = r["phone"].GetString(), Fax = r["fax"].GetString(), EnrollDate = r["enroll_date"].GetDateTime(), UnenrollDate = r["unenroll_date"].GetDateTime(), SureScriptsServiceLevel = r["service_level"].GetInt32Safe(), RequireSupervisorInd = IsYes(r["require_supervisor_ind"]), SupervisingProviderId = r["supervising_provider_id"].GetSysGuidSafe() }); }
             }
 
             public static IEnumerable<LocalSiteInfo> LocalSites

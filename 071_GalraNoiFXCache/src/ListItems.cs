@@ -89,6 +89,16 @@ namespace GalraNo.iFX.Cache
         public string Description { get; set; }
 
         public bool DeleteInd { get; set; }
+
+        public string NationalProviderId { get; set; }
+
+        public string AddressLine1 { get; set; }
+
+        public string City { get; set; }
+
+        public string State { get; set; }
+
+        public string ZipCode { get; set; }
     }
 
     public class ProviderPractice
@@ -102,6 +112,8 @@ namespace GalraNo.iFX.Cache
         public bool AttendingIndicator { get; set; }
 
         public bool DeleteIndicator { get; set; }
+
+        public string DeaNumber { get; set; }
     }
 
     public class ProviderLocationXref
@@ -252,6 +264,49 @@ namespace GalraNo.iFX.Cache
         public string AltPhoneDesc { get; set; }
 
         public string Fax { get; set; }
+
+        public string NcpdpId { get; set; }
+
+        public string ChiefPharmName { get; set; }
+
+        public DateTime SurescriptsEnrollDate { get; set; }
+
+        public DateTime SurescriptsUnenrollDate { get; set; }
+
+        public DateTime RxhubEnrollDate { get; set; }
+
+        public DateTime RxhubUnenrollDate { get; set; }
+
+        public string MailOrderInd { get; set; }
+
+        public string DeleteInd { get; set; }
+    }
+
+    /// <summary>
+    /// A provider's e-prescribing enrollment in a practice: SureScripts id (SPI), contact numbers,
+    /// enrollment window, service level (bit flags, 1 = new prescriptions) and supervision.
+    /// </summary>
+    public class ErxProvider
+    {
+        public Guid ProviderId { get; set; }
+
+        public string PracticeId { get; set; }
+
+        public string SpiNbr { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Fax { get; set; }
+
+        public DateTime EnrollDate { get; set; }
+
+        public DateTime UnenrollDate { get; set; }
+
+        public int SureScriptsServiceLevel { get; set; }
+
+        public bool RequireSupervisorInd { get; set; }
+
+        public Guid SupervisingProviderId { get; set; }
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using GalraNo.Data;
 using System.Linq;
 
 namespace GalraNo.iFX.Cache
@@ -9,7 +11,14 @@ namespace GalraNo.iFX.Cache
         PatientShare,
         CanSelectUserSpecificScheduleView,
         AppointmentBook_ResourcesActive,
-        DiagnosisDefaultCodeLibId
+        DiagnosisDefaultCodeLibId,
+        SubstituteIndicatorSureScripts
+    }
+
+    public enum SystemInformationKey
+    {
+        DoEnableDbStorage,
+        BlobStorageInd
     }
 
     public enum PracticeDefaultsKey
@@ -27,7 +36,7 @@ namespace GalraNo.iFX.Cache
     /// <summary>
     /// The preference groups, each read from its table on first use, one group a practice: the
     /// practice preferences from practice_preferences, the practice defaults from
-    /// practice_defaults.
+    /// practice_defaults; and the one group of the system's settings from system_preferences.
     /// </summary>
     public static class PreferenceCache
     {
@@ -48,6 +57,25 @@ namespace GalraNo.iFX.Cache
             public static IEnumerable<PracticeDefaultsPreference> PracticeDefaults
             {
                 get { return Load("practice_defaults").Select(g => new PracticeDefaultsPreference(g.Key, g.Value)); }
+            }
+
+            /// <summary>
+            /// The universal preferences whose names are UniversalPreferenceKey members.
+            /// </summary>
+            public static IEnumerable<UniversalPreference> Universal
+            {
+                get
+                {
+                    UniversalPreferenceKey key;
+                    return ListCache.Load("SELECT item_name, item_value FROM universal_preferences", r => new { Name = r["item_name"].GetString(), Value = r["item_value"].GetString() })
+                        .Where(p => Enum.TryParse(p.Name, out key))
+                        .Select(p => new UniversalPreference { UniversalPreferenceKey = (UniversalPreferenceKey)Enum.Parse(typeof(UniversalPreferenceKey), p.Name), UserPreferenceValue = new NGValue(p.Value) });
+                }
+            }
+
+            public static IEnumerable<SystemPreference> System
+            {
+                get { return new[] { new SystemPreference(ListCache.Load("SELECT item_name, item_value FROM system_preferences", r => new { Name = r["item_name"].GetString(), Value = r["item_value"].GetString() }).ToDictionary(p => p.Name, p => p.Value)) }; }
             }
         }
     }
@@ -86,6 +114,24 @@ namespace GalraNo.iFX.Cache
     {
         public PracticeDefaultsPreference(string practiceId, IDictionary<string, string> values)
             : base(practiceId, values)
+        {
+        }
+    }
+
+    /// <summary>
+    /// One universal preference (from universal_preferences) whose name is a UniversalPreferenceKey.
+    /// </summary>
+    public class UniversalPreference
+    {
+        public UniversalPreferenceKey UniversalPreferenceKey { get; set; }
+
+        public NGValue UserPreferenceValue { get; set; }
+    }
+
+    public class SystemPreference : PracticePreferenceGroup<SystemInformationKey>
+    {
+        public SystemPreference(IDictionary<string, string> values)
+            : base(null, values)
         {
         }
     }

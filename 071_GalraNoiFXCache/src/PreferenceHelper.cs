@@ -35,7 +35,21 @@ namespace GalraNo.iFX.Cache
         DurContraIndicationsDirectLevelDefault,
         DurContraIndicationsRelatedLevelDefault,
         DURGeriatricAge,
-        MedShowCurrentOrMostRecentlyStoppedMedicationsOnly
+        MedShowCurrentOrMostRecentlyStoppedMedicationsOnly,
+        InternalPharmacyIndicator,
+        DeaAllowErxControlledSubstances,
+        PersonDocumentSaveLocation,
+        BlobDataSourceName
+    }
+
+    /// <summary>
+    /// The universal preferences as the user-preference ids name them; each has the number of the
+    /// UniversalPreferenceKey of the same name.
+    /// </summary>
+    public enum enumUserPreference
+    {
+        PersonDocumentSaveLocation = UniversalPreferenceKey.PersonDocumentSaveLocation,
+        BlobDataSourceName = UniversalPreferenceKey.BlobDataSourceName
     }
 
     /// <summary>

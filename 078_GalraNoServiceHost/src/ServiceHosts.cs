@@ -15,7 +15,10 @@ using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
+using GalraNo.DataAccess.Erx;
 using GalraNo.Engine.DrugUtilizationReview;
+using GalraNo.Engine.Erx;
+using GalraNo.Engine.Pharmacies;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Manager.Mobile.ApplicationInfo;
@@ -71,6 +74,10 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientVitalSignsDataAccess), typeof(IPatientVitalSignsDataAccess) },
             new[] { typeof(TemplateAuditDataAccess), typeof(ITemplateAuditGet) },
             new[] { typeof(DrugUtilizationReviewEngine), typeof(IDrugUtilizationReviewEngine) },
+            new[] { typeof(PharmacyEngine), typeof(IPharmacyEngine) },
+            new[] { typeof(ErxEngine), typeof(IErxEngine) },
+            new[] { typeof(RefillEngine), typeof(IRefillEngine) },
+            new[] { typeof(ErxDataAccess), typeof(IErxDataAccess) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

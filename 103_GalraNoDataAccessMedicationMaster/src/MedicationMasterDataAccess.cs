@@ -20,6 +20,9 @@ namespace GalraNo.DataAccess.MedicationMaster
         Contract.MedicationMaster.MedicationMaster GetMedicationFromSearchResult(MedicationMasterSearchResult msd);
 
         [OperationContract]
+        Contract.MedicationMaster.MedicationMaster GetMedicationByNdcId(string ndcId);
+
+        [OperationContract]
         IEnumerable<DosingInformation> GetDosingInformation(int gcnSeqNo);
 
         [OperationContract]
@@ -86,9 +89,18 @@ namespace GalraNo.DataAccess.MedicationMaster
         [OperationBehavior(TransactionScopeRequired = false)]
         public Contract.MedicationMaster.MedicationMaster GetMedicationFromSearchResult(MedicationMasterSearchResult msd)
         {
+            return GetMedicationByNdcId(msd.NdcId);
+        }
+
+        /// <summary>
+        /// The medication of the NDC: its GCN, dose, units and DEA class; null when not found.
+        /// </summary>
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public Contract.MedicationMaster.MedicationMaster GetMedicationByNdcId(string ndcId)
+        {
             using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
             using (var sdt = new SmartDataTable("SELECT gcn_seqno, med_strength, med_strength_uom, ISNULL(med_ref_dea_cd, '0') AS med_ref_dea_cd FROM fdb_medication WHERE ndc_id = @ndc_id",
-                dbClient, new SmartParam("@ndc_id", msd.NdcId)))
+                dbClient, new SmartParam("@ndc_id", ndcId)))
             {
                 // The strength is the medication's dose when it is one number ("500"); a combined
                 // strength ("10-325") gives no dose.

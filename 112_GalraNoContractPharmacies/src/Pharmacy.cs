@@ -85,6 +85,6 @@ namespace GalraNo.Contract.Pharmacies
         public List<string> Errors { get; set; }
 
         [DataMember]
-        public List<Pharmacy> Pharmacies { get; set; }
+        public IEnumerable<Pharmacy> Pharmacies { get; set; }
     }
 }

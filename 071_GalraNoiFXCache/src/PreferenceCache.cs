@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using GalraNo.Data;
 using System.Linq;
 
 namespace GalraNo.iFX.Cache
@@ -14,7 +16,8 @@ namespace GalraNo.iFX.Cache
         SimLibId,
         EncounterDerivesPos,
         LinkedProcedureServiceItemLibId,
-        LinkedProblemServiceItemLibId
+        LinkedProblemServiceItemLibId,
+        SubstituteIndicatorSureScripts
     }
 
     public enum SystemInformationKey
@@ -61,6 +64,20 @@ namespace GalraNo.iFX.Cache
                 get { return Load("practice_defaults").Select(g => new PracticeDefaultsPreference(g.Key, g.Value)); }
             }
 
+            /// <summary>
+            /// The universal preferences whose names are UniversalPreferenceKey members.
+            /// </summary>
+            public static IEnumerable<UniversalPreference> Universal
+            {
+                get
+                {
+                    UniversalPreferenceKey key;
+                    return ListCache.Load("SELECT item_name, item_value FROM universal_preferences", r => new { Name = r["item_name"].GetString(), Value = r["item_value"].GetString() })
+                        .Where(p => Enum.TryParse(p.Name, out key))
+                        .Select(p => new UniversalPreference { UniversalPreferenceKey = (UniversalPreferenceKey)Enum.Parse(typeof(UniversalPreferenceKey), p.Name), UserPreferenceValue = new NGValue(p.Value) });
+                }
+            }
+
             public static IEnumerable<SystemPreference> System
             {
                 get { return new[] { new SystemPreference(ListCache.Load("SELECT item_name, item_value FROM system_preferences", r => new { Name = r["item_name"].GetString(), Value = r["item_value"].GetString() }).ToDictionary(p => p.Name, p => p.Value)) }; }
@@ -104,6 +121,16 @@ namespace GalraNo.iFX.Cache
             : base(practiceId, values)
         {
         }
+    }
+
+    /// <summary>
+    /// One universal preference (from universal_preferences) whose name is a UniversalPreferenceKey.
+    /// </summary>
+    public class UniversalPreference
+    {
+        public UniversalPreferenceKey UniversalPreferenceKey { get; set; }
+
+        public NGValue UserPreferenceValue { get; set; }
     }
 
     public class SystemPreference : PracticePreferenceGroup<SystemInformationKey>

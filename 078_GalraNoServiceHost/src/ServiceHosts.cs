@@ -18,8 +18,11 @@ using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
 using GalraNo.DataAccess.ICS;
+using GalraNo.DataAccess.Erx;
 using GalraNo.Engine.DrugUtilizationReview;
 using GalraNo.Engine.ProcedureCharge;
+using GalraNo.Engine.Erx;
+using GalraNo.Engine.Pharmacies;
 using GalraNo.Engine.Mobile.FavoriteMedicationSearch;
 using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Engine.ServiceItem;
@@ -83,6 +86,10 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ServiceItemEngine), typeof(IServiceItemEngine) },
             new[] { typeof(ProcedureChargeEngine), typeof(IProcedureChargeEngine) },
             new[] { typeof(PatientProcedureDataAccess), typeof(IPatientProcedureGet) },
+            new[] { typeof(PharmacyEngine), typeof(IPharmacyEngine) },
+            new[] { typeof(ErxEngine), typeof(IErxEngine) },
+            new[] { typeof(RefillEngine), typeof(IRefillEngine) },
+            new[] { typeof(ErxDataAccess), typeof(IErxDataAccess) },
         };
 
         private readonly List<System.ServiceModel.ServiceHost> hosts = new List<System.ServiceModel.ServiceHost>();

@@ -71,6 +71,11 @@ namespace GalraNo.iFX.Client.Audit
         {
             get { return new EncounterAudit(sessionId); }
         }
+
+        public ChartSummaryAudit ChartSummary
+        {
+            get { return new ChartSummaryAudit(sessionId); }
+        }
     }
 
     public class ApplicationAccessAudit
@@ -150,6 +155,63 @@ namespace GalraNo.iFX.Client.Audit
         public void NewEncounterCreated(Guid personId, Guid encounterId, string name, string encounterNumber)
         {
             AuditLog.Write(sessionId, "Encounter", "NewEncounterCreated", personId, encounterId, name, encounterNumber);
+        }
+    }
+
+    public class ChartSummaryAudit
+    {
+        private const string Category = "ChartSummary";
+        private readonly string sessionId;
+
+        internal ChartSummaryAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that the person's problem list was viewed.
+        /// </summary>
+        public void DiagnosisViewAll(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, Category, "DiagnosisViewAll", personId, name);
+        }
+
+        /// <summary>
+        /// Records a diagnosis added to the problem list, with its fields.
+        /// </summary>
+        public void DiagnosisAdded(Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("DiagnosisAdded", personId, diagnosisId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a diagnosis removed from the problem list, with its fields.
+        /// </summary>
+        public void DiagnosisRemoved(Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("DiagnosisRemoved", personId, diagnosisId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a diagnosis changed and resolved, with the fields that changed.
+        /// </summary>
+        public void DiagnosisResolved(Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("DiagnosisResolved", personId, diagnosisId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a diagnosis changed, with the fields that changed.
+        /// </summary>
+        public void DiagnosisModified(Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("DiagnosisModified", personId, diagnosisId, name, description, dataTrail);
+        }
+
+        private void Write(string eventName, Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        {
+            AuditLog.Write(sessionId, Category, eventName, personId, diagnosisId, name, description,
+                string.Join(";", dataTrail.Select(d => d.FieldName + "=" + d.NewValue)));
         }
     }
 }

@@ -17,7 +17,17 @@ namespace GalraNo.iFX.Client.Audit
         StringType = 0,
         NumericType = 1,
         GuidType = 2,
-        DateTimeType = 4
+        DateTimeType = 4,
+
+        /// <summary>
+        /// Empty numeric, Guid and date values.
+        /// </summary>
+        NonStringValues = NumericType | GuidType | DateTimeType,
+
+        /// <summary>
+        /// The properties that name the source system or product (their names start with "Source").
+        /// </summary>
+        SourceSystem = 8
     }
 
 
@@ -38,6 +48,8 @@ namespace GalraNo.iFX.Client.Audit
                 DataTrail dtItem = null;
                 // ExtensionDataObject holds the unknown members of a data contract, not a field of
                 // the record, so it is left out.
+                if ((omittedTypes & OmitType.SourceSystem) == OmitType.SourceSystem && proprtyInfo.Name.StartsWith("Source", StringComparison.Ordinal))
+                    continue;
                 if (proprtyInfo.GetValue(obj, null) != null && proprtyInfo.PropertyType != typeof(System.Runtime.Serialization.ExtensionDataObject))
                 {
                     switch (proprtyInfo.PropertyType.Name)

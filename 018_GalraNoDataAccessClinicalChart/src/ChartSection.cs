@@ -26,6 +26,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         EquipmentReports = 1 << 15,
 
         /// <summary>
+        /// The diagnoses with the encounters they are joined to when listed.
+        /// </summary>
+        DiagnosisForUpdate = Diagnosis | Encounters,
+
+        /// <summary>
         /// All sets bits 0 to 19, so it covers every section above and any later ones up to bit 19.
         /// </summary>
         All = (1 << 20) - 1

@@ -25,6 +25,7 @@ using GalraNo.iFX.Formatter;
 
 namespace GalraNo.Manager.Mobile.PatientDiagnosis
 {
+    using PatientDiagnosis = GalraNo.Contract.ClinicalChart.PatientDiagnosis;
     [IntranetServiceBehavior]
     public class PatientDiagnosisManager : ServiceBase, IPatientDiagnosisManager
     {

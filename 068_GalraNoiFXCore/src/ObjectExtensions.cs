@@ -27,6 +27,37 @@ namespace GalraNo.iFX.Core
         }
 
         /// <summary>
+        /// MapDown, then passes the mapped object through complete.
+        /// </summary>
+        public static TTo MapDown<TFrom, TTo>(this TFrom from, Func<TTo, TTo> complete) where TTo : new()
+        {
+            return complete(Map<TFrom, TTo>(from));
+        }
+
+        /// <summary>
+        /// The public readable properties whose values differ between the original and the changed
+        /// record, with their old and new values as text (null as empty).
+        /// </summary>
+        public static IEnumerable<CompareResult> CompareTo(this object original, object changed)
+        {
+            foreach (var property in original.GetType().GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0))
+            {
+                var oldValue = property.GetValue(original, null);
+                var changedProperty = changed.GetType().GetProperty(property.Name);
+                var newValue = changedProperty == null ? null : changedProperty.GetValue(changed, null);
+                if (!Equals(oldValue, newValue))
+                {
+                    yield return new CompareResult
+                    {
+                        FieldName = property.Name,
+                        OldValue = oldValue == null ? string.Empty : oldValue.ToString(),
+                        NewValue = newValue == null ? string.Empty : newValue.ToString()
+                    };
+                }
+            }
+        }
+
+        /// <summary>
         /// A shallow copy of each item: the items' own property values, with references shared.
         /// </summary>
         public static IEnumerable<T> CopyMany<T>(this IEnumerable<T> items) where T : new()

@@ -17,7 +17,8 @@ namespace GalraNo.iFX.Cache
         EncounterDerivesPos,
         LinkedProcedureServiceItemLibId,
         LinkedProblemServiceItemLibId,
-        SubstituteIndicatorSureScripts
+        SubstituteIndicatorSureScripts,
+        RiskAdjustIndicator
     }
 
     public enum SystemInformationKey

@@ -59,6 +59,11 @@ namespace GalraNo.SigEvents
         {
             get { return new ChartEvents(sessionId); }
         }
+
+        public ChartSummaryEvents ChartSummary
+        {
+            get { return new ChartSummaryEvents(sessionId); }
+        }
     }
 
     public class ApplicationAccessEvents
@@ -97,6 +102,24 @@ namespace GalraNo.SigEvents
         public void ChartAccessed(Guid personId, string name, string medRecNumber)
         {
             SigEventClient.Raise(sessionId, "Chart", "ChartAccessed", personId, name, medRecNumber);
+        }
+    }
+
+    public class ChartSummaryEvents
+    {
+        private readonly string sessionId;
+
+        internal ChartSummaryEvents(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Raised when a diagnosis on the person's problem list is resolved.
+        /// </summary>
+        public void DiagnosisResolved(Guid personId, Guid encounterId, string description)
+        {
+            SigEventClient.Raise(sessionId, "ChartSummary", "DiagnosisResolved", personId, encounterId, description);
         }
     }
 }

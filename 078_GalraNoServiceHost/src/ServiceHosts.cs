@@ -29,6 +29,7 @@ using GalraNo.Engine.ServiceItem;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.ClinicalChart;
+using GalraNo.Manager.Mobile.PatientDiagnosis;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.ProcedureMaster;
@@ -61,6 +62,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
             new[] { typeof(ClinicalChartManager), typeof(IClinicalChartManager) },
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
+            new[] { typeof(PatientDiagnosisManager), typeof(IPatientDiagnosisManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

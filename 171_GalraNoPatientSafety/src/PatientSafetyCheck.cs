@@ -1,0 +1,35 @@
+using System;
+using GalraNo.Contract.ClinicalChart;
+
+namespace GalraNo.Contract.Mobile.ClinicalChart
+{
+    /// <summary>
+    /// Compares a record as it was written with the record read back from the database.
+    /// </summary>
+    public static class PatientSafetyCheck
+    {
+        /// <summary>
+        /// Throws PatientSafetyException when the diagnosis read back is missing or differs from
+        /// the one written in a field that both Add and Update store; dates are compared by day, a
+        /// null note as empty.
+        /// </summary>
+        public static void Check(PatientDiagnosis written, PatientDiagnosis stored)
+        {
+            if (stored == null
+                || stored.UniqueId != written.UniqueId
+                || stored.PersonId != written.PersonId
+                || stored.StatusId != written.StatusId
+                || stored.SeverityId != written.SeverityId
+                || stored.LocationId != written.LocationId
+                || stored.ProviderId != written.ProviderId
+                || stored.DxPriority != written.DxPriority
+                || (stored.Note ?? string.Empty) != (written.Note ?? string.Empty)
+                || stored.DateOnsetSympt.Date != written.DateOnsetSympt.Date
+                || stored.DateDiagnosed.Date != written.DateDiagnosed.Date
+                || stored.DateResolved.Date != written.DateResolved.Date)
+            {
+                throw new PatientSafetyException("Patient diagnosis '" + written.UniqueId + "' read back does not match the one written");
+            }
+        }
+    }
+}

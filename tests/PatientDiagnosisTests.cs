@@ -24,7 +24,7 @@ public class PatientDiagnosisTests
     private Guid OpenChart()
     {
         var session = Guid.NewGuid();
-        Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("cdoc", "ENC-cdoc", "00001", "0001", MainStreet, Lee, "Europe/Oslo")));
+        Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("pdoc", "ENC-pdoc", "00001", "0001", MainStreet, Lee, "Europe/Oslo")));
         Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(Ward)));
         return session;
     }

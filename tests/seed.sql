@@ -293,7 +293,8 @@ INSERT INTO surescripts_msg_import VALUES ('9a9a9a9a-0000-0000-0000-000000000003
 INSERT INTO erx_history (history_id, enrollment_type, msg_type, msg_xml, message_id, pharmacy_id, provider_id, person_id, create_timestamp) VALUES ('9e9e9e9e-0000-0000-0000-000000000003', 'Version8', 'RefillRequest', '', '9a9a9a9a-0000-0000-0000-000000000003', 'f1f1f1f1-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', '66666666-0000-0000-0000-0000000000e1', '2026-01-05 10:00:00');
 INSERT INTO user_todo_list (task_id, enterprise_id, practice_id, user_id, task_subj, task_completed, task_deleted, pat_acct_id, pat_item_type) VALUES ('9c9c9c9c-0000-0000-0000-000000000003', '00001', '0001', 99, 'Refill request', 'N', 'N', '66666666-0000-0000-0000-0000000000e1', 'R');
 INSERT INTO erx_refill_request (request_id, person_id, provider_id, status, pharmacy_id, message_id, workflow_task_id, ndc_id, dea_class, requested_med, sig, requested_amount, days_supply, requested_refill_quantity, last_fill_date, notes, create_timestamp) VALUES ('9b9b9b9b-0000-0000-0000-000000000003', '66666666-0000-0000-0000-0000000000e1', '22222222-0000-0000-0000-000000000001', NULL, 'f1f1f1f1-0000-0000-0000-000000000001', '9a9a9a9a-0000-0000-0000-000000000003', '9c9c9c9c-0000-0000-0000-000000000003', '00001000004', '2', 'Oxycodone-acetaminophen 10-325 mg tablet', 'Take 1 capsule three times a day', '30', '10', '0', '20260102', 'Patient asks for a refill', '2026-01-05 10:03:00');
--- Problem list: Nora Ward has today an unlocked mobile encounter and a current pseudoephedrine
+-- Problem list: pdoc's group 6 grants what cdoc's group 5 does and, in the Normal token (seq_no 6),
+-- every right on the problem list (position 25). Nora Ward has today an unlocked mobile encounter and a current pseudoephedrine
 -- medication (contraindicated with hypertension); the practice's risk-adjust indicator is a
 -- lower-case y with spaces; one diagnosis status and one severity.
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-000000000008', 'Ward', 'Nora', 'J', '1950-08-08 00:00:00', NULL, NULL);
@@ -303,3 +304,7 @@ INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, 
 INSERT INTO practice_preferences VALUES ('0001', 'RiskAdjustIndicator', ' y ');
 INSERT INTO diagnosis_status_mstr VALUES ('5a5a5a5a-0000-0000-0000-000000000001', 'Active', NULL, 'N');
 INSERT INTO diagnosis_severity_mstr VALUES ('5b5b5b5b-0000-0000-0000-000000000001', 'Moderate', NULL, 'N');
+INSERT INTO user_mstr VALUES (13, 'pdoc', 'ENC-pdoc', 'Ivo', 'Doe', NULL, 'N', 0);
+INSERT INTO security_groups VALUES (6, '00001', '0001', 'Problem list');
+INSERT INTO user_group_xref VALUES (13, 6);
+INSERT INTO security_group_perms SELECT 6, seq_no, CASE seq_no WHEN 6 THEN hex(zeroblob(12)) || '0F' ELSE info END FROM security_group_perms WHERE group_id = 5;

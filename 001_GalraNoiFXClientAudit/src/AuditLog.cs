@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GalraNo.Core;
 using GalraNo.iFX.Contract.Audit;
@@ -67,6 +68,11 @@ namespace GalraNo.iFX.Client.Audit
             get { return new ChartAudit(sessionId); }
         }
 
+        public ChartSummaryAudit ChartSummary
+        {
+            get { return new ChartSummaryAudit(sessionId); }
+        }
+
         public EncounterAudit Encounter
         {
             get { return new EncounterAudit(sessionId); }
@@ -132,6 +138,55 @@ namespace GalraNo.iFX.Client.Audit
         public void ChartAccessed(Guid personId, string name)
         {
             AuditLog.Write(sessionId, "Chart", "ChartAccessed", personId, name);
+        }
+    }
+
+    public class ChartSummaryAudit
+    {
+        private readonly string sessionId;
+
+        internal ChartSummaryAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that the person's procedure list was viewed.
+        /// </summary>
+        public void ProcedureViewAll(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, "ChartSummary", "ProcedureViewAll", personId, name);
+        }
+
+        /// <summary>
+        /// Records a procedure added for the person, with its fields.
+        /// </summary>
+        public void ProcedureAdded(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            Write("ProcedureAdded", personId, procedureId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a procedure of the person changed, with its changed fields.
+        /// </summary>
+        public void ProcedureModified(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            Write("ProcedureModified", personId, procedureId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a procedure of the person removed, with its fields.
+        /// </summary>
+        public void ProcedureRemoved(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            Write("ProcedureRemoved", personId, procedureId, name, description, dataTrail);
+        }
+
+        private void Write(string eventName, Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            var details = new object[] { personId, name, procedureId, description }
+                .Concat(dataTrail.Select(d => (object)(d.FieldName + "=" + d.NewValue)));
+            AuditLog.Write(sessionId, "ChartSummary", eventName, details.ToArray());
         }
     }
 

@@ -17,7 +17,8 @@ namespace GalraNo.iFX.Client.Audit
         StringType = 0,
         NumericType = 1,
         GuidType = 2,
-        DateTimeType = 4
+        DateTimeType = 4,
+        Encounter = 8
     }
 
 

@@ -13,7 +13,8 @@ namespace GalraNo.Contract.Mobile
         Update,
         Delete,
         Renew,
-        Erx
+        Erx,
+        Save = Update
     }
     /// <summary>
     /// Only members marked DataMember are serialized, so a new field needs the attribute to reach

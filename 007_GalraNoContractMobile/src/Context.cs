@@ -13,7 +13,9 @@ namespace GalraNo.Contract.Mobile
         Allergy,
         Diagnosis,
         Medication,
-        Procedure
+        Procedure,
+        PatientProcedure = Procedure,
+        Unknown = None
     }
     public class MobileContext
     {

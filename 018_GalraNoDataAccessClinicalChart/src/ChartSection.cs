@@ -15,6 +15,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         Allergies = 1 << 4,
         Diagnosis = 1 << 5,
         Procedures = 1 << 6,
+
+        /// <summary>
+        /// The procedures with the encounters they belong to.
+        /// </summary>
+        ProceduresClinical = Procedures | Encounters,
         Medications = 1 << 7,
         Orders = 1 << 8,
         EhrImages = 1 << 9,

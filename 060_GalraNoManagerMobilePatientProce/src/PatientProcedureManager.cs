@@ -274,7 +274,7 @@ namespace GalraNo.Manager.Mobile.PatientProcedure
                 new ClinicalChartDataAccess();
             Session.GetContext<ClinicalContext>().Chart =
                 dataAccess.GetClinicalChart(
-                    Session.GetContext<ClinicalContext>().Chart, ChartSection.Procedures);
+                    Session.GetContext<ClinicalContext>().Chart, ChartSection.ProceduresClinical);
 
             string personName = Formatter.ToFullName(
                 Session.GetContext<ClinicalContext>().Chart.Person.LastName,

@@ -27,6 +27,31 @@ namespace GalraNo.iFX.Core
         }
 
         /// <summary>
+        /// MapDown, with the mapped object (null for a null source) passed through change.
+        /// </summary>
+        public static TTo MapDown<TFrom, TTo>(this TFrom from, Func<TTo, TTo> change) where TTo : new()
+        {
+            return change(Map<TFrom, TTo>(from));
+        }
+
+        /// <summary>
+        /// The public properties whose values, as text, differ between this version of a record
+        /// and the changed one.
+        /// </summary>
+        public static IEnumerable<CompareResult> CompareTo<T>(this T original, T changed)
+        {
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0))
+            {
+                var oldValue = Convert.ToString(property.GetValue(original, null), CultureInfo.CurrentCulture);
+                var newValue = Convert.ToString(property.GetValue(changed, null), CultureInfo.CurrentCulture);
+                if (oldValue != newValue)
+                {
+                    yield return new CompareResult { FieldName = property.Name, OldValue = oldValue, NewValue = newValue };
+                }
+            }
+        }
+
+        /// <summary>
         /// A shallow copy of each item: the items' own property values, with references shared.
         /// </summary>
         public static IEnumerable<T> CopyMany<T>(this IEnumerable<T> items) where T : new()

@@ -28,6 +28,7 @@ using GalraNo.Engine.Mobile.StandardMedicationSearch;
 using GalraNo.Engine.ServiceItem;
 using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
+using GalraNo.Manager.Mobile.PatientProcedure;
 using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.PersonLookup;
@@ -61,6 +62,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
             new[] { typeof(ClinicalChartManager), typeof(IClinicalChartManager) },
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
+            new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

@@ -281,6 +281,12 @@ namespace GalraNo.Contract.ClinicalChart
         public string SourceProductId { get; set; }
 
         [DataMember]
+        public string ProviderName { get; set; }
+
+        [DataMember]
+        public string LocationName { get; set; }
+
+        [DataMember]
         public int CreatedBy { get; set; }
 
         [DataMember]

@@ -82,6 +82,11 @@ namespace GalraNo.DataAccess.ClinicalChart
                 using (var srv = new InProcService<PatientDiagnosisDataAccess, IPatientDiagnosisGet>())
                     chart.Diagnosis = srv.Proxy.Get(personId, enterpriseChart, Guid.Empty).Values.ToList();
             }
+            if ((chartSection & ChartSection.Procedures) != 0)
+            {
+                using (var srv = new InProcService<PatientProcedureDataAccess, IPatientProcedureGet>())
+                    chart.Procedures = srv.Proxy.Get(personId, enterpriseChart, Guid.Empty).Values.ToList();
+            }
             if ((chartSection & ChartSection.Medications) != 0)
             {
                 using (var srv = new InProcService<PatientMedicationDataAccess, IPatientMedicationGet>())
@@ -100,10 +105,8 @@ namespace GalraNo.DataAccess.ClinicalChart
                     chart.LatestVitalSigns = srv.Proxy.GetLatestVitalSigns(personId);
             }
 
-            // The procedure and document sections have no data access in the build yet; until
-            // they do, a loaded chart holds none.
-            if (chart.Procedures == null)
-                chart.Procedures = new GalraNo.Contract.ClinicalChart.PatientProcedure[0];
+            // The document sections have no data access in the build yet; until they do, a loaded
+            // chart holds none.
             if (chart.EhrDocuments == null)
                 chart.EhrDocuments = new EHRPatientDocument[0];
             if (chart.EhrImages == null)

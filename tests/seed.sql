@@ -308,3 +308,18 @@ INSERT INTO user_mstr VALUES (13, 'pdoc', 'ENC-pdoc', 'Ivo', 'Doe', NULL, 'N', 0
 INSERT INTO security_groups VALUES (6, '00001', '0001', 'Problem list');
 INSERT INTO user_group_xref VALUES (13, 6);
 INSERT INTO security_group_perms SELECT 6, seq_no, CASE seq_no WHEN 6 THEN hex(zeroblob(12)) || '0F' ELSE info END FROM security_group_perms WHERE group_id = 5;
+-- Patient procedures (PatientProcedureTests): Pike, with a procedure on a locked encounter
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-0000000000f1', 'Pike', 'Otto', NULL, '1971-07-01 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-0000000000f1', 0);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('e7e7e7e7-0000-0000-0000-0000000000f1', '00001', '0001', '66666666-0000-0000-0000-0000000000f1', '2026-01-12 10:00:00', 961, 'Y', 'Mobile');
+INSERT INTO patient_procedure (uniq_id, enterprise_id, practice_id, person_id, enc_id, enc_timestamp, provider_id, location_id, service_date, service_item_id, service_item_desc, units, amount, delete_ind) VALUES ('e9e9e9e9-0000-0000-0000-0000000000f1', '00001', '0001', '66666666-0000-0000-0000-0000000000f1', 'e7e7e7e7-0000-0000-0000-0000000000f1', '2026-01-12 10:00:00', '22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000001', '20260112', '99213', 'Office visit est. moderate', 1, 120, 'N');
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('66666666-0000-0000-0000-0000000000f2', 'Quade', 'Ida', NULL, '1980-02-02 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', '66666666-0000-0000-0000-0000000000f2', 0);
+-- prdoc: the Charts group, and group 7, whose Default token (seq_no 5) grants view, add, update
+-- and delete of patient procedures (position 26)
+INSERT INTO user_mstr VALUES (14, 'prdoc', 'ENC-prdoc', 'Per', 'Doe', NULL, 'N', 0);
+INSERT INTO security_groups VALUES (7, '00001', '0001', 'Procedures');
+INSERT INTO user_group_xref VALUES (14, 5);
+INSERT INTO user_group_xref VALUES (14, 7);
+INSERT INTO security_group_perms VALUES (7, 1, ''), (7, 2, ''), (7, 3, ''), (7, 4, '');
+INSERT INTO security_group_perms VALUES (7, 5, hex(zeroblob(13)) || 'F');

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GalraNo.Core;
 using GalraNo.iFX.Contract.Audit;
@@ -67,15 +68,16 @@ namespace GalraNo.iFX.Client.Audit
             get { return new ChartAudit(sessionId); }
         }
 
+        public ChartSummaryAudit ChartSummary
+        {
+            get { return new ChartSummaryAudit(sessionId); }
+        }
+
         public EncounterAudit Encounter
         {
             get { return new EncounterAudit(sessionId); }
         }
 
-        public ChartSummaryAudit ChartSummary
-        {
-            get { return new ChartSummaryAudit(sessionId); }
-        }
     }
 
     public class ApplicationAccessAudit
@@ -206,6 +208,45 @@ namespace GalraNo.iFX.Client.Audit
         public void DiagnosisModified(Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
         {
             Write("DiagnosisModified", personId, diagnosisId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records that the person's procedure list was viewed.
+        /// </summary>
+        public void ProcedureViewAll(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, "ChartSummary", "ProcedureViewAll", personId, name);
+        }
+
+        /// <summary>
+        /// Records a procedure added for the person, with its fields.
+        /// </summary>
+        public void ProcedureAdded(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            WriteProcedure("ProcedureAdded", personId, procedureId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a procedure of the person changed, with its changed fields.
+        /// </summary>
+        public void ProcedureModified(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            WriteProcedure("ProcedureModified", personId, procedureId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a procedure of the person removed, with its fields.
+        /// </summary>
+        public void ProcedureRemoved(Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            WriteProcedure("ProcedureRemoved", personId, procedureId, name, description, dataTrail);
+        }
+
+        private void WriteProcedure(string eventName, Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
+        {
+            var details = new object[] { personId, name, procedureId, description }
+                .Concat(dataTrail.Select(d => (object)(d.FieldName + "=" + d.NewValue)));
+            AuditLog.Write(sessionId, "ChartSummary", eventName, details.ToArray());
         }
 
         private void Write(string eventName, Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)

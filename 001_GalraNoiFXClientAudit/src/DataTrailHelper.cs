@@ -27,7 +27,12 @@ namespace GalraNo.iFX.Client.Audit
         /// <summary>
         /// The properties that name the source system or product (their names start with "Source").
         /// </summary>
-        SourceSystem = 8
+        SourceSystem = 8,
+
+        /// <summary>
+        /// The encounter of a record.
+        /// </summary>
+        Encounter = 16
     }
 
 

@@ -14,7 +14,8 @@ namespace GalraNo.Contract.Mobile
         Delete,
         Renew,
         Erx,
-        Modify
+        Modify,
+        Save = Update
     }
     /// <summary>
     /// Only members marked DataMember are serialized, so a new field needs the attribute to reach

@@ -31,5 +31,22 @@ namespace GalraNo.Contract.Mobile.ClinicalChart
                 throw new PatientSafetyException("Patient diagnosis '" + written.UniqueId + "' read back does not match the one written");
             }
         }
+
+        /// <summary>
+        /// Throws PatientSafetyException when the stored procedure is missing or deleted, or its
+        /// patient, encounter, service item, units or amount differ from those written.
+        /// </summary>
+        public static void Check(PatientProcedure written, PatientProcedure stored)
+        {
+            if (stored == null || stored.DeleteIndicator
+                || stored.PersonId != written.PersonId
+                || stored.EncounterId != written.EncounterId
+                || stored.ServiceItemId != written.ServiceItemId
+                || stored.Units != written.Units
+                || stored.Amount != written.Amount)
+            {
+                throw new PatientSafetyException("Save operation failed for patient procedure id '" + written.UniqId + "'");
+            }
+        }
     }
 }

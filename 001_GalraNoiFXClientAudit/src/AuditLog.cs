@@ -71,6 +71,11 @@ namespace GalraNo.iFX.Client.Audit
         {
             get { return new EncounterAudit(sessionId); }
         }
+
+        public OrderAudit Order
+        {
+            get { return new OrderAudit(sessionId); }
+        }
     }
 
     public class ApplicationAccessAudit
@@ -150,6 +155,24 @@ namespace GalraNo.iFX.Client.Audit
         public void NewEncounterCreated(Guid personId, Guid encounterId, string name, string encounterNumber)
         {
             AuditLog.Write(sessionId, "Encounter", "NewEncounterCreated", personId, encounterId, name, encounterNumber);
+        }
+    }
+
+    public class OrderAudit
+    {
+        private readonly string sessionId;
+
+        internal OrderAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that the person's orders were viewed, and from where.
+        /// </summary>
+        public void OrdersViewed(Guid personId, string name, string source)
+        {
+            AuditLog.Write(sessionId, "Order", "OrdersViewed", personId, name, source);
         }
     }
 }

@@ -30,6 +30,10 @@ using GalraNo.Manager.Mobile.ApplicationInfo;
 using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.MedicationMaster;
+using GalraNo.Manager.Mobile.Orders.Ordering;
+using GalraNo.Manager.Mobile.Orders.Resulting;
+using GalraNo.Contract.Orders.Ordering;
+using GalraNo.Contract.Common.Resulting;
 using GalraNo.Manager.Mobile.PersonLookup;
 using GalraNo.Manager.Mobile.ProcedureMaster;
 using GalraNo.Manager.Mobile.ClinicalTasking;
@@ -60,6 +64,8 @@ namespace GalraNo.ServiceHost
             new[] { typeof(ProviderDashboardManager), typeof(IProviderDashboardManager) },
             new[] { typeof(MedicationMasterManager), typeof(IMedicationMasterManager) },
             new[] { typeof(ClinicalChartManager), typeof(IClinicalChartManager) },
+            new[] { typeof(PatientOrderManager), typeof(IPatientOrderManager) },
+            new[] { typeof(PatientResultManager), typeof(IPatientResultManager) },
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },

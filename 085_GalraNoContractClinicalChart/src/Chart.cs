@@ -317,13 +317,66 @@ namespace GalraNo.Contract.ClinicalChart
     [DataContract(Namespace = "GalraNo.Contract.ClinicalChart", Name = "ResultsFilter")]
     public class ResultsFilter
     {
+        /// <summary>
+        /// Panels of this battery only.
+        /// </summary>
+        [DataMember]
+        public string ObsBatteryID { get; set; }
+
+        /// <summary>
+        /// Panels collected on or after this time.
+        /// </summary>
+        [DataMember]
+        public DateTime? FromDate { get; set; }
+
+        /// <summary>
+        /// Panels collected on or before this time.
+        /// </summary>
+        [DataMember]
+        public DateTime? ToDate { get; set; }
+
+        /// <summary>
+        /// Results of this observation only.
+        /// </summary>
+        [DataMember]
+        public string ObservationID { get; set; }
+
+        /// <summary>
+        /// Results with an abnormal flag only.
+        /// </summary>
+        [DataMember]
+        public bool AbnormalOnly { get; set; }
+
+        /// <summary>
+        /// Whether an item is left out, given whether it matched each criterion set for it: with
+        /// All it must match every one, with Any at least one. No criteria leaves nothing out.
+        /// </summary>
+        internal static bool IsFiltered(List<bool> matches, ResultsMatchingMode matchMode)
+        {
+            if (matches.Count == 0)
+            {
+                return false;
+            }
+            return matchMode == ResultsMatchingMode.Any ? !matches.Contains(true) : matches.Contains(false);
+        }
     }
 
     /// <summary>
     /// How a results filter is matched.
     /// </summary>
     [DataContract(Namespace = "GalraNo.Contract.ClinicalChart", Name = "ResultsMatchingMode")]
-    public class ResultsMatchingMode
+    public enum ResultsMatchingMode
     {
+        /// <summary>
+        /// Every criterion set must match.
+        /// </summary>
+        [EnumMember]
+        All,
+
+        /// <summary>
+        /// One criterion set matching is enough.
+        /// </summary>
+        [EnumMember]
+        Any
     }
 }

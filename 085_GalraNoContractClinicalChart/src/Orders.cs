@@ -166,6 +166,35 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public List<ReportedResult> Results { get; set; }
+
+        /// <summary>
+        /// A copy of the panel; with deep, its results are copies too, so removing or changing
+        /// them leaves this panel's results as they are.
+        /// </summary>
+        public ReportedPanel Clone(bool deep)
+        {
+            ReportedPanel copy = (ReportedPanel)MemberwiseClone();
+            copy.Results = deep
+                ? Results.ConvertAll(r => (ReportedResult)r.Copy())
+                : new List<ReportedResult>(Results);
+            return copy;
+        }
+
+        /// <summary>
+        /// True when the panel is left out by the filter's panel criteria (battery id and
+        /// collection dates) under the matching mode.
+        /// </summary>
+        public bool IsFiltered(ResultsFilter filter, ResultsMatchingMode matchMode)
+        {
+            var matches = new List<bool>();
+            if (!string.IsNullOrEmpty(filter.ObsBatteryID))
+                matches.Add(string.Equals(ObsBatteryID, filter.ObsBatteryID, StringComparison.OrdinalIgnoreCase));
+            if (filter.FromDate.HasValue)
+                matches.Add(CollectionDateTime >= filter.FromDate.Value);
+            if (filter.ToDate.HasValue)
+                matches.Add(CollectionDateTime <= filter.ToDate.Value);
+            return ResultsFilter.IsFiltered(matches, matchMode);
+        }
     }
 
     /// <summary>
@@ -209,6 +238,28 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember]
         public ResultStatus ResultStatus { get; set; }
+
+        /// <summary>
+        /// A copy of the result.
+        /// </summary>
+        internal object Copy()
+        {
+            return MemberwiseClone();
+        }
+
+        /// <summary>
+        /// True when the result is left out by the filter's result criteria (observation id and
+        /// abnormal flag) under the matching mode.
+        /// </summary>
+        public bool IsFiltered(ResultsFilter filter, ResultsMatchingMode matchMode)
+        {
+            var matches = new List<bool>();
+            if (!string.IsNullOrEmpty(filter.ObservationID))
+                matches.Add(string.Equals(ObservationID, filter.ObservationID, StringComparison.OrdinalIgnoreCase));
+            if (filter.AbnormalOnly)
+                matches.Add(!string.IsNullOrWhiteSpace(Flag) && Flag.Trim() != "N");
+            return ResultsFilter.IsFiltered(matches, matchMode);
+        }
     }
 
     /// <summary>

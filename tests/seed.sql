@@ -323,3 +323,18 @@ INSERT INTO user_group_xref VALUES (14, 5);
 INSERT INTO user_group_xref VALUES (14, 7);
 INSERT INTO security_group_perms VALUES (7, 1, ''), (7, 2, ''), (7, 3, ''), (7, 4, '');
 INSERT INTO security_group_perms VALUES (7, 5, hex(zeroblob(13)) || 'F');
+-- rdoc: group 8 grants every chart item (token 14) and the lab orders and results item,
+-- position 60 of the Generic token (seq_no 9).
+INSERT INTO user_mstr VALUES (16, 'rdoc', 'ENC-rdoc', 'Rob', 'Doe', NULL, 'N', 0);
+INSERT INTO security_groups VALUES (8, '00001', '0001', 'Labs');
+INSERT INTO user_group_xref VALUES (16, 8);
+INSERT INTO security_group_perms VALUES (8, 1, ''), (8, 2, ''), (8, 3, ''), (8, 4, ''), (8, 5, ''), (8, 6, ''), (8, 7, ''), (8, 8, ''), (8, 9, '0000000000000000000000000000000000000000000000000000000000001000000000'), (8, 10, ''), (8, 11, ''), (8, 12, ''), (8, 13, '');
+INSERT INTO security_group_perms VALUES (8, 14, '1111111111111111111111111111111111111111111111111111111111111111111111');
+-- Orders and results (job 15): Rita Quill has a lab order in practice 0001 with two panels, a
+-- lipid panel with a normal and a high result and a glucose panel.
+INSERT INTO lab_nor (order_num, enterprise_id, practice_id, person_id, enc_id, ufo_num, delete_ind, order_type, test_desc, create_timestamp, created_by, modified_by, signoff_comments_ind, documents_ind, create_timestamp_tz) VALUES ('e4e4e4e4-0000-0000-0000-000000000015', '00001', '0001', '66666666-0000-0000-0000-000000000004', 'eeeeeeee-0000-0000-0000-000000000015', 'U15', 'N', 'D', 'Lipid and glucose', '2026-03-02 08:00:00', 12, 12, 'N', 'N', 0);
+INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_desc, coll_date_time, create_timestamp, order_result_stat, delete_ind, coll_date_time_tz, create_timestamp_tz, date_time_reported, date_time_reported_tz) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'e4e4e4e4-0000-0000-0000-000000000015', 'LIPID', 'Lipid panel', '2026-03-02 08:10:00', '2026-03-02 12:00:00', 'F', 'N', 0, 0, '2026-03-02 12:00:00', 0);
+INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_desc, coll_date_time, create_timestamp, order_result_stat, delete_ind, coll_date_time_tz, create_timestamp_tz, date_time_reported, date_time_reported_tz) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'e4e4e4e4-0000-0000-0000-000000000015', 'GLU', 'Glucose', '2026-03-02 08:10:00', '2026-03-02 11:00:00', 'F', 'N', 0, 0, '2026-03-02 12:00:00', 0);
+INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'CHOL', 'Cholesterol', 'Cholesterol', '240', 'H', 'mg/dL', '<200', 1, 1, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
+INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'HDL', 'HDL', 'HDL', '55', 'N', 'mg/dL', '>40', 2, 2, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
+INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'GLU', 'Glucose', 'Glucose', '90', '', 'mg/dL', '70-99', 1, 1, '2026-03-02 10:30:00', '2026-03-02 11:00:00', 'F', 'N', 0, 'N');

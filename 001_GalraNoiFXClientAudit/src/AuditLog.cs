@@ -78,6 +78,11 @@ namespace GalraNo.iFX.Client.Audit
             get { return new EncounterAudit(sessionId); }
         }
 
+        public OrderAudit Order
+        {
+            get { return new OrderAudit(sessionId); }
+        }
+
     }
 
     public class ApplicationAccessAudit
@@ -253,6 +258,24 @@ namespace GalraNo.iFX.Client.Audit
         {
             AuditLog.Write(sessionId, Category, eventName, personId, diagnosisId, name, description,
                 string.Join(";", dataTrail.Select(d => d.FieldName + "=" + d.NewValue)));
+        }
+    }
+
+    public class OrderAudit
+    {
+        private readonly string sessionId;
+
+        internal OrderAudit(string sessionId)
+        {
+            this.sessionId = sessionId;
+        }
+
+        /// <summary>
+        /// Records that the person's orders were viewed, and from where.
+        /// </summary>
+        public void OrdersViewed(Guid personId, string name, string source)
+        {
+            AuditLog.Write(sessionId, "Order", "OrdersViewed", personId, name, source);
         }
     }
 }

@@ -49,8 +49,11 @@ public class ClinicalChartTests
         Assert.True(host.Call<IClinicalChartManager, bool>(editor, s => s.EditMode(Yates)));
         Assert.False(host.Call<IClinicalChartManager, bool>(other, s => s.EditMode(Yates)));
         Assert.True(host.Call<IClinicalChartManager, bool>(other, s => s.ReadOnlyMode(Yates)));
+        Assert.False(host.Call<IClinicalChartManager, bool>(editor, s => s.ReadOnlyMode(Yates)));
 
         host.Call<IClinicalChartManager, bool>(other, s => s.LoadChart(Yates));
         Assert.True(host.Call<IClinicalChartManager, ClinicalChartSummary>(other, s => s.GetSummary()).ReadOnlyMode);
+        host.Call<IClinicalChartManager, bool>(editor, s => s.LoadChart(Yates));
+        Assert.False(host.Call<IClinicalChartManager, ClinicalChartSummary>(editor, s => s.GetSummary()).ReadOnlyMode);
     }
 }

@@ -21,11 +21,11 @@ public class PatientDiagnosisTests
         this.host = host;
     }
 
-    private Guid OpenChart()
+    private Guid OpenChart(Guid? personId = null)
     {
         var session = Guid.NewGuid();
         Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("pdoc", "ENC-pdoc", "00001", "0001", MainStreet, Lee, "Europe/Oslo")));
-        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(Ward)));
+        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(personId ?? Ward)));
         return session;
     }
 
@@ -81,5 +81,24 @@ public class PatientDiagnosisTests
         Assert.Equal(1, Count("SELECT COUNT(*) FROM sig_events WHERE event_name = 'DiagnosisResolved' AND session_id = '" + session + "'"));
         Assert.Equal(DateTime.Today.ToString("yyyyMMdd"), host.Scalar("SELECT date_resolved FROM patient_diagnosis WHERE uniq_id = '" + listed.UniqueId + "'"));
         host.Call<IPatientDiagnosisManager>(session, s => s.Delete(Ward, listed.UniqueId));
+    }
+
+    [Fact]
+    public void AddsMadeOnOneNewEncounterAreListedAndAnUpdateAuditsOnlyItsChanges()
+    {
+        Guid xu = new Guid("a0000000-0000-0000-0000-000000000001");
+        Guid session = OpenChart(xu);
+        foreach (var code in new[] { "401.9", "250.00" })
+            host.Call<IPatientDiagnosisManager, DrugInteractionProblem[]>(session, s => s.Add(new PatientDiagnosisMobile { Icd9cmCodeId = code, Description = code, StatusId = Active }).ToArray());
+        PatientDiagnosisMobile[] listed = host.Call<IPatientDiagnosisManager, PatientDiagnosisMobile[]>(session, s => s.Get().ToArray());
+        Assert.Equal(2, listed.Length);
+        Assert.Equal(1, Count("SELECT COUNT(*) FROM patient_encounter WHERE person_id = '" + xu + "'"));
+
+        listed[0].Note = "Seen";
+        host.Call<IPatientDiagnosisManager>(session, s => s.Update(listed[0]));
+        string details = (string)host.Scalar("SELECT details FROM audit_events WHERE event_name = 'DiagnosisModified' AND session_id = '" + session + "'");
+        Assert.Contains("Seen", details);
+        Assert.DoesNotContain("ProviderName", details);
+        Assert.DoesNotContain("LocationName", details);
     }
 }

@@ -31,6 +31,12 @@ public class UserSettingsTests
 
         var providers = host.Call<IUserSettingsManager, string[]>(session, s => s.GetProviders("00001", "0001", Guid.Empty).Select(p => p.LastName).ToArray());
         Assert.Equal(new[] { "Ames", "Lee" }, providers);
+
+        // With the location cross-reference on, only the location's own providers.
+        Guid nurse = Guid.NewGuid();
+        Assert.True(host.Call<IUserSecurityManager, bool>(nurse, s => s.Login("nurse", "ENC-nurse")));
+        Assert.Equal(new[] { "Ames" }, host.Call<IUserSettingsManager, string[]>(nurse, s => s.GetProviders("00001", "0001", new Guid("11111111-0000-0000-0000-000000000001")).Select(p => p.LastName).ToArray()));
+        Assert.Equal(new[] { "Lee" }, host.Call<IUserSettingsManager, string[]>(nurse, s => s.GetProviders("00001", "0001", new Guid("11111111-0000-0000-0000-000000000002")).Select(p => p.LastName).ToArray()));
     }
 
     [Fact]

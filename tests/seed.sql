@@ -28,6 +28,8 @@ INSERT INTO provider_practice_mstr (provider_id, enterprise_id, practice_id, att
 INSERT INTO provider_practice_mstr (provider_id, enterprise_id, practice_id, attending_ind, delete_ind) VALUES ('22222222-0000-0000-0000-000000000002', '00001', '0001', 'Y', 'N');
 INSERT INTO provider_location_xref VALUES ('22222222-0000-0000-0000-000000000002', '11111111-0000-0000-0000-000000000001');
 INSERT INTO user_pref VALUES ('00001', '0001', 7, 'Use Provider Location XRef', 'N');
+INSERT INTO provider_location_xref VALUES ('22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000002');
+INSERT INTO user_pref VALUES ('00001', '0001', 10, 'Use Provider Location XRef', 'Y');
 INSERT INTO timezone_xref VALUES ('America/New_York', 'Eastern Standard Time');
 INSERT INTO timezone_xref VALUES ('America/Chicago', 'Central Standard Time');
 INSERT INTO timezone_xref VALUES ('Europe/Oslo', 'W. Europe Standard Time');
@@ -338,3 +340,6 @@ INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'CHOL', 'Cholesterol', 'Cholesterol', '240', 'H', 'mg/dL', '<200', 1, 1, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'HDL', 'HDL', 'HDL', '55', 'N', 'mg/dL', '>40', 2, 2, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'GLU', 'Glucose', 'Glucose', '90', '', 'mg/dL', '70-99', 1, 1, '2026-03-02 10:30:00', '2026-03-02 11:00:00', 'F', 'N', 0, 'N');
+-- A problem-list patient with no encounter yet.
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a0000000-0000-0000-0000-000000000001', 'Xu', 'Lin', NULL, '1975-05-05 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a0000000-0000-0000-0000-000000000001', 0);

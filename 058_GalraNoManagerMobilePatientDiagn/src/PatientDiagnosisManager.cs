@@ -217,7 +217,7 @@ namespace GalraNo.Manager.Mobile.PatientDiagnosis
             // The cached chart is reloaded after the write so later Get and Update calls see the
             // new row.
             Session.GetContext<ClinicalContext>().Chart =
-                cda.GetClinicalChart(Session.GetContext<ClinicalContext>().Chart, ChartSection.Diagnosis);
+                cda.GetClinicalChart(Session.GetContext<ClinicalContext>().Chart, ChartSection.DiagnosisForUpdate);
 
             var patientName = Session.GetContext<ClinicalContext>().Chart.Person.LastName
                 .ToFullName(Session.GetContext<ClinicalContext>().Chart.Person.FirstName, Session.GetContext<ClinicalContext>().Chart.Person.MiddleName);

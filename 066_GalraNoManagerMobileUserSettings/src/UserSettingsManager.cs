@@ -307,7 +307,7 @@ namespace GalraNo.Manager.Mobile.UserSettings
 				Lists.ProviderPractices
 					.Join(Lists.Providers, ppm => ppm.ProviderId, p => p.ProviderId, (ppm, p) => new { ppm, p })
 					.Join(Lists.ProviderLocationXrefs, e => e.p.ProviderId, plx => plx.ProviderId, (e, plx) => new { e, plx })
-					.Where(e => e.e.ppm.EnterpriseId == enterpriseId && e.e.ppm.PracticeId == practiceId && e.e.ppm.AttendingIndicator && !e.e.ppm.DeleteIndicator && !e.e.p.DeleteInd)
+					.Where(e => e.e.ppm.EnterpriseId == enterpriseId && e.e.ppm.PracticeId == practiceId && e.e.ppm.AttendingIndicator && !e.e.ppm.DeleteIndicator && !e.e.p.DeleteInd && e.plx.LocationId == locationId)
 					.OrderBy(e => e.e.p.LastName).ThenBy(e => e.e.p.FirstName).ThenBy(e => e.e.p.MiddleName).ThenBy(e => e.e.p.Degree)
 					.Select(e => new Provider() { FirstName = e.e.p.FirstName, LastName = e.e.p.LastName, MiddleName = e.e.p.MiddleName, Degree = e.e.p.Degree, Description = e.e.p.Description, ProviderId = e.e.p.ProviderId });
 

@@ -45,14 +45,11 @@ namespace GalraNo.iFX.Core
                 var oldValue = property.GetValue(original, null);
                 var changedProperty = changed.GetType().GetProperty(property.Name);
                 var newValue = changedProperty == null ? null : changedProperty.GetValue(changed, null);
-                if (!Equals(oldValue, newValue))
+                var oldText = oldValue == null ? string.Empty : oldValue.ToString();
+                var newText = newValue == null ? string.Empty : newValue.ToString();
+                if (oldText != newText)
                 {
-                    yield return new CompareResult
-                    {
-                        FieldName = property.Name,
-                        OldValue = oldValue == null ? string.Empty : oldValue.ToString(),
-                        NewValue = newValue == null ? string.Empty : newValue.ToString()
-                    };
+                    yield return new CompareResult { FieldName = property.Name, OldValue = oldText, NewValue = newText };
                 }
             }
         }

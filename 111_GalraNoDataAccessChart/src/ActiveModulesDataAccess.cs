@@ -44,7 +44,7 @@ namespace GalraNo.DataAccess.ClinicalChart
         }
 
         /// <summary>
-        /// True while a session holds edit access to the person's chart.
+        /// True while another session than the caller's holds edit access to the person's chart.
         /// </summary>
         [OperationBehavior(TransactionScopeRequired = false)]
         public bool ReadOnlyMode(Guid personId)
@@ -52,8 +52,8 @@ namespace GalraNo.DataAccess.ClinicalChart
             using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
             {
                 return Convert.ToInt32(dbClient.ExecuteScalar(
-                    "SELECT COUNT(*) FROM active_modules WHERE person_id = @personId",
-                    new SmartParam("@personId", personId))) > 0;
+                    "SELECT COUNT(*) FROM active_modules WHERE person_id = @personId AND session_id <> @sessionId",
+                    new SmartParam("@personId", personId), new SmartParam("@sessionId", Session.SessionId))) > 0;
             }
         }
     }

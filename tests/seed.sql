@@ -338,3 +338,26 @@ INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'CHOL', 'Cholesterol', 'Cholesterol', '240', 'H', 'mg/dL', '<200', 1, 1, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'HDL', 'HDL', 'HDL', '55', 'N', 'mg/dL', '>40', 2, 2, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'GLU', 'Glucose', 'Glucose', '90', '', 'mg/dL', '70-99', 1, 1, '2026-03-02 10:30:00', '2026-03-02 11:00:00', 'F', 'N', 0, 'N');
+-- Allergies (job 7, PatientAllergyTests): adoc's group 40 grants what cdoc's group 5 does and, in the
+-- Modality token (seq_no 8), every right on allergies (position 23). Ada Alder takes sulfamethoxazole
+-- sodium, has today an unlocked mobile encounter and, on a past one, an active and a resolved allergy.
+-- The sulfonamide class (allergy group 4201) holds sulfamethoxazole (4001, its sodium salt 4002 has it
+-- as root) and sulfadiazine (4003).
+INSERT INTO user_mstr VALUES (40, 'adoc', 'ENC-adoc', 'Ivy', 'Doe', NULL, 'N', 0);
+INSERT INTO security_groups VALUES (40, '00001', '0001', 'Allergies');
+INSERT INTO user_group_xref VALUES (40, 40);
+INSERT INTO security_group_perms SELECT 40, seq_no, CASE seq_no WHEN 8 THEN hex(zeroblob(11)) || '0F' ELSE info END FROM security_group_perms WHERE group_id = 5;
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a3000000-0000-0000-0000-000000000001', 'Alder', 'Ada', NULL, '1970-04-04 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a3000000-0000-0000-0000-000000000001', 0);
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('a3000000-0000-0000-0000-0000000000e1', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', datetime('now', 'localtime', 'start of day', '+1 minutes'), 4001, 'N', 'Mobile');
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_timestamp, enc_nbr, locked_ind, source_product_id) VALUES ('a3000000-0000-0000-0000-0000000000e2', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', '2026-01-05 10:00:00', 4002, 'N', 'Mobile');
+INSERT INTO hictbl VALUES (4001, 4001, 'sulfamethoxazole'), (4002, 4001, 'sulfamethoxazole sodium'), (4003, 4003, 'sulfadiazine');
+INSERT INTO hiclseqnohic VALUES (4100, 4002);
+INSERT INTO dammstr VALUES (4001, 4201, 4301), (4003, 4201, 4301);
+INSERT INTO damagcdesc VALUES (4201, 'Sulfonamides');
+INSERT INTO damacsdesc VALUES (4301, 'Sulfa drugs');
+INSERT INTO allergy_mstr VALUES ('4201', 2, 'Sulfonamide antibacterials'), ('4001', 1, 'Sulfamethoxazole'), ('4003', 1, 'Sulfadiazine'), ('A4001', 4, 'Latex'), ('A4002', 4, 'Peanuts');
+INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, medication_name, gcn_seqno, hicl_seqno, date_stopped) VALUES ('a3000000-0000-0000-0000-000000000021', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', 'Sulfamethoxazole sodium 800 mg tablet', 4500, 4100, NULL);
+INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, enc_id, allergy_id, allergy_type_id, date_onset, date_resolved) VALUES ('a3000000-0000-0000-0000-000000000031', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', 'a3000000-0000-0000-0000-0000000000e2', 'A4001', 4, '20200101', ''), ('a3000000-0000-0000-0000-000000000032', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', 'a3000000-0000-0000-0000-0000000000e2', 'A4002', 4, '20100101', '20150101');
+INSERT INTO allergy_rxns_mstr VALUES (4001, 'Hives', NULL, 'N'), (4002, 'Wheezing', NULL, 'N'), (4003, 'Old rash', NULL, 'Y');
+INSERT INTO code_tables VALUES ('Allergy_Severity', '4001', 'Mild', 'N', NULL), ('Allergy_Severity', '4002', 'Severe', 'N', NULL), ('Allergy_Severity', '4003', 'Retired', 'Y', NULL);

@@ -216,6 +216,54 @@ namespace GalraNo.iFX.Client.Audit
         }
 
         /// <summary>
+        /// Records that the person's allergies were viewed.
+        /// </summary>
+        public void AllergyViewAll(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, Category, "AllergyViewAll", personId, name);
+        }
+
+        /// <summary>
+        /// Records an allergy added for the person, with its fields.
+        /// </summary>
+        public void AllergyAdded(Guid personId, Guid allergyId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("AllergyAdded", personId, allergyId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records an allergy added for the person as already resolved, with its fields.
+        /// </summary>
+        public void AllergyResolvedAdded(Guid personId, Guid allergyId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("AllergyResolvedAdded", personId, allergyId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records an allergy of the person removed, with its fields.
+        /// </summary>
+        public void AllergyRemoved(Guid personId, Guid allergyId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("AllergyRemoved", personId, allergyId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records an allergy of the person changed and resolved, with the fields that changed.
+        /// </summary>
+        public void AllergyResolved(Guid personId, Guid allergyId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("AllergyResolved", personId, allergyId, name, description, dataTrail);
+        }
+
+        /// <summary>
+        /// Records an allergy of the person changed, with the fields that changed.
+        /// </summary>
+        public void AllergyModified(Guid personId, Guid allergyId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("AllergyModified", personId, allergyId, name, description, dataTrail);
+        }
+
+        /// <summary>
         /// Records that the person's procedure list was viewed.
         /// </summary>
         public void ProcedureViewAll(Guid personId, string name)
@@ -254,9 +302,9 @@ namespace GalraNo.iFX.Client.Audit
             AuditLog.Write(sessionId, "ChartSummary", eventName, details.ToArray());
         }
 
-        private void Write(string eventName, Guid personId, Guid diagnosisId, string name, string description, DataTrail[] dataTrail)
+        private void Write(string eventName, Guid personId, Guid itemId, string name, string description, DataTrail[] dataTrail)
         {
-            AuditLog.Write(sessionId, Category, eventName, personId, diagnosisId, name, description,
+            AuditLog.Write(sessionId, Category, eventName, personId, itemId, name, description,
                 string.Join(";", dataTrail.Select(d => d.FieldName + "=" + d.NewValue)));
         }
     }

@@ -25,6 +25,11 @@ namespace GalraNo.iFX.Client.Audit
         NonStringValues = NumericType | GuidType | DateTimeType,
 
         /// <summary>
+        /// Empty values of every type (empty strings are always left out).
+        /// </summary>
+        Omit = NonStringValues,
+
+        /// <summary>
         /// The properties that name the source system or product (their names start with "Source").
         /// </summary>
         SourceSystem = 8,

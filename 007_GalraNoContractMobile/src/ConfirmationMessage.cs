@@ -15,6 +15,9 @@ namespace GalraNo.Contract.Mobile
         Renew,
         Erx,
         Modify,
+        AddAllergies,
+        EditAllergy,
+        DeleteAllergy,
         Save = Update
     }
     /// <summary>

@@ -36,6 +36,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         DiagnosisForUpdate = Diagnosis | Encounters,
 
         /// <summary>
+        /// The allergies with the encounters they are joined to when listed.
+        /// </summary>
+        BasicAllergies = Allergies | Encounters,
+
+        /// <summary>
         /// All sets bits 0 to 19, so it covers every section above and any later ones up to bit 19.
         /// </summary>
         All = (1 << 20) - 1

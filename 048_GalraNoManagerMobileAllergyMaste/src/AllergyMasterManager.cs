@@ -7,7 +7,7 @@ using AllergyMasterEntity = GalraNo.Contract.AllergyMaster.AllergyMaster;
 
 namespace GalraNo.Manager.Mobile.AllergyMaster
 {
-    public class AllergyMasterManager : ServiceBase
+    public class AllergyMasterManager : ServiceBase, IAllergyMasterManager
     {
         [OperationBehavior(TransactionScopeRequired = false)]
         public override void Dispose() {

@@ -100,7 +100,7 @@ namespace GalraNo.Manager.Mobile.PatientAllergy
                                     && a.a.AllergyTypeId != 6
                                     && (a.a.DateResolved == DateTime.MinValue || includeResolved == true)
                                 orderby a.t.EncounterTimestamp descending
-                                select a.a.MapDown(d =>
+                                select a.a.MapDown<Contract.ClinicalChart.PatientAllergy, PatientAllergyMobile>(d =>
                                 {
                                     if (a.t != null)
                                     {

@@ -21,6 +21,14 @@ namespace GalraNo.iFX.Core
             return Map<TFrom, TTo>(from);
         }
 
+        /// <summary>
+        /// MapUp of each item.
+        /// </summary>
+        public static IEnumerable<TTo> MapUpMany<TFrom, TTo>(this IEnumerable<TFrom> items) where TTo : new()
+        {
+            return items.Select(i => i.MapUp<TFrom, TTo>());
+        }
+
         public static TTo MapDown<TFrom, TTo>(this TFrom from) where TTo : new()
         {
             return Map<TFrom, TTo>(from);

@@ -42,7 +42,11 @@ namespace GalraNo.iFX.Cache
         InternalPharmacyIndicator,
         DeaAllowErxControlledSubstances,
         PersonDocumentSaveLocation,
-        BlobDataSourceName
+        BlobDataSourceName,
+        PromptForAllergyDeletionReason,
+        RequireAllergyDeletionReason,
+        IncludeStoppedTherapiesDuringAllergyCheck,
+        AllergyInteractionMonographTextRequired
     }
 
     /// <summary>

@@ -121,5 +121,21 @@ namespace GalraNo.SigEvents
         {
             SigEventClient.Raise(sessionId, "ChartSummary", "DiagnosisResolved", personId, encounterId, description);
         }
+
+        /// <summary>
+        /// Raised when one of the person's allergies is resolved.
+        /// </summary>
+        public void AllergyResolved(Guid personId, Guid encounterId, string description)
+        {
+            SigEventClient.Raise(sessionId, "ChartSummary", "AllergyResolved", personId, encounterId, description);
+        }
+
+        /// <summary>
+        /// Raised when one of the person's allergies is deleted, with the allergy's fields.
+        /// </summary>
+        public void AllergyDeleted(string allergyId, Guid personId, Guid encounterId, int allergyTypeId, string reaction, string dateOnset, string comment, string dateResolved, Guid auditId)
+        {
+            SigEventClient.Raise(sessionId, "ChartSummary", "AllergyDeleted", allergyId, personId, encounterId, allergyTypeId, reaction, dateOnset, comment, dateResolved, auditId);
+        }
     }
 }

@@ -100,6 +100,18 @@ namespace GalraNo.Contract.ClinicalChart
 
         [DataMember, Column("causative_agent")]
         public string CausativeAgent { get; set; }
+
+        /// <summary>
+        /// The allergy type's text, as LegacyType holds it.
+        /// </summary>
+        [DataMember]
+        public string AllergyType { get; set; }
+
+        [DataMember]
+        public string ProviderName { get; set; }
+
+        [DataMember]
+        public string LocationName { get; set; }
     }
 
     /// <summary>

@@ -19,5 +19,32 @@ namespace GalraNo.Contract.Factory.ClinicalChart
                 GCN_SeqNo = med.GcnSeqno
             };
         }
+
+        /// <summary>
+        /// The allergen of the allergy master that a patient allergy names: its id, description
+        /// and type.
+        /// </summary>
+        public static GalraNo.Contract.AllergyMaster.AllergyMaster ConvertAllergyMaster(PatientAllergy allergy)
+        {
+            return new GalraNo.Contract.AllergyMaster.AllergyMaster
+            {
+                AllergyId = allergy.AllergyId,
+                Description = allergy.Description,
+                LegacyAllergyTypeId = allergy.AllergyTypeId
+            };
+        }
+
+        /// <summary>
+        /// A new patient allergy to an allergen of the allergy master, of the allergen's type.
+        /// </summary>
+        public static PatientAllergy ConvertPatientAllergy(GalraNo.Contract.AllergyMaster.AllergyMaster allergyMaster)
+        {
+            return new PatientAllergy
+            {
+                AllergyId = allergyMaster.AllergyId,
+                Description = allergyMaster.Description,
+                LegacyTypeId = allergyMaster.LegacyAllergyTypeId
+            };
+        }
     }
 }

@@ -33,6 +33,27 @@ namespace GalraNo.Contract.Mobile.ClinicalChart
         }
 
         /// <summary>
+        /// Throws PatientSafetyException when the allergy read back is missing or differs from the
+        /// one written in a field that both Add and Update store; dates are compared by day, null
+        /// texts as empty.
+        /// </summary>
+        public static void Check(PatientAllergy written, PatientAllergy stored)
+        {
+            if (stored == null
+                || stored.UniqueId != written.UniqueId
+                || stored.PersonId != written.PersonId
+                || (stored.AllergyComment ?? string.Empty) != (written.AllergyComment ?? string.Empty)
+                || (stored.RxnDesc ?? string.Empty) != (written.RxnDesc ?? string.Empty)
+                || (stored.SeverityCode ?? string.Empty) != (written.SeverityCode ?? string.Empty)
+                || (stored.IntoleranceIndicator ?? string.Empty) != (written.IntoleranceIndicator ?? string.Empty)
+                || stored.DateOnset.Date != written.DateOnset.Date
+                || stored.DateResolved.Date != written.DateResolved.Date)
+            {
+                throw new PatientSafetyException("Patient allergy '" + written.UniqueId + "' read back does not match the one written");
+            }
+        }
+
+        /// <summary>
         /// Throws PatientSafetyException when the stored procedure is missing or deleted, or its
         /// patient, encounter, service item, units or amount differ from those written.
         /// </summary>

@@ -21,6 +21,8 @@ CREATE TABLE universal_preferences (item_name varchar(64) PRIMARY KEY, item_valu
 CREATE TABLE user_pref (enterprise_id char(5), practice_id char(4), user_id int, item_name varchar(64), item_value varchar(255));
 CREATE TABLE configuration_options (app_name varchar(30), key_name varchar(64), option_value varchar(255), instance_name varchar(30));
 CREATE TABLE version (product_id varchar(10), version varchar(20), delete_ind char(1), create_timestamp datetime);
+-- The database's version; the DBVersionProvider section of App.config names the ICS driver for it.
+INSERT INTO version (product_id, version, delete_ind, create_timestamp) VALUES ('PKG', '6.0.0.0', 'N', '2019-01-01 00:00:00');
 CREATE TABLE license_mstr (product_id varchar(10), license_key varchar(255));
 -- Audit trail and significant events
 CREATE TABLE audit_events (audit_id INTEGER PRIMARY KEY, session_id varchar(36), category varchar(30), event_name varchar(60), details text, create_timestamp datetime);
@@ -41,7 +43,7 @@ CREATE TABLE appointments (appt_id uniqueidentifier PRIMARY KEY, practice_id cha
 CREATE TABLE appointment_members (appt_id uniqueidentifier, appt_date char(8), practice_id char(4), resource_id uniqueidentifier);
 CREATE TABLE pat_apt_hist (pat_apt_hist_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, provider_id uniqueidentifier, appointment_date datetime, date_cancelled datetime, reason varchar(255), appt_subject varchar(40), room varchar(32), status varchar(32), delete_ind char(1));
 -- Document types and their security
-CREATE TABLE doc_type_mstr (doc_type_id uniqueidentifier PRIMARY KEY, description varchar(80));
+CREATE TABLE doc_type_mstr (doc_type_id uniqueidentifier PRIMARY KEY, description varchar(80), doc_type_nbr int, enterprise_id char(5), practice_id char(4));
 CREATE TABLE security_dynamic (group_id int, doc_type_id uniqueidentifier, perm_value int);
 -- Clinical tasks
 CREATE TABLE user_todo_list (task_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), user_id int, task_priority int, task_due_date datetime, task_subj varchar(30), task_desc varchar(1000), task_assgn char(1), task_owner int, task_completed char(1), task_deleted char(1), read_flag char(1), rejected_ind char(1), pat_acct_id uniqueidentifier, pat_enc_id uniqueidentifier, pat_item_type char(1), pat_item_id varchar(40), pat_item_desc varchar(40), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime);
@@ -124,15 +126,17 @@ CREATE TABLE patient_medication (uniq_id uniqueidentifier PRIMARY KEY, enterpris
 CREATE TABLE patient_rx_notes (note_id uniqueidentifier PRIMARY KEY, medication_id uniqueidentifier, note_type int, note varchar(255), created_by int, create_timestamp datetime);
 CREATE TABLE erx_refill_request (request_id uniqueidentifier PRIMARY KEY, person_id uniqueidentifier, provider_id uniqueidentifier, status char(1), pharmacy_id uniqueidentifier, message_id uniqueidentifier, workflow_task_id uniqueidentifier, ndc_id varchar(11), dea_class varchar(2), requested_med varchar(105), sig varchar(140), requested_amount varchar(20), days_supply varchar(5), requested_refill_quantity varchar(5), last_fill_date char(8), notes varchar(210), response_message_id uniqueidentifier, email_id uniqueidentifier, create_timestamp datetime);
 -- Patient documents and images: EHR documents and images, scanned (ICS) documents and their pages,
--- view categories, storages and the blob tables of database storage. The ICS document list compares
+-- view categories, storages and the blob tables of database storage; the scan batches, index values
+-- and page locks of the ICS services. The ICS document list compares
 -- document.enterprise_id and practice_id with unquoted ids, which SQL Server converts to numbers;
 -- numeric affinity makes SQLite compare them the same way.
 CREATE TABLE patient_documents (document_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, document_file varchar(255), document_desc varchar(80), file_format varchar(10), signoff_status char(1), app_created_by varchar(30), location varchar(255), sub_location varchar(255), created_by int, modified_by int, create_timestamp datetime, modify_timestamp datetime, create_timestamp_tz int, modify_timestamp_tz int);
 CREATE TABLE patient_images (image_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, image_desc varchar(80), image_file varchar(255), orig_image_file varchar(255), location varchar(255), sub_location varchar(255), signoff_status char(1));
 CREATE TABLE patient_ics_images (document_id uniqueidentifier, signoff_status char(1));
-CREATE TABLE document (document_id uniqueidentifier PRIMARY KEY, enterprise_id numeric(5), practice_id numeric(4), doc_type_id uniqueidentifier, doc_number int, description varchar(80), delete_ind char(1));
-CREATE TABLE page (page_id uniqueidentifier PRIMARY KEY, document_id uniqueidentifier, sequence_nbr int, location varchar(255), sub_location varchar(255), file_name varchar(255), delete_ind char(1), create_timestamp datetime);
-CREATE TABLE index_value (document_id uniqueidentifier, person_id uniqueidentifier, enc_id uniqueidentifier);
+CREATE TABLE document (document_id uniqueidentifier PRIMARY KEY, enterprise_id numeric(5), practice_id numeric(4), doc_type_id uniqueidentifier, doc_number int, description varchar(80), delete_ind char(1), batch_id uniqueidentifier);
+CREATE TABLE page (page_id uniqueidentifier PRIMARY KEY, document_id uniqueidentifier, sequence_nbr int, location varchar(255), sub_location varchar(255), file_name varchar(255), delete_ind char(1), create_timestamp datetime, lock_station_id varchar(40), lock_product_id int);
+CREATE TABLE index_value (document_id uniqueidentifier, person_id uniqueidentifier, enc_id uniqueidentifier, doc_field_id uniqueidentifier);
+CREATE TABLE batch (batch_id uniqueidentifier PRIMARY KEY, lock_user_id int);
 CREATE TABLE ics_annotation (page_id uniqueidentifier, document_id uniqueidentifier, annotation_blob blob);
 CREATE TABLE view_categories_mstr (cat_id uniqueidentifier PRIMARY KEY, cat_desc varchar(80));
 CREATE TABLE view_history (view_history_id uniqueidentifier PRIMARY KEY, enterprise_id char(5), practice_id char(4), person_id uniqueidentifier, enc_id uniqueidentifier, cat_id uniqueidentifier, object_type char(1), object_desc varchar(80), object_id varchar(255), enc_timestamp datetime);

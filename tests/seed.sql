@@ -74,9 +74,9 @@ INSERT INTO appointment_members VALUES ('88888888-0000-0000-0000-000000000001', 
 INSERT INTO appointment_members VALUES ('88888888-0000-0000-0000-000000000002', '20260305', '0001', '55555555-0000-0000-0000-000000000001');
 INSERT INTO pat_apt_hist VALUES ('99999999-0000-0000-0000-000000000001', '00001', '0001', '66666666-0000-0000-0000-000000000002', '22222222-0000-0000-0000-000000000002', '2026-03-05 10:00:00', NULL, 'Follow-up', 'Review', 'B2', 'Arrived', 'N');
 INSERT INTO pat_apt_hist VALUES ('99999999-0000-0000-0000-000000000002', '00001', '0001', '66666666-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', '2026-03-06 10:00:00', NULL, 'Next day', 'Review', 'B2', NULL, 'N');
-INSERT INTO doc_type_mstr VALUES ('aaaaaaaa-0000-0000-0000-000000000001', 'Referral');
-INSERT INTO doc_type_mstr VALUES ('aaaaaaaa-0000-0000-0000-000000000002', 'Lab report');
-INSERT INTO doc_type_mstr VALUES ('aaaaaaaa-0000-0000-0000-000000000003', 'Insurance card');
+INSERT INTO doc_type_mstr (doc_type_id, description) VALUES ('aaaaaaaa-0000-0000-0000-000000000001', 'Referral');
+INSERT INTO doc_type_mstr (doc_type_id, description) VALUES ('aaaaaaaa-0000-0000-0000-000000000002', 'Lab report');
+INSERT INTO doc_type_mstr (doc_type_id, description) VALUES ('aaaaaaaa-0000-0000-0000-000000000003', 'Insurance card');
 INSERT INTO security_dynamic VALUES (1, 'aaaaaaaa-0000-0000-0000-000000000001', 6);
 INSERT INTO security_dynamic VALUES (2, 'aaaaaaaa-0000-0000-0000-000000000001', 1);
 INSERT INTO security_dynamic VALUES (2, 'aaaaaaaa-0000-0000-0000-000000000002', 5);
@@ -194,9 +194,9 @@ INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_typ
 INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_type, object_id) VALUES ('dddddddd-0000-0000-0000-0000000000a2', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'dddddddd-ca70-0000-0000-000000000002', 'I', 'wound.jpg');
 INSERT INTO view_history (view_history_id, person_id, enc_id, cat_id, object_type, object_id) VALUES ('dddddddd-0000-0000-0000-0000000000a3', 'dddddddd-0000-0000-0000-000000000001', NULL, 'dddddddd-ca70-0000-0000-000000000003', 'I', 'dddddddd-1c50-0000-0000-000000000001');
 INSERT INTO patient_images (image_id, enterprise_id, practice_id, person_id, enc_id, image_desc, image_file, orig_image_file, signoff_status) VALUES ('dddddddd-1a60-0000-0000-000000000001', '00001', '0001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001', 'Wound photo', 'wound1.jpg', 'wound.jpg', NULL);
-INSERT INTO document VALUES ('dddddddd-1c50-0000-0000-000000000001', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 2, 'Card front', 'N');
-INSERT INTO document VALUES ('dddddddd-1c50-0000-0000-000000000002', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 3, 'Old card', 'Y');
-INSERT INTO index_value VALUES ('dddddddd-1c50-0000-0000-000000000001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001'), ('dddddddd-1c50-0000-0000-000000000002', 'dddddddd-0000-0000-0000-000000000001', NULL);
+INSERT INTO document (document_id, enterprise_id, practice_id, doc_type_id, doc_number, description, delete_ind) VALUES ('dddddddd-1c50-0000-0000-000000000001', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 2, 'Card front', 'N');
+INSERT INTO document (document_id, enterprise_id, practice_id, doc_type_id, doc_number, description, delete_ind) VALUES ('dddddddd-1c50-0000-0000-000000000002', '00001', '0001', 'aaaaaaaa-0000-0000-0000-000000000003', 3, 'Old card', 'Y');
+INSERT INTO index_value (document_id, person_id, enc_id) VALUES ('dddddddd-1c50-0000-0000-000000000001', 'dddddddd-0000-0000-0000-000000000001', 'dddddddd-eeee-0000-0000-000000000001'), ('dddddddd-1c50-0000-0000-000000000002', 'dddddddd-0000-0000-0000-000000000001', NULL);
 INSERT INTO page (page_id, document_id, sequence_nbr, file_name, delete_ind, create_timestamp) VALUES ('dddddddd-9a6e-0000-0000-000000000001', 'dddddddd-1c50-0000-0000-000000000001', 1, 'p1.png', 'N', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000002', 'dddddddd-1c50-0000-0000-000000000001', 2, 'p2.png', 'N', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000003', 'dddddddd-1c50-0000-0000-000000000001', 3, 'p3.png', 'Y', '2026-04-01 10:05:00'), ('dddddddd-9a6e-0000-0000-000000000004', 'dddddddd-1c50-0000-0000-000000000002', 1, 'old.png', 'N', '2026-01-01 10:05:00');
 INSERT INTO patient_ics_images VALUES ('dddddddd-1c50-0000-0000-000000000001', 'P');
 -- Procedures and charges: practice 0001's service item library 7a..01 (also its category search
@@ -338,3 +338,12 @@ INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'CHOL', 'Cholesterol', 'Cholesterol', '240', 'H', 'mg/dL', '<200', 1, 1, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'HDL', 'HDL', 'HDL', '55', 'N', 'mg/dL', '>40', 2, 2, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'GLU', 'Glucose', 'Glucose', '90', '', 'mg/dL', '70-99', 1, 1, '2026-03-02 10:30:00', '2026-03-02 11:00:00', 'F', 'N', 0, 'N');
+-- Document-imaging (ICS) services (job 24): two document types of practice 0001; Ivy, with a person
+-- number, a medical record number and an encounter number, and Kay, whose driver licence scan fills
+-- index field a4..f2.
+INSERT INTO doc_type_mstr (doc_type_id, description, doc_type_nbr, enterprise_id, practice_id) VALUES ('a4000000-0000-0000-0000-0000000000d1', 'Consent form', 5001, '00001', '0001'), ('a4000000-0000-0000-0000-0000000000d2', 'Driver licence', 5002, '00001', '0001');
+INSERT INTO person (person_id, last_name, first_name, person_nbr) VALUES ('a4000000-0000-0000-0000-000000000001', 'Indexer', 'Ivy', 'P5001'), ('a4000000-0000-0000-0000-000000000002', 'Keller', 'Kay', 'P5002');
+INSERT INTO patient (enterprise_id, practice_id, person_id, med_rec_nbr) VALUES ('00001', '0001', 'a4000000-0000-0000-0000-000000000001', 'MRN5001');
+INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_nbr) VALUES ('a4000000-0000-0000-0000-0000000000e1', '00001', '0001', 'a4000000-0000-0000-0000-000000000001', 5001);
+INSERT INTO document (document_id, enterprise_id, practice_id, doc_type_id, doc_number, description, delete_ind) VALUES ('a4000000-0000-0000-0000-0000000000c1', '00001', '0001', 'a4000000-0000-0000-0000-0000000000d2', 5001, 'Licence front', 'N');
+INSERT INTO index_value (document_id, doc_field_id, person_id) VALUES ('a4000000-0000-0000-0000-0000000000c1', 'a4000000-0000-0000-0000-0000000000f2', 'a4000000-0000-0000-0000-000000000002');

@@ -264,7 +264,7 @@ namespace GalraNo.Manager.Mobile.PatientAllergy
             }
 
             var dataAccess = new ClinicalChartDataAccess();
-            Session.GetContext<ClinicalContext>().Chart = dataAccess.GetClinicalChart(Session.GetContext<ClinicalContext>().Chart, ChartSection.Allergies);
+            Session.GetContext<ClinicalContext>().Chart = dataAccess.GetClinicalChart(Session.GetContext<ClinicalContext>().Chart, ChartSection.BasicAllergies);
 
             var auditUser = Formatter.ToFullName(Session.GetContext<ClinicalContext>().Chart.Person.LastName, Session.GetContext<ClinicalContext>().Chart.Person.FirstName, Session.GetContext<ClinicalContext>().Chart.Person.MiddleName);
 

@@ -21,11 +21,11 @@ public class PatientAllergyTests
         this.host = host;
     }
 
-    private Guid OpenChart()
+    private Guid OpenChart(Guid? personId = null)
     {
         var session = Guid.NewGuid();
         Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("adoc", "ENC-adoc", "00001", "0001", MainStreet, Lee, "Europe/Oslo")));
-        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(Alder)));
+        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(personId ?? Alder)));
         return session;
     }
 
@@ -46,9 +46,9 @@ public class PatientAllergyTests
             + host.Call<IClinicalChartManager, int>(session, s => s.GetSummary().UnresolvedAllergiesCount);
     }
 
-    private PatientAllergyAddResultMobile Add(Guid session, string allergyId, int typeId, bool acceptDuplicate)
+    private PatientAllergyAddResultMobile Add(Guid session, string allergyId, int typeId, bool acceptDuplicate, Guid? personId = null)
     {
-        var allergy = new PatientAllergyMobile { PersonId = Alder, AllergyId = allergyId, AllergyTypeId = typeId, DateOnset = DateTime.Today };
+        var allergy = new PatientAllergyMobile { PersonId = personId ?? Alder, AllergyId = allergyId, AllergyTypeId = typeId, DateOnset = DateTime.Today };
         return host.Call<IPatientAllergyManager, PatientAllergyAddResultMobile>(session, s => s.Add(allergy, acceptDuplicate));
     }
 
@@ -128,5 +128,16 @@ public class PatientAllergyTests
         var sulfonamides = new AllergyMaster { AllergyId = "4201", LegacyAllergyTypeId = 2, Description = "Sulfonamide antibacterials" };
         Assert.Equal(new[] { "4003 Sulfadiazine", "4001 Sulfamethoxazole" },
             host.Call<IAllergyMasterManager, string[]>(session, s => s.GetBaseIngredients(sulfonamides).Select(a => a.AllergyId + " " + a.Description).ToArray()));
+    }
+
+    [Fact]
+    public void AnAllergyAddedOnTheEncounterItMakesIsListed()
+    {
+        Guid yoon = new Guid("a0000000-0000-0000-0000-000000000002");
+        Guid session = OpenChart(yoon);
+        Assert.True(Add(session, "4003", 1, false, yoon).SuccessFlag);
+        Assert.True(Add(session, "4001", 1, false, yoon).SuccessFlag);
+        Assert.Equal(2, List(session, false).Length);
+        Assert.Equal(1, Count("SELECT COUNT(*) FROM patient_encounter WHERE person_id = '" + yoon + "'"));
     }
 }

@@ -216,6 +216,14 @@ namespace GalraNo.iFX.Client.Audit
         }
 
         /// <summary>
+        /// Records a medication printed or sent for the person, with its fields.
+        /// </summary>
+        public void MedicationPrinted(Guid personId, Guid medicationId, string name, string description, DataTrail[] dataTrail)
+        {
+            Write("MedicationPrinted", personId, medicationId, name, description, dataTrail);
+        }
+
+        /// <summary>
         /// Records that the person's procedure list was viewed.
         /// </summary>
         public void ProcedureViewAll(Guid personId, string name)

@@ -32,7 +32,12 @@ namespace GalraNo.iFX.Client.Audit
         /// <summary>
         /// The encounter of a record.
         /// </summary>
-        Encounter = 16
+        Encounter = 16,
+
+        /// <summary>
+        /// The metadata of a record.
+        /// </summary>
+        MetaData = 32
     }
 
 

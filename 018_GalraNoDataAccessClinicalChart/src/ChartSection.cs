@@ -36,6 +36,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         DiagnosisForUpdate = Diagnosis | Encounters,
 
         /// <summary>
+        /// The medications with the encounters they were prescribed in.
+        /// </summary>
+        PatientMedications = Medications | Encounters,
+
+        /// <summary>
         /// All sets bits 0 to 19, so it covers every section above and any later ones up to bit 19.
         /// </summary>
         All = (1 << 20) - 1

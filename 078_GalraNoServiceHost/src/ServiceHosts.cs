@@ -14,6 +14,7 @@ using GalraNo.Contract.Mobile.ProviderDashboard;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.Contract.ProcedureMaster;
+using GalraNo.Contract.ErxRefills;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
@@ -31,6 +32,7 @@ using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.PatientProcedure;
 using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.PatientDiagnosis;
+using GalraNo.Manager.Mobile.ErxRefills;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.Orders.Ordering;
 using GalraNo.Manager.Mobile.Orders.Resulting;
@@ -71,6 +73,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(PatientDiagnosisManager), typeof(IPatientDiagnosisManager) },
             new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
+            new[] { typeof(ErxRefillManager), typeof(IErxRefillManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

@@ -15,6 +15,7 @@ using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Mobile.UserSettings;
 using GalraNo.Contract.ProcedureMaster;
 using GalraNo.Contract.AllergyMaster;
+using GalraNo.Contract.ErxRefills;
 using GalraNo.DataAccess.Appointments;
 using GalraNo.DataAccess.ClinicalChart;
 using GalraNo.DataAccess.DiagnosisMaster;
@@ -34,6 +35,7 @@ using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.PatientDiagnosis;
 using GalraNo.Manager.Mobile.PatientAllergy;
 using GalraNo.Manager.Mobile.AllergyMaster;
+using GalraNo.Manager.Mobile.ErxRefills;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.Orders.Ordering;
 using GalraNo.Manager.Mobile.Orders.Resulting;
@@ -76,6 +78,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientAllergyManager), typeof(IPatientAllergyManager) },
             new[] { typeof(AllergyMasterManager), typeof(IAllergyMasterManager) },
             new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
+            new[] { typeof(ErxRefillManager), typeof(IErxRefillManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

@@ -65,7 +65,7 @@ CREATE TABLE dosing_geriatric (gcn_seqno int, min_quantity float, max_quantity f
 CREATE TABLE dosing_pediatric (gcn_seqno int, min_age int, max_age int, min_quantity float, max_quantity float, dose_units varchar(30), min_units float, max_units float, drug_form varchar(30), nte_quantity float, nte_dose_units varchar(30), nte_units float, nte_units_form varchar(30));
 CREATE TABLE sig_unit (unit_desc varchar(30) PRIMARY KEY);
 CREATE TABLE favorite_order_group (order_group_id uniqueidentifier PRIMARY KEY, provider_id uniqueidentifier, private_group_ind char(1), group_name varchar(40), seq_num int, default_ind char(1));
-CREATE TABLE provider_order (provider_order_id uniqueidentifier PRIMARY KEY, order_group_id uniqueidentifier, ndc_id varchar(11), sig_desc varchar(255));
+CREATE TABLE provider_order (provider_order_id uniqueidentifier PRIMARY KEY, order_group_id uniqueidentifier, ndc_id varchar(11), sig_desc varchar(255), poe_ostr_id int, custom_sig_id uniqueidentifier, quantity varchar(20), refills int, generic_ok_ind char(1));
 -- Time zone references (stored beside timestamps) and master lists
 CREATE TABLE timezone_reference (reference_id int PRIMARY KEY, zone_name varchar(64));
 CREATE TABLE mstr_lists (mstr_list_item_id uniqueidentifier PRIMARY KEY, mstr_list_type varchar(30), mstr_list_item_desc varchar(80));

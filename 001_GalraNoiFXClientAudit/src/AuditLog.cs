@@ -247,6 +247,46 @@ namespace GalraNo.iFX.Client.Audit
             WriteProcedure("ProcedureRemoved", personId, procedureId, name, description, dataTrail);
         }
 
+        /// <summary>
+        /// Records that the person's medication list was viewed.
+        /// </summary>
+        public void MedicationViewAll(Guid personId, string name)
+        {
+            AuditLog.Write(sessionId, Category, "MedicationViewAll", personId, name);
+        }
+
+        /// <summary>
+        /// Records a medication added for the person, with its fields.
+        /// </summary>
+        public void MedicationAdded(Guid personId, Guid medicationId, string name, string medicationName, DataTrail[] dataTrail)
+        {
+            Write("MedicationAdded", personId, medicationId, name, medicationName, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a medication of the person changed or stopped, with its fields.
+        /// </summary>
+        public void MedicationModified(Guid personId, Guid medicationId, string name, string medicationName, DataTrail[] dataTrail)
+        {
+            Write("MedicationModified", personId, medicationId, name, medicationName, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a medication of the person renewed, with the renewal's fields.
+        /// </summary>
+        public void MedicationRenewed(Guid personId, Guid medicationId, string name, string medicationName, DataTrail[] dataTrail)
+        {
+            Write("MedicationRenewed", personId, medicationId, name, medicationName, dataTrail);
+        }
+
+        /// <summary>
+        /// Records a prescription of the person issued (sent to a pharmacy), with its fields.
+        /// </summary>
+        public void MedicationPrinted(Guid personId, Guid medicationId, string name, string medicationName, DataTrail[] dataTrail)
+        {
+            Write("MedicationPrinted", personId, medicationId, name, medicationName, dataTrail);
+        }
+
         private void WriteProcedure(string eventName, Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
         {
             var details = new object[] { personId, name, procedureId, description }

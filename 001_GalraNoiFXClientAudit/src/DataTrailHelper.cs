@@ -32,7 +32,12 @@ namespace GalraNo.iFX.Client.Audit
         /// <summary>
         /// The encounter of a record.
         /// </summary>
-        Encounter = 16
+        Encounter = 16,
+
+        /// <summary>
+        /// A record the mobile app sent: its empty numeric, Guid and date values are left out.
+        /// </summary>
+        Mobile = NonStringValues
     }
 
 

@@ -15,6 +15,11 @@ namespace GalraNo.Contract.Mobile
         Renew,
         Erx,
         Modify,
+
+        /// <summary>
+        /// A prescription saved and sent on (to a pharmacy).
+        /// </summary>
+        SaveAndDefine,
         Save = Update
     }
     /// <summary>

@@ -11,6 +11,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         None = 0,
         Person = 1 << 1,
         Patient = 1 << 2,
+
+        /// <summary>
+        /// The chart's banner: the person and their patient records.
+        /// </summary>
+        Header = Person | Patient,
         Encounters = 1 << 3,
         Allergies = 1 << 4,
         Diagnosis = 1 << 5,

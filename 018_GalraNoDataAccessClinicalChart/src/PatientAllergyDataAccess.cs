@@ -336,7 +336,7 @@ namespace GalraNo.DataAccess.ClinicalChart
             smartParams.Add(new SmartParam("@modifiedBy", allergy.ModifiedBy));
             smartParams.Add(new SmartParam("@modifyTimestamp", allergy.ModifiedWhen));
             smartParams.Add(new SmartParam("@modifyTimeZone", allergy.ModifiedTimeZone));
-            smartParams.Add(new SmartParam("@allergyTypeId", allergy.LegacyTypeId));
+            smartParams.Add(new SmartParam("@allergyTypeId", allergy.AllergyTypeId));
             smartParams.Add(new SmartParam("@sourceProductId", allergy.SourceProductId ?? string.Empty, DBCommand.DbDataTypes.VarChar));
             smartParams.Add(new SmartParam("@severityCode", allergy.SeverityCode, DBCommand.DbDataTypes.String));
 

@@ -23,7 +23,6 @@ using GalraNo.Engine.PatientMedication;
 using GalraNo.Engine.Pharmacies;
 using GalraNo.iFX.Cache;
 using GalraNo.iFX.Client.Audit;
-using GalraNo.iFX.Client.AuditHelper;
 using GalraNo.iFX.Contract.Audit;
 using GalraNo.iFX.Core;
 using GalraNo.iFX.Data;
@@ -897,7 +896,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
 
             using (var engine = new InProcService<MedicationMasterEngine, IMedicationMasterEngine>())
             {
-                bool isWeightInKg = medicationInformation.PatientWeightUnits == GalraNo.Contract.VitalSigns.WeightUnits.Pounds;
+                bool isWeightInKg = medicationInformation.PatientWeightUnits == GalraNo.Contract.VitalSigns.WeightUnits.KiloGrams;
 
                 medicationInformation.DosingInformation = this.RecalculatePediatricDosing(patientMedication.GCN_SeqNo, medicationInformation.PatientWeight, isWeightInKg);
                 

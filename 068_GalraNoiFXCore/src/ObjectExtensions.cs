@@ -82,6 +82,14 @@ namespace GalraNo.iFX.Core
             return change((T)MemberwiseClone.Invoke(source, null));
         }
 
+        /// <summary>
+        /// A member-by-member copy of the source.
+        /// </summary>
+        public static T Copy<T>(this T source)
+        {
+            return source.Copy(copy => copy);
+        }
+
         private static TTo Map<TFrom, TTo>(TFrom from) where TTo : new()
         {
             if (from == null)

@@ -18,7 +18,8 @@ namespace GalraNo.iFX.Cache
         LinkedProcedureServiceItemLibId,
         LinkedProblemServiceItemLibId,
         SubstituteIndicatorSureScripts,
-        RiskAdjustIndicator
+        RiskAdjustIndicator,
+        MedicationsUseSimpleSigs
     }
 
     public enum SystemInformationKey

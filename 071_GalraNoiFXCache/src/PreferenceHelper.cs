@@ -42,7 +42,10 @@ namespace GalraNo.iFX.Cache
         InternalPharmacyIndicator,
         DeaAllowErxControlledSubstances,
         PersonDocumentSaveLocation,
-        BlobDataSourceName
+        BlobDataSourceName,
+        DurManagementPatientAgeGeriatricMinInYears,
+        MedicationsAllowNonNumericRxQuantity,
+        MedicationsCheckDeaRefillLimit
     }
 
     /// <summary>

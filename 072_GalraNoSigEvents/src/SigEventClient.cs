@@ -121,5 +121,21 @@ namespace GalraNo.SigEvents
         {
             SigEventClient.Raise(sessionId, "ChartSummary", "DiagnosisResolved", personId, encounterId, description);
         }
+
+        /// <summary>
+        /// Raised when a medication of the person is stopped, with its stop date.
+        /// </summary>
+        public void MedicationStopped(Guid personId, Guid encounterId, string medicationName, string stopDate)
+        {
+            SigEventClient.Raise(sessionId, "ChartSummary", "MedicationStopped", personId, encounterId, medicationName, stopDate);
+        }
+
+        /// <summary>
+        /// Raised when a medication of the person is renewed, with the refills left.
+        /// </summary>
+        public void MedicationRenewed(Guid personId, Guid encounterId, string medicationName, string refillsLeft)
+        {
+            SigEventClient.Raise(sessionId, "ChartSummary", "MedicationRenewed", personId, encounterId, medicationName, refillsLeft);
+        }
     }
 }

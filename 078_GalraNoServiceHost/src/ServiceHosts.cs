@@ -31,6 +31,7 @@ using GalraNo.Manager.Mobile.Appointments;
 using GalraNo.Manager.Mobile.PatientProcedure;
 using GalraNo.Manager.Mobile.ClinicalChart;
 using GalraNo.Manager.Mobile.PatientDiagnosis;
+using GalraNo.Manager.Mobile.PatientMedication;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.Orders.Ordering;
 using GalraNo.Manager.Mobile.Orders.Resulting;
@@ -71,6 +72,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientHistoryManager), typeof(IPatientHistoryManager) },
             new[] { typeof(PatientDiagnosisManager), typeof(IPatientDiagnosisManager) },
             new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
+            new[] { typeof(PatientMedicationManager), typeof(IPatientMedicationManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

@@ -10,6 +10,14 @@ namespace GalraNo.Contract.MedicationMaster
     [DataContract(Namespace = "GalraNo.Contract.MedicationMaster")]
     public class CustomDosageOrder
     {
+        /// <summary>
+        /// A new order's texts are empty, not null: the sig rules trim and measure them unchecked.
+        /// </summary>
+        public CustomDosageOrder()
+        {
+            GcnSeqNo = Admin = Quantity = QuantityUnit = OriginalQuantityUnit = DosageUnit = Route = Interval = Duration = AdditionalText = string.Empty;
+        }
+
         [DataMember]
         public Guid UniqueId { get; set; }
 

@@ -60,12 +60,16 @@ namespace GalraNo.DataAccess.MedicationMaster
 
         [OperationContract]
         Guid SaveCustomDosageOrder(CustomDosageOrder customDosageOrder, Guid transactionId);
+
+        [OperationContract]
+        ProviderOrder GetProviderOrderForId(Guid providerOrderId);
     }
 
     /// <summary>
     /// Reads the medication master: medications, the dosage orders of the drug database and the
     /// providers' custom ones, dose limits by age group, and sig units. Missing dose limits read
-    /// as 999999.999999 (no data), missing texts as empty.
+    /// as 999999.999999 (no data), missing dose form amounts as 0 (as custom orders store them),
+    /// missing texts as empty.
     /// </summary>
     [InProcServiceBehavior]
     public class MedicationMasterDataAccess : InProcServiceBase, IMedicationMasterDataAccess
@@ -74,7 +78,7 @@ namespace GalraNo.DataAccess.MedicationMaster
 
         private const string ORDER_COLUMNS = "o.poe_ostr_id, o.gcn_seqno, o.sig_category, ISNULL(o.sig_desc, '') AS sig_desc, o.route_desc_cd, " +
             "ISNULL(o.admin_direction, '') AS admin_direction, ISNULL(o.admin_direction_2, '') AS admin_direction_2, ISNULL(o.route, '') AS route, " +
-            "ISNULL(o.dose_form_amt_low, '') AS dose_form_amt_low, ISNULL(o.dose_form_amt_high, '') AS dose_form_amt_high, " +
+            "ISNULL(NULLIF(o.dose_form_amt_low, ''), '0') AS dose_form_amt_low, ISNULL(NULLIF(o.dose_form_amt_high, ''), '0') AS dose_form_amt_high, " +
             "ISNULL(o.dose_form_unit_low, '') AS dose_form_unit_low, ISNULL(o.dose_form_unit_high, '') AS dose_form_unit_high, " +
             "o.dose_low, o.dose_high, ISNULL(o.dose_unit_low, '') AS dose_unit_low, ISNULL(o.dose_unit_high, '') AS dose_unit_high, " +
             "o.frequency_low, o.frequency_high, o.interval_low, o.interval_high, " +
@@ -294,6 +298,16 @@ namespace GalraNo.DataAccess.MedicationMaster
             }
 
             return id;
+        }
+
+        /// <summary>
+        /// A provider's favourite prescription by its id; null when there is none.
+        /// </summary>
+        [OperationBehavior(TransactionScopeRequired = false)]
+        public ProviderOrder GetProviderOrderForId(Guid providerOrderId)
+        {
+            return Read<ProviderOrder>("SELECT poe_ostr_id, custom_sig_id, sig_desc, quantity, refills, generic_ok_ind " +
+                "FROM provider_order WHERE provider_order_id = @provider_order_id", new SmartParam("@provider_order_id", providerOrderId)).FirstOrDefault();
         }
 
         /// <summary>

@@ -48,5 +48,34 @@ namespace GalraNo.Contract.Mobile.ClinicalChart
                 throw new PatientSafetyException("Save operation failed for patient procedure id '" + written.UniqId + "'");
             }
         }
+
+        /// <summary>
+        /// Throws PatientSafetyException when the medication read back is missing or differs from
+        /// the one written in its patient, encounter, drug, prescriber, sig, quantity, refills or
+        /// dates (compared by day), or lacks the note or custom sig written with it; a null text
+        /// counts as empty.
+        /// </summary>
+        public static void Check(PatientMedication written, PatientMedication stored)
+        {
+            if (stored == null
+                || stored.UniqueId != written.UniqueId
+                || stored.PersonId != written.PersonId
+                || stored.EncounterId != written.EncounterId
+                || stored.ProviderId != written.ProviderId
+                || stored.LocationId != written.LocationId
+                || (stored.NDC_ID ?? string.Empty) != (written.NDC_ID ?? string.Empty)
+                || stored.MedIdFromPatientMedication != written.MedIdFromPatientMedication
+                || stored.GCN_SeqNo != written.GCN_SeqNo
+                || (stored.SigDescription ?? string.Empty) != (written.SigDescription ?? string.Empty)
+                || (stored.RXQuantity ?? string.Empty) != (written.RXQuantity ?? string.Empty)
+                || (stored.RXRefills ?? string.Empty) != (written.RXRefills ?? string.Empty)
+                || stored.StartDate.Date != written.StartDate.Date
+                || stored.StopDate.Date != written.StopDate.Date
+                || (written.Note != null && (stored.Note == null || (stored.Note.Note ?? string.Empty) != (written.Note.Note ?? string.Empty)))
+                || (written.CustomSig != null && stored.CustomSig == null))
+            {
+                throw new PatientSafetyException("Save operation failed for patient medication id '" + written.UniqueId + "'");
+            }
+        }
     }
 }

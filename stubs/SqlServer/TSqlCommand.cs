@@ -23,6 +23,7 @@ namespace GalraNo.Stubs.SqlServer
         private readonly SqliteCommand inner;
         private readonly TSqlParameterCollection parameters = new TSqlParameterCollection();
         private DbConnection connection;
+        private TSqlTransaction transaction;
 
         internal TSqlCommand(SqliteCommand inner)
         {
@@ -64,8 +65,12 @@ namespace GalraNo.Stubs.SqlServer
 
         protected override DbTransaction DbTransaction
         {
-            get { return inner.Transaction; }
-            set { inner.Transaction = (SqliteTransaction)value; }
+            get { return transaction; }
+            set
+            {
+                transaction = (TSqlTransaction)value;
+                inner.Transaction = transaction == null ? null : transaction.Inner;
+            }
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
 // Stand-in for a SQL Server connection: a SQLite file (beside the program), made from the schema in db/ (beside the
-// program) the first time it is opened.
+// program) the first time it is opened. SQL Server lets a second connection write while another holds a transaction
+// open; SQLite lets one connection write at a time. So a connection that a thread opens while another of its
+// connections is in a transaction works on that one's SQLite connection, inside its transaction (a transaction begun
+// on it nests in the open one).
 using System;
 using System.Data;
 using System.Data.Common;
@@ -12,12 +15,24 @@ namespace GalraNo.Stubs.SqlServer
     public sealed class TSqlConnection : DbConnection
     {
         private static readonly object CreateLock = new object();
+
+        /// <summary>
+        /// The connection of this thread whose transaction is open.
+        /// </summary>
+        [ThreadStatic]
+        private static TSqlConnection writer;
+
         private readonly SqliteConnection inner = new SqliteConnection();
         private string connectionString;
 
+        /// <summary>
+        /// The connection in transaction whose SQLite connection this one works on, if any.
+        /// </summary>
+        private TSqlConnection joined;
+
         internal SqliteConnection Inner
         {
-            get { return inner; }
+            get { return joined != null ? joined.inner : inner; }
         }
 
         public override string ConnectionString
@@ -51,7 +66,7 @@ namespace GalraNo.Stubs.SqlServer
 
         public override ConnectionState State
         {
-            get { return inner.State; }
+            get { return Inner.State; }
         }
 
         public override void ChangeDatabase(string databaseName)
@@ -62,6 +77,12 @@ namespace GalraNo.Stubs.SqlServer
         public override void Open()
         {
             string file = new SqliteConnectionStringBuilder(inner.ConnectionString).DataSource;
+            if (writer != null && writer.inner.State == ConnectionState.Open && writer.inner.ConnectionString == inner.ConnectionString)
+            {
+                joined = writer;
+                return;
+            }
+
             lock (CreateLock)
             {
                 bool create = !File.Exists(file);
@@ -82,23 +103,48 @@ namespace GalraNo.Stubs.SqlServer
 
         public override void Close()
         {
+            if (joined != null)
+            {
+                joined = null;
+                return;
+            }
+
+            TransactionEnded();
             inner.Close();
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
-            return inner.BeginTransaction(isolationLevel);
+            var transaction = new TSqlTransaction(this, Inner.BeginTransaction(isolationLevel));
+            if (joined == null && writer == null)
+            {
+                writer = this;
+            }
+
+            return transaction;
+        }
+
+        /// <summary>
+        /// This connection's transaction was committed, rolled back or given up.
+        /// </summary>
+        internal void TransactionEnded()
+        {
+            if (writer == this)
+            {
+                writer = null;
+            }
         }
 
         protected override DbCommand CreateDbCommand()
         {
-            return new TSqlCommand(inner.CreateCommand()) { Connection = this };
+            return new TSqlCommand(Inner.CreateCommand()) { Connection = this };
         }
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
+                Close();
                 inner.Dispose();
             }
 

@@ -26,5 +26,14 @@ namespace GalraNo.iFX.Server.Security
         {
             return Permissions != null && Permissions.HasPermission(type, tokenType, position);
         }
+
+        /// <summary>
+        /// Whether the user's security allows the numbered operation: its functional permission
+        /// in the All token.
+        /// </summary>
+        public bool OperationAllowed(long operation)
+        {
+            return HasPermission(PermissionType.Functional, PermissionTokenType.All, (int)operation);
+        }
     }
 }

@@ -42,7 +42,12 @@ namespace GalraNo.iFX.Client.Audit
         /// <summary>
         /// The metadata of a record.
         /// </summary>
-        MetaData = 32
+        MetaData = 32,
+
+        /// <summary>
+        /// A record the mobile app sent: its empty numeric, Guid and date values are left out.
+        /// </summary>
+        Mobile = NonStringValues
     }
 
 

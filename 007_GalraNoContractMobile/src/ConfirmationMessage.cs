@@ -18,6 +18,11 @@ namespace GalraNo.Contract.Mobile
         AddAllergies,
         EditAllergy,
         DeleteAllergy,
+
+        /// <summary>
+        /// A prescription saved and sent on (to a pharmacy).
+        /// </summary>
+        SaveAndDefine,
         Save = Update
     }
     /// <summary>

@@ -46,7 +46,10 @@ namespace GalraNo.iFX.Cache
         PromptForAllergyDeletionReason,
         RequireAllergyDeletionReason,
         IncludeStoppedTherapiesDuringAllergyCheck,
-        AllergyInteractionMonographTextRequired
+        AllergyInteractionMonographTextRequired,
+        DurManagementPatientAgeGeriatricMinInYears,
+        MedicationsAllowNonNumericRxQuantity,
+        MedicationsCheckDeaRefillLimit
     }
 
     /// <summary>

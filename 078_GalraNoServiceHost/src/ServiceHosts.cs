@@ -36,6 +36,7 @@ using GalraNo.Manager.Mobile.PatientDiagnosis;
 using GalraNo.Manager.Mobile.PatientAllergy;
 using GalraNo.Manager.Mobile.AllergyMaster;
 using GalraNo.Manager.Mobile.ErxRefills;
+using GalraNo.Manager.Mobile.PatientMedication;
 using GalraNo.Manager.Mobile.MedicationMaster;
 using GalraNo.Manager.Mobile.Orders.Ordering;
 using GalraNo.Manager.Mobile.Orders.Resulting;
@@ -79,6 +80,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(AllergyMasterManager), typeof(IAllergyMasterManager) },
             new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
             new[] { typeof(ErxRefillManager), typeof(IErxRefillManager) },
+            new[] { typeof(PatientMedicationManager), typeof(IPatientMedicationManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },

@@ -335,14 +335,6 @@ namespace GalraNo.iFX.Client.Audit
             Write("MedicationRenewed", personId, medicationId, name, medicationName, dataTrail);
         }
 
-        /// <summary>
-        /// Records a prescription of the person issued (sent to a pharmacy), with its fields.
-        /// </summary>
-        public void MedicationPrinted(Guid personId, Guid medicationId, string name, string medicationName, DataTrail[] dataTrail)
-        {
-            Write("MedicationPrinted", personId, medicationId, name, medicationName, dataTrail);
-        }
-
         private void WriteProcedure(string eventName, Guid personId, Guid procedureId, string name, string description, IEnumerable<DataTrail> dataTrail)
         {
             var details = new object[] { personId, name, procedureId, description }

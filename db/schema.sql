@@ -6,8 +6,8 @@ CREATE TABLE user_group_xref (user_id int, group_id int);
 CREATE TABLE security_group_perms (group_id int, seq_no int, info varchar(255));
 -- Organisation
 CREATE TABLE enterprise (enterprise_id char(5) PRIMARY KEY, enterprise_name varchar(40), delete_ind char(1));
-CREATE TABLE practice (practice_id char(4) PRIMARY KEY, enterprise_id char(5), practice_name varchar(40), delete_ind char(1));
-CREATE TABLE location_mstr (location_id uniqueidentifier PRIMARY KEY, location_name varchar(40), delete_ind char(1), place_of_service varchar(10));
+CREATE TABLE practice (practice_id char(4) PRIMARY KEY, enterprise_id char(5), practice_name varchar(40), delete_ind char(1), address_line_1 varchar(55), address_line_2 varchar(55), city varchar(35), state char(2), zip varchar(10), phone varchar(20), fax varchar(20));
+CREATE TABLE location_mstr (location_id uniqueidentifier PRIMARY KEY, location_name varchar(40), delete_ind char(1), place_of_service varchar(10), address_line_1 varchar(55), address_line_2 varchar(55), city varchar(35), state char(2), zip varchar(10), phone varchar(20), fax varchar(20));
 CREATE TABLE practice_location_xref (practice_id char(4), location_id uniqueidentifier);
 CREATE TABLE provider_mstr (provider_id uniqueidentifier PRIMARY KEY, first_name varchar(30), last_name varchar(30), middle_name varchar(30), degree varchar(10), description varchar(80), delete_ind char(1), national_provider_id varchar(10), address_line_1 varchar(55), city varchar(35), state char(2), zip varchar(10));
 CREATE TABLE provider_practice_mstr (provider_id uniqueidentifier, enterprise_id char(5), practice_id char(4), attending_ind char(1), delete_ind char(1), dea_nbr varchar(20));

@@ -4,8 +4,8 @@ INSERT INTO user_group_xref VALUES (10, 2);
 INSERT INTO user_mstr VALUES (8, 'gone', 'ENC-gone', 'Old', 'User', NULL, 'Y', 0);
 INSERT INTO enterprise VALUES ('00001', 'North Health', 'N');
 INSERT INTO enterprise VALUES ('00002', 'Closed Health', 'Y');
-INSERT INTO practice VALUES ('0001', '00001', 'Main Street Clinic', 'N');
-INSERT INTO practice VALUES ('0002', '00001', 'Lake Clinic', 'N');
+INSERT INTO practice (practice_id, enterprise_id, practice_name, delete_ind) VALUES ('0001', '00001', 'Main Street Clinic', 'N');
+INSERT INTO practice (practice_id, enterprise_id, practice_name, delete_ind) VALUES ('0002', '00001', 'Lake Clinic', 'N');
 INSERT INTO security_groups VALUES (1, '00001', '0001', 'Doctors');
 INSERT INTO security_groups VALUES (2, '00001', '0001', 'Nurses');
 INSERT INTO security_groups VALUES (3, '00002', '0009', 'Old');
@@ -338,3 +338,6 @@ INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'CHOL', 'Cholesterol', 'Cholesterol', '240', 'H', 'mg/dL', '<200', 1, 1, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'HDL', 'HDL', 'HDL', '55', 'N', 'mg/dL', '>40', 2, 2, '2026-03-02 11:30:00', '2026-03-02 12:00:00', 'F', 'N', 0, 'N');
 INSERT INTO lab_results_obx (unique_obr_num, obs_id, result_desc, clinical_name, observ_value, abnorm_flags, units, ref_range, obx_seq_num, result_seq_num, obs_date_time, create_timestamp, observ_result_stat, delete_ind, obs_date_time_tz, comment_ind) VALUES ('e5e5e5e5-0000-0000-0000-000000000002', 'GLU', 'Glucose', 'Glucose', '90', '', 'mg/dL', '70-99', 1, 1, '2026-03-02 10:30:00', '2026-03-02 11:00:00', 'F', 'N', 0, 'N');
+-- Phone-call note (job 17, PhoneCallTests): Phil Fone, a patient of practice 0001 with no encounter yet.
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a5000000-0000-0000-0000-000000000001', 'Fone', 'Phil', NULL, '1970-03-03 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a5000000-0000-0000-0000-000000000001', 0);

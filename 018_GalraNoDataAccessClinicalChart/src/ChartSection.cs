@@ -25,6 +25,11 @@ namespace GalraNo.DataAccess.ClinicalChart
         EhrImages = 1 << 9,
         EhrDocuments = 1 << 10,
         IcsDocuments = 1 << 11,
+
+        /// <summary>
+        /// The patient's documents and images: EHR images, EHR documents and ICS documents.
+        /// </summary>
+        Documents = EhrImages | EhrDocuments | IcsDocuments,
         Templates = 1 << 12,
         Reports = 1 << 13,
         Emails = 1 << 14,

@@ -67,12 +67,12 @@ namespace GalraNo.iFX.Cache
 
             public static IEnumerable<Practice> Practices
             {
-                get { return Load("SELECT practice_id, enterprise_id, practice_name, delete_ind FROM practice", r => new Practice { PracticeId = r["practice_id"].GetString(), EnterpriseId = r["enterprise_id"].GetString(), PracticeName = r["practice_name"].GetString(), DeleteIndicator = r["delete_ind"].GetChar() }); }
+                get { return Load("SELECT practice_id, enterprise_id, practice_name, delete_ind, address_line_1, address_line_2, city, state, zip, phone, fax FROM practice", r => new Practice { PracticeId = r["practice_id"].GetString(), EnterpriseId = r["enterprise_id"].GetString(), PracticeName = r["practice_name"].GetString(), DeleteIndicator = r["delete_ind"].GetChar(), AddressLine1 = r["address_line_1"].GetString(), AddressLine2 = r["address_line_2"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), ZipCode = r["zip"].GetString(), PhoneNumber = r["phone"].GetString(), FaxNumber = r["fax"].GetString() }); }
             }
 
             public static IEnumerable<Location> Locations
             {
-                get { return Load("SELECT location_id, location_name, delete_ind FROM location_mstr", r => new Location { LocationId = r["location_id"].GetSysGuid(), LocationName = r["location_name"].GetString(), DeleteIndicator = IsYes(r["delete_ind"]) }); }
+                get { return Load("SELECT location_id, location_name, delete_ind, address_line_1, address_line_2, city, state, zip, phone, fax FROM location_mstr", r => new Location { LocationId = r["location_id"].GetSysGuid(), LocationName = r["location_name"].GetString(), DeleteIndicator = IsYes(r["delete_ind"]), AddressLine1 = r["address_line_1"].GetString(), AddressLine2 = r["address_line_2"].GetString(), City = r["city"].GetString(), State = r["state"].GetString(), ZipCode = r["zip"].GetString(), PhoneNumber = r["phone"].GetString(), FaxNumber = r["fax"].GetString() }); }
             }
 
             public static IEnumerable<Provider> Providers

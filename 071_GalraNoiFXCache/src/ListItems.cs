@@ -63,6 +63,20 @@ namespace GalraNo.iFX.Cache
         public string PracticeName { get; set; }
 
         public char DeleteIndicator { get; set; }
+
+        public string AddressLine1 { get; set; }
+
+        public string AddressLine2 { get; set; }
+
+        public string City { get; set; }
+
+        public string State { get; set; }
+
+        public string ZipCode { get; set; }
+
+        public string PhoneNumber { get; set; }
+
+        public string FaxNumber { get; set; }
     }
 
     public class Location
@@ -72,6 +86,20 @@ namespace GalraNo.iFX.Cache
         public string LocationName { get; set; }
 
         public bool DeleteIndicator { get; set; }
+
+        public string AddressLine1 { get; set; }
+
+        public string AddressLine2 { get; set; }
+
+        public string City { get; set; }
+
+        public string State { get; set; }
+
+        public string ZipCode { get; set; }
+
+        public string PhoneNumber { get; set; }
+
+        public string FaxNumber { get; set; }
     }
 
     public class Provider

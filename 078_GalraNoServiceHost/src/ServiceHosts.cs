@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.ClinicalChart;
 using GalraNo.Contract.Mobile.MedicationMaster;
 using GalraNo.Contract.Mobile.PersonLookup;
+using GalraNo.Contract.Mobile.PhoneCalls;
 using GalraNo.Contract.Mobile.Appointments;
 using GalraNo.Contract.Mobile.ClinicalTasking;
 using GalraNo.Contract.Mobile.ElectronicContentLib;
@@ -37,6 +41,7 @@ using GalraNo.Manager.Mobile.Orders.Resulting;
 using GalraNo.Contract.Orders.Ordering;
 using GalraNo.Contract.Common.Resulting;
 using GalraNo.Manager.Mobile.PersonLookup;
+using GalraNo.Manager.Mobile.PhoneCalls;
 using GalraNo.Manager.Mobile.ProcedureMaster;
 using GalraNo.Manager.Mobile.ClinicalTasking;
 using GalraNo.Manager.Mobile.ElectronicContentLib;
@@ -72,6 +77,7 @@ namespace GalraNo.ServiceHost
             new[] { typeof(PatientDiagnosisManager), typeof(IPatientDiagnosisManager) },
             new[] { typeof(PatientProcedureManager), typeof(IPatientProcedureManager) },
             new[] { typeof(ElectronicContentLibManager), typeof(IElectronicContentLibManager) },
+            new[] { typeof(PhoneCallManager), typeof(IPhoneCallManager) },
             new[] { typeof(ProcedureMasterManager), typeof(IProcedureMasterManager) },
             new[] { typeof(DiagnosisMasterDataAccess), typeof(IDiagnosisMasterDataAccess) },
             new[] { typeof(EventsDataAccess), typeof(IEventsDataAccess) },
@@ -144,6 +150,7 @@ namespace GalraNo.ServiceHost
                 var host = new System.ServiceModel.ServiceHost(service[0], address);
                 host.AddServiceEndpoint(service[1], Binding(), string.Empty);
                 host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
+                host.Description.Behaviors.Add(new FaultReasons());
                 host.Open();
                 hosts.Add(host);
                 Addresses.Add(address);
@@ -166,6 +173,42 @@ namespace GalraNo.ServiceHost
             foreach (System.ServiceModel.ServiceHost host in hosts)
             {
                 host.Close();
+            }
+        }
+
+        /// <summary>
+        /// Answers a call that failed with a fault whose reason is the failure's message, so the
+        /// client sees why (a refused licence, say) instead of a bare internal error.
+        /// </summary>
+        private sealed class FaultReasons : IServiceBehavior, IErrorHandler
+        {
+            public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+            {
+            }
+
+            public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+                foreach (ChannelDispatcher channel in serviceHostBase.ChannelDispatchers)
+                {
+                    channel.ErrorHandlers.Add(this);
+                }
+            }
+
+            public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+            }
+
+            public bool HandleError(Exception error)
+            {
+                return false;
+            }
+
+            public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+            {
+                if (!(error is FaultException))
+                {
+                    fault = Message.CreateMessage(version, new FaultCode("InternalServiceFault"), error.Message, OperationContext.Current.IncomingMessageHeaders.Action);
+                }
             }
         }
     }

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
-using GalraNo.Contract.ElectronicContentLib;
+using GalraNo.DataAccess.ECLPatient;
 using GalraNo.DataAccess.Persons;
 using GalraNo.iFX.Cache;
 using GalraNo.iFX.Server.Core;
@@ -105,14 +105,23 @@ namespace GalraNo.DataAccess.ClinicalChart
                     chart.LatestVitalSigns = srv.Proxy.GetLatestVitalSigns(personId);
             }
 
-            // The document sections have no data access in the build yet; until they do, a loaded
-            // chart holds none.
-            if (chart.EhrDocuments == null)
-                chart.EhrDocuments = new EHRPatientDocument[0];
-            if (chart.EhrImages == null)
-                chart.EhrImages = new EHRPatientImage[0];
-            if (chart.IcsDocuments == null)
-                chart.IcsDocuments = new ICSPatientDocument[0];
+            // The EHR documents and images of the whole enterprise chart, or of the session's
+            // practice only.
+            if ((chartSection & ChartSection.EhrImages) != 0)
+            {
+                using (var srv = new InProcService<ECLPatientDataAccess, IECLPatientDataAccess>())
+                    chart.EhrImages = (enterpriseChart ? srv.Proxy.GetEHRImages(personId) : srv.Proxy.GetEHRImages(personId, Session.EnterpriseId, Session.PracticeId)).ToList();
+            }
+            if ((chartSection & ChartSection.EhrDocuments) != 0)
+            {
+                using (var srv = new InProcService<ECLPatientDataAccess, IECLPatientDataAccess>())
+                    chart.EhrDocuments = (enterpriseChart ? srv.Proxy.GetEHRDocs(personId) : srv.Proxy.GetEHRDocs(personId, Session.EnterpriseId, Session.PracticeId)).ToList();
+            }
+            if ((chartSection & ChartSection.IcsDocuments) != 0)
+            {
+                using (var srv = new InProcService<ECLPatientDataAccess, IECLPatientDataAccess>())
+                    chart.IcsDocuments = srv.Proxy.GetICSDocs(personId, enterpriseChart).ToList();
+            }
             return chart;
         }
     }

@@ -4,8 +4,8 @@ INSERT INTO user_group_xref VALUES (10, 2);
 INSERT INTO user_mstr VALUES (8, 'gone', 'ENC-gone', 'Old', 'User', NULL, 'Y', 0);
 INSERT INTO enterprise VALUES ('00001', 'North Health', 'N');
 INSERT INTO enterprise VALUES ('00002', 'Closed Health', 'Y');
-INSERT INTO practice VALUES ('0001', '00001', 'Main Street Clinic', 'N');
-INSERT INTO practice VALUES ('0002', '00001', 'Lake Clinic', 'N');
+INSERT INTO practice (practice_id, enterprise_id, practice_name, delete_ind) VALUES ('0001', '00001', 'Main Street Clinic', 'N');
+INSERT INTO practice (practice_id, enterprise_id, practice_name, delete_ind) VALUES ('0002', '00001', 'Lake Clinic', 'N');
 INSERT INTO security_groups VALUES (1, '00001', '0001', 'Doctors');
 INSERT INTO security_groups VALUES (2, '00001', '0001', 'Nurses');
 INSERT INTO security_groups VALUES (3, '00002', '0009', 'Old');
@@ -410,3 +410,6 @@ INSERT INTO vital_signs_ (seq_no, enc_id, person_id, create_timestamp, weight_lb
 INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, provider_id, location_id, medication_name, brand_name, generic_name, selected_generic_ind, ndc_id, medid, gcn_seqno, hicl_seqno, sig_desc, rx_special_instruction, rx_quantity, rx_refills, start_date, renew_parent_id, create_timestamp) VALUES ('a1000000-0000-0000-0000-000000000021', '00001', '0001', 'a1000000-0000-0000-0000-000000000002', '22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000001', 'Amoxicillin 500 mg capsule', 'Amoxicillin', 'amoxicillin', 'Y', '00001000001', 1001, 5001, 601, 'Take 1 capsule daily', '', '10', '0', datetime('now', 'localtime', 'start of day'), 'a1000000-0000-0000-0000-000000000021', datetime('now', 'localtime'));
 INSERT INTO dosing_pediatric (gcn_seqno, min_age, max_age, min_quantity, max_quantity, dose_units, drug_form) VALUES (2001, 0, 6570, 10, 20, 'MG/KG/DAY', 'suspension');
 INSERT INTO provider_order (provider_order_id, order_group_id, ndc_id, sig_desc, quantity, refills, generic_ok_ind) VALUES ('a1000000-0000-0000-0000-000000000041', 'bbbbbbbb-0000-0000-0000-000000000001', '00001000011', 'Take 1 tablet daily', '30', 3, 'Y');
+-- Phone-call note (job 17, PhoneCallTests): Phil Fone, a patient of practice 0001 with no encounter yet.
+INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a5000000-0000-0000-0000-000000000001', 'Fone', 'Phil', NULL, '1970-03-03 00:00:00', NULL, NULL);
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a5000000-0000-0000-0000-000000000001', 0);

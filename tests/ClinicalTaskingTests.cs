@@ -90,7 +90,7 @@ public class ClinicalTaskingTests
         Assert.Equal(10, details.OwnerId);
 
         // Someone else can't take a task that its owner has accepted.
-        Assert.Throws<FaultException>(() => host.Call<IClinicalTaskingManager>(jdoe, s => s.Accept(added.UniqueId)));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IClinicalTaskingManager>(jdoe, s => s.Accept(added.UniqueId)));
         Assert.Equal(10, Convert.ToInt32(host.Scalar("SELECT task_owner FROM user_todo_list WHERE task_id = '" + added.UniqueId + "'")));
 
         host.Call<IClinicalTaskingManager>(nurse, s => s.Complete(added.UniqueId));
@@ -132,10 +132,10 @@ public class ClinicalTaskingTests
         };
         foreach (ClinicalTask task in invalid)
         {
-            Assert.Throws<FaultException>(() => host.Call<IClinicalTaskingManager, ClinicalTask>(jdoe, s => s.Add(task)));
+            Assert.ThrowsAny<FaultException>(() => host.Call<IClinicalTaskingManager, ClinicalTask>(jdoe, s => s.Add(task)));
         }
 
         Assert.Equal(before, host.Scalar("SELECT COUNT(*) FROM user_todo_list"));
-        Assert.Throws<FaultException>(() => host.Call<IClinicalTaskingManager>(jdoe, s => s.Accept(Guid.NewGuid())));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IClinicalTaskingManager>(jdoe, s => s.Accept(Guid.NewGuid())));
     }
 }

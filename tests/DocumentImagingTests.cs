@@ -29,7 +29,7 @@ public class DocumentImagingTests
         // Group 1 has bit 2 for referrals; group 2's bits (1 and 5) lack it; group 3 is another practice.
         Guid[] types = host.Call<IRules, Guid[]>(Guid.NewGuid(), s => s.GetUserAccessibleDocTypes(7, "00001", "0001").ToArray());
         Assert.Equal(new[] { new Guid("aaaaaaaa-0000-0000-0000-000000000001") }, types);
-        Assert.Throws<FaultException>(() => host.Call<IRules, Guid[]>(Guid.NewGuid(), s => s.GetUserAccessibleDocTypes(7, "00001", string.Empty).ToArray()));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IRules, Guid[]>(Guid.NewGuid(), s => s.GetUserAccessibleDocTypes(7, "00001", string.Empty).ToArray()));
     }
 
     [Fact]
@@ -55,7 +55,7 @@ public class DocumentImagingTests
         Assert.Equal(new object[] { ConsentField, Ivy, IvyVisit }, new object[] { index.DocFieldID, index.PersonID, index.EncID });
         Assert.Equal(docs[0].DocumentID, host.Call<IBatchDataAccess, Document[]>(s, b => b.GetDocuments(batch.BatchID).ToArray()).Single().DocumentID);
         host.Call<IBatchDataAccess>(s, b => b.Delete(batch));
-        Assert.Throws<FaultException>(() => host.Call<IBatchDataAccess, Batch>(s, b => b.GetByID(batch.BatchID)));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IBatchDataAccess, Batch>(s, b => b.GetByID(batch.BatchID)));
 
         Page first = host.Call<IPageDataAccess, Page>(s, p => p.Insert(new Page { DocumentID = docs[0].DocumentID, SequenceNbr = 2, FileName = "c1.tif" }));
         Page second = host.Call<IPageDataAccess, Page>(s, p => p.Insert(new Page { DocumentID = docs[0].DocumentID, SequenceNbr = 3, FileName = "c2.tif" }));

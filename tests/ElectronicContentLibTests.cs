@@ -88,9 +88,9 @@ public class ElectronicContentLibTests
         File.WriteAllText(Path.Combine(folder, "0001", "visit.doc"), "visit note");
         host.Execute("UPDATE patient_documents SET location = '" + folder + "', sub_location = '0001' WHERE document_id = '" + VisitNote + "'");
 
-        Assert.Throws<FaultException>(() => host.Call<IElectronicContentLibManager, int>(session, s => s.GetEHRDocumentPage(new EHRDocumentPageRequest { DocumentId = VisitNote, PageNumber = 1 }).TotalPages));
-        Assert.Throws<FaultException>(() => host.Call<IElectronicContentLibManager, int>(session, s => s.GetEHRDocumentPageCount(VisitNote)));
-        Assert.Throws<FaultException>(() => Fetch(session, new FetchRequest { EntityId = VisitNote, repository = DocumentRepository.EHRDocument, FrameNbr = 1, ContentFormat = FileFormat.PDF }));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IElectronicContentLibManager, int>(session, s => s.GetEHRDocumentPage(new EHRDocumentPageRequest { DocumentId = VisitNote, PageNumber = 1 }).TotalPages));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IElectronicContentLibManager, int>(session, s => s.GetEHRDocumentPageCount(VisitNote)));
+        Assert.ThrowsAny<FaultException>(() => Fetch(session, new FetchRequest { EntityId = VisitNote, repository = DocumentRepository.EHRDocument, FrameNbr = 1, ContentFormat = FileFormat.PDF }));
         string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "GalraNo.log"));
         Assert.Contains("GetEHRDocumentPage - an error occured retreiving the ehr document page: The solution key for solution 'GalraNo' is refused", log);
     }

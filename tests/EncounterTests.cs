@@ -56,6 +56,6 @@ public class EncounterTests
     public void AddNeedsAPerson()
     {
         Guid session = OpenChart(Voss);
-        Assert.Throws<System.ServiceModel.FaultException>(() => host.Call<IPatientHistoryManager, PatientEncounter>(session, s => s.Add(Guid.Empty)));
+        Assert.ThrowsAny<System.ServiceModel.FaultException>(() => host.Call<IPatientHistoryManager, PatientEncounter>(session, s => s.Add(Guid.Empty)));
     }
 }

@@ -88,7 +88,7 @@ public class MedicationMasterTests
         Assert.Equal("mg", med.Units);
 
         // An unknown medication leaves no record to name: the call fails.
-        Assert.Throws<FaultException>(() => host.Call<IMedicationMasterManager, MedicationMasterMobile>(Guid.NewGuid(),
+        Assert.ThrowsAny<FaultException>(() => host.Call<IMedicationMasterManager, MedicationMasterMobile>(Guid.NewGuid(),
             s => s.GetMedicationFromSearchResult(new SearchResultMobile { NdcId = "99999999999" })));
     }
 

@@ -54,7 +54,7 @@ public class OrdersTests
     {
         Guid nurse = Login("nurse", "ENC-nurse");
         Assert.False(host.Call<IPatientOrderManager, PatientOrderSettings>(nurse, s => s.GetSettings()).ViewAllowed);
-        Assert.Throws<FaultException>(() => host.Call<IPatientOrderManager, Guid[]>(nurse, s => s.Get().Select(o => o.OrderNumber).ToArray()));
-        Assert.Throws<FaultException>(() => host.Call<IPatientResultManager, ReportedPanel[]>(nurse, s => s.Get().ToArray()));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IPatientOrderManager, Guid[]>(nurse, s => s.Get().Select(o => o.OrderNumber).ToArray()));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IPatientResultManager, ReportedPanel[]>(nurse, s => s.Get().ToArray()));
     }
 }

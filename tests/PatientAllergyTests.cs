@@ -114,7 +114,7 @@ public class PatientAllergyTests
         Assert.Equal("Benefit outweighs the risk", host.Scalar("SELECT override_text FROM dur_audit WHERE audit_id = '" + audit.AuditId + "'"));
 
         var foreign = new PatientAllergyMobile { PersonId = Alder, UniqueId = Guid.NewGuid(), AllergyId = "A4001", AllergyTypeId = 4 };
-        Assert.Throws<FaultException>(() => host.Call<IPatientAllergyManager>(session, s => s.Update(foreign)));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IPatientAllergyManager>(session, s => s.Update(foreign)));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public class PersonLookupTests
         Assert.Equal(new Guid("66666666-0000-0000-0000-000000000001"), found.PersonId);
         Assert.StartsWith("LastName=Smi|", (string)host.Scalar("SELECT details FROM audit_events WHERE event_name = 'PersonLookupSearchCriteria' AND session_id = '" + session + "' ORDER BY audit_id LIMIT 1"));
 
-        Assert.Throws<FaultException>(() => Find(session, new LookupFilter()));
+        Assert.ThrowsAny<FaultException>(() => Find(session, new LookupFilter()));
     }
 
     [Fact]

@@ -25,7 +25,7 @@ public class PhoneCallTests
 
     private string Save(Guid session)
     {
-        return Assert.Throws<FaultException>(() => host.Call<IPhoneCallManager, EHRPatientDocument>(session, s => s.SavePhoneCall("Called about the results"))).Message;
+        return Assert.ThrowsAny<FaultException>(() => host.Call<IPhoneCallManager, EHRPatientDocument>(session, s => s.SavePhoneCall("Called about the results"))).Message;
     }
 
     private int TodaysEncounters()

@@ -128,7 +128,7 @@ public class ProceduresTests
         Assert.Equal("22", facility.PlaceOfService);
         Assert.Equal(100m, facility.Price);
 
-        Assert.Throws<FaultException>(() => Sims(session, new PatientProcedure { ProviderId = Lee }, encounter));
+        Assert.ThrowsAny<FaultException>(() => Sims(session, new PatientProcedure { ProviderId = Lee }, encounter));
     }
 
     [Fact]
@@ -178,7 +178,7 @@ public class ProceduresTests
     {
         Guid session = LoginAsLee();
         var id = new Guid("7f000000-0000-0000-0000-000000000001");
-        Assert.Throws<FaultException>(() => host.Call<IProcedureChargeEngine>(session,
+        Assert.ThrowsAny<FaultException>(() => host.Call<IProcedureChargeEngine>(session,
             s => s.Add(new PatientProcedure { UniqId = id, PersonId = Smith, EncounterId = Encounter, ServiceItemId = "99213", Units = 1 }, Guid.Empty)));
         Assert.Null(Procedure(session, id));
     }

@@ -33,7 +33,7 @@ public class UserSecurityTests
 
         host.Call<IUserSecurityManager>(session, s => s.Logout());
         Assert.Equal(1, host.Scalar("SELECT COUNT(*) FROM audit_events WHERE event_name = 'UserLogOff' AND session_id = '" + session + "'"));
-        Assert.Throws<FaultException>(() => host.Call<IUserSettingsManager, UserSettings>(session, s => s.Get()));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IUserSettingsManager, UserSettings>(session, s => s.Get()));
     }
 
     [Fact]
@@ -46,7 +46,7 @@ public class UserSecurityTests
         Assert.False(host.Call<IUserSecurityManager, bool>(Guid.NewGuid(), s => s.Login("jdoe", "ENC-wrong")));
         Assert.False(host.Call<IUserSecurityManager, bool>(Guid.NewGuid(), s => s.Login("jdoe", "ENC-secret", "00001", "0002", Location, Provider, "Europe/Oslo")));
         Assert.False(host.Call<IUserSecurityManager, bool>(Guid.NewGuid(), s => s.Login("gone", "ENC-gone")));
-        Assert.Throws<FaultException>(() => host.Call<IUserSecurityManager, bool>(session, s => s.SelectSettings("00001", "0002", Location, Provider, "Europe/Oslo")));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IUserSecurityManager, bool>(session, s => s.SelectSettings("00001", "0002", Location, Provider, "Europe/Oslo")));
         Assert.True(Convert.ToInt64(host.Scalar("SELECT COUNT(*) FROM audit_events WHERE event_name = 'LogOnAttemptInvalidLoginIdOrPassword'")) >= 3);
     }
 
@@ -56,7 +56,7 @@ public class UserSecurityTests
         host.Execute("INSERT INTO user_mstr VALUES (9, 'pwd', 'ENC-old', 'Pat', 'Word', NULL, 'N', 0)");
         var session = Guid.NewGuid();
         Assert.True(host.Call<IUserSecurityManager, bool>(session, s => s.Login("pwd", "ENC-old")));
-        Assert.Throws<FaultException>(() => host.Call<IUserSecurityManager>(session, s => s.UpdatePassword("ENC-bad", "ENC-new")));
+        Assert.ThrowsAny<FaultException>(() => host.Call<IUserSecurityManager>(session, s => s.UpdatePassword("ENC-bad", "ENC-new")));
         host.Call<IUserSecurityManager>(session, s => s.UpdatePassword("ENC-old", "ENC-new"));
         Assert.False(host.Call<IUserSecurityManager, bool>(Guid.NewGuid(), s => s.Login("pwd", "ENC-old")));
         Assert.True(host.Call<IUserSecurityManager, bool>(Guid.NewGuid(), s => s.Login("pwd", "ENC-new")));

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using System.ServiceModel.Dispatcher;
 using System.Threading;
 using GalraNo.Contract.Mobile.ApplicationInfo;
 using GalraNo.Contract.Mobile.ClinicalChart;
@@ -160,7 +157,7 @@ namespace GalraNo.ServiceHost
                 var host = new System.ServiceModel.ServiceHost(service[0], address);
                 host.AddServiceEndpoint(service[1], Binding(), string.Empty);
                 host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
-                host.Description.Behaviors.Add(new FaultReasons());
+                host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
                 host.Open();
                 hosts.Add(host);
                 Addresses.Add(address);
@@ -183,42 +180,6 @@ namespace GalraNo.ServiceHost
             foreach (System.ServiceModel.ServiceHost host in hosts)
             {
                 host.Close();
-            }
-        }
-
-        /// <summary>
-        /// Answers a call that failed with a fault whose reason is the failure's message, so the
-        /// client sees why (a refused licence, say) instead of a bare internal error.
-        /// </summary>
-        private sealed class FaultReasons : IServiceBehavior, IErrorHandler
-        {
-            public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
-            {
-            }
-
-            public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
-            {
-                foreach (ChannelDispatcher channel in serviceHostBase.ChannelDispatchers)
-                {
-                    channel.ErrorHandlers.Add(this);
-                }
-            }
-
-            public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
-            {
-            }
-
-            public bool HandleError(Exception error)
-            {
-                return false;
-            }
-
-            public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
-            {
-                if (!(error is FaultException))
-                {
-                    fault = Message.CreateMessage(version, new FaultCode("InternalServiceFault"), error.Message, OperationContext.Current.IncomingMessageHeaders.Action);
-                }
             }
         }
     }

@@ -72,7 +72,8 @@ public class DocumentImagingTests
         Assert.Equal(new[] { first.PageID }, host.Call<IDocumentDataAccess, Guid[]>(s, d => d.GetPages(docs[0].DocumentID).Select(p => p.PageID).ToArray()));
 
         Assert.True(host.Call<IDocumentDataAccess, bool>(s, d => d.DeleteByID(docs[1].DocumentID)));
-        Assert.Equal("Y", host.Call<IDocumentDataAccess, Document>(s, d => d.GetByID(docs[1].DocumentID)).DeleteInd);
+        Document deleted = host.Call<IDocumentDataAccess, Document>(s, d => d.GetByID(docs[1].DocumentID));
+        Assert.Equal("Y 00001 0001", deleted.DeleteInd + " " + deleted.EnterpriseID + " " + deleted.PracticeID);
         Assert.Equal(new[] { docs[0].DocumentID }, host.Call<IDocumentDataAccess, Guid[]>(s, d => d.GetDocumentByPersonID_DocTypeID(Ivy, Consent).Select(x => x.DocumentID).ToArray()));
     }
 

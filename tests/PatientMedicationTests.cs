@@ -22,6 +22,7 @@ public class PatientMedicationTests
 {
     private static readonly Guid Max = new Guid("a1000000-0000-0000-0000-000000000001");
     private static readonly Guid Mia = new Guid("a1000000-0000-0000-0000-000000000002");
+    private static readonly Guid Ann = new Guid("a6000000-0000-0000-0000-000000000001");
     private static readonly Guid TodaysEncounter = new Guid("a1000000-0000-0000-0000-000000000011");
     private static readonly Guid WarfarinFavorite = new Guid("a1000000-0000-0000-0000-000000000041");
     private static readonly Guid Lee = new Guid("22222222-0000-0000-0000-000000000001");
@@ -140,7 +141,7 @@ public class PatientMedicationTests
 
         // 10-20 mg/kg a day for Mia's 5 kg, whether given in kg or read from her vital signs in pounds.
         string dosing = Call(session, s => s.RecalculatePediatricDosing(2001, 5, true));
-        Assert.StartsWith("50 ", dosing);
+        Assert.Equal("50 MG/DAY - 100 MG/DAY", dosing);
         Assert.Equal(dosing, Call(session, s => s.RecalculatePediatricDosing(2001, 11.023113109243878, false)));
         PatientMedicationMobile byWeight = Amoxicillin(Mia, "a1000000-0000-0000-0000-000000000202");
         byWeight.GCN_SeqNo = 2001;
@@ -167,6 +168,24 @@ public class PatientMedicationTests
         med = new PatientMedicationMobile { POEOStrId = 9001, StartDate = DateTime.Today, Duration = 7 };
         med = Call(session, s => s.RecalculateQuantityStopDateFromNewDuration(med));
         Assert.Equal("21 " + DateTime.Today.AddDays(6).ToShortDateString(), med.RXQuantity + " " + med.StopDate.ToShortDateString());
+
+        // 1 capsule every 2 weeks for 4 weeks is 2 capsules; a new duration is a count of days.
+        med = Call(session, s => s.RecalculateQuantityDurationStopDateFromNewSig(new PatientMedicationMobile { POEOStrId = 9003, StartDate = DateTime.Today }));
+        Assert.Equal("2 28", med.RXQuantity + " " + med.Duration);
+        med = new PatientMedicationMobile { POEOStrId = 9003, StartDate = DateTime.Today, Duration = 14 };
+        med = Call(session, s => s.RecalculateQuantityStopDateFromNewDuration(med));
+        Assert.Equal("1 " + DateTime.Today.AddDays(13).ToShortDateString(), med.RXQuantity + " " + med.StopDate.ToShortDateString());
+    }
+
+    [Fact]
+    public void MedicationFromASearchResultIsAddedWithTheDrugsIdentity()
+    {
+        Guid session = OpenChart(Ann);
+        SearchResultMobile result = Call(session, s => s.Search(new FilterCriteria { MedicationName = "Warfarin" }).Single());
+        PatientMedicationMobile warfarin = Call(session, s => s.GetMedicationFromSearchResult(result));
+        Assert.True(Call(session, s => s.Add(warfarin)).Succeeded);
+        PatientMedicationMobile listed = Get(session).Single();
+        Assert.Equal("00001000011 1011 611 Coumabrand", listed.NDC_ID + " " + listed.MedIdFromPatientMedication + " " + listed.HICLSeqNo + " " + listed.BrandName);
     }
 
     [Fact]

@@ -413,3 +413,6 @@ INSERT INTO provider_order (provider_order_id, order_group_id, ndc_id, sig_desc,
 -- Phone-call note (job 17, PhoneCallTests): Phil Fone, a patient of practice 0001 with no encounter yet.
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a5000000-0000-0000-0000-000000000001', 'Fone', 'Phil', NULL, '1970-03-03 00:00:00', NULL, NULL);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a5000000-0000-0000-0000-000000000001', 0);
+-- A medication added from a search result (issue 13): Ann, with no medications
+INSERT INTO person (person_id, last_name, first_name, date_of_birth, sex) VALUES ('a6000000-0000-0000-0000-000000000001', 'Search', 'Ann', '1975-01-01 00:00:00', 'F');
+INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a6000000-0000-0000-0000-000000000001', 0);

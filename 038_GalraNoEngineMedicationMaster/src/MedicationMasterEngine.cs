@@ -660,10 +660,11 @@ namespace GalraNo.Engine.MedicationMaster
 	        if (calculatedQty > 0)
 	        {
 		        // Ceiling by hand: truncate, then add one if a fraction was dropped, so 12.1
-		        // becomes 13 and 12.0 stays 12. Casting to int can overflow for very large decimal
-		        // products.
+		        // becomes 13 and 12.0 stays 12. The fraction is rounded first: a factor such as
+		        // 1/7 leaves 21 days of a weekly sig at 3.0000...0009, which is 3. Casting to int
+		        // can overflow for very large decimal products.
 		        quantityResult = (int)calculatedQty;
-		        if (calculatedQty > quantityResult)
+		        if (decimal.Round(calculatedQty, 20) > quantityResult)
 		        {
 			        quantityResult++;
 		        }
@@ -674,7 +675,7 @@ namespace GalraNo.Engine.MedicationMaster
 	        {
 		        // Same ceiling as the quantity: 36 hours is 1.5 days, which reports as 2 days.
 		        durationResult = (int)calculatedDuration;
-		        if (calculatedDuration > durationResult)
+		        if (decimal.Round(calculatedDuration, 20) > durationResult)
 		        {
 			        durationResult++;
 		        }
@@ -927,7 +928,7 @@ namespace GalraNo.Engine.MedicationMaster
             if (calculatedQty > 0)
             {
                 quantityResult = (int)calculatedQty;
-                if (calculatedQty > quantityResult)
+                if (decimal.Round(calculatedQty, 20) > quantityResult)
                 {
                     quantityResult++;
                 }
@@ -937,7 +938,7 @@ namespace GalraNo.Engine.MedicationMaster
             if (calculatedDuration > 0)
             {
                 durationResult = (int)calculatedDuration;
-                if (calculatedDuration > durationResult)
+                if (decimal.Round(calculatedDuration, 20) > durationResult)
                 {
                     durationResult++;
                 }
@@ -1564,13 +1565,13 @@ namespace GalraNo.Engine.MedicationMaster
 
                 if (String.IsNullOrEmpty(noteUnits))
                 {
-                    if (doseUnits.ToUpper().Contains("/DAY"))
+                    if (pdi.DoseUnits.ToUpper().Contains("/DAY"))
                     {
                         int ip1 = doseUnits.IndexOf("/");
                         int ip2 = 0;
                         if (ip1 > 0)
                         {
-                            ip2 = doseUnits.LastIndexOf("/");
+                            ip2 = pdi.DoseUnits.LastIndexOf("/");
                         }
                         if (ip1 > 0 && ip2 > ip1)
                         {

@@ -1447,7 +1447,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
                 {
                     Quantity = med.CustomSig.Quantity,
                     Duration = duration.ToString(),
-                    DurationUnit = med.CustomSig.DurationUnit,
+                    DurationUnit = CustomDosageOrderIntervalUnit.Day,
                     IntervalType = med.CustomSig.IntervalType,
                     Interval = med.CustomSig.Interval,
                     IntervalUnit = med.CustomSig.IntervalUnit
@@ -1468,7 +1468,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
                     {
                         Quantity = dosageOrder.Quantity,
                         Duration = duration.ToString(),
-                        DurationUnit = dosageOrder.DurationUnit,
+                        DurationUnit = CustomDosageOrderIntervalUnit.Day,
                         IntervalType = dosageOrder.IntervalType,
                         Interval = dosageOrder.Interval,
                         IntervalUnit = dosageOrder.IntervalUnit
@@ -1532,7 +1532,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
                 {
                     Quantity = med.CustomSig.Quantity,
                     Duration = med.Duration.ToString(),
-                    DurationUnit = med.CustomSig.DurationUnit,
+                    DurationUnit = CustomDosageOrderIntervalUnit.Day,
                     IntervalType = med.CustomSig.IntervalType,
                     Interval = med.CustomSig.Interval,
                     IntervalUnit = med.CustomSig.IntervalUnit
@@ -1553,7 +1553,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
                     {
                         Quantity = dosageOrder.Quantity,
                         Duration = med.Duration.ToString(),
-                        DurationUnit = dosageOrder.DurationUnit,
+                        DurationUnit = CustomDosageOrderIntervalUnit.Day,
                         IntervalType = dosageOrder.IntervalType,
                         Interval = dosageOrder.Interval,
                         IntervalUnit = dosageOrder.IntervalUnit

@@ -97,13 +97,13 @@ namespace GalraNo.DataAccess.MedicationMaster
         }
 
         /// <summary>
-        /// The medication of the NDC: its GCN, dose, units and DEA class; null when not found.
+        /// The medication of the NDC: its identity, GCN, dose, units and DEA class; null when not found.
         /// </summary>
         [OperationBehavior(TransactionScopeRequired = false)]
         public Contract.MedicationMaster.MedicationMaster GetMedicationByNdcId(string ndcId)
         {
             using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
-            using (var sdt = new SmartDataTable("SELECT gcn_seqno, med_strength, med_strength_uom, ISNULL(med_ref_dea_cd, '0') AS med_ref_dea_cd FROM fdb_medication WHERE ndc_id = @ndc_id",
+            using (var sdt = new SmartDataTable("SELECT ndc_id, medid, hicl_seqno, ISNULL(brand_name, '') AS brand_name, gcn_seqno, med_strength, med_strength_uom, ISNULL(med_ref_dea_cd, '0') AS med_ref_dea_cd FROM fdb_medication WHERE ndc_id = @ndc_id",
                 dbClient, new SmartParam("@ndc_id", ndcId)))
             {
                 // The strength is the medication's dose when it is one number ("500"); a combined
@@ -114,6 +114,10 @@ namespace GalraNo.DataAccess.MedicationMaster
                     double.TryParse(row["med_strength"].ConvertTo<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out dosage);
                     return new Contract.MedicationMaster.MedicationMaster
                     {
+                        NdcId = row["ndc_id"].ConvertTo<string>(),
+                        MedId = row["medid"].ConvertTo<int>(),
+                        HiclSeqno = row["hicl_seqno"].ConvertTo<int>(),
+                        BrandName = row["brand_name"].ConvertTo<string>(),
                         GcnSeqno = row["gcn_seqno"].ConvertTo<int>(),
                         Dosage = dosage,
                         Units = row["med_strength_uom"].ConvertTo<string>(),

@@ -16,6 +16,10 @@ namespace GalraNo.Contract.Factory.ClinicalChart
             return new PatientMedication
             {
                 UniqueId = Guid.NewGuid(),
+                NDC_ID = med.NdcId,
+                MedIdFromPatientMedication = med.MedId,
+                HICLSeqNo = med.HiclSeqno,
+                BrandName = med.BrandName,
                 GCN_SeqNo = med.GcnSeqno
             };
         }

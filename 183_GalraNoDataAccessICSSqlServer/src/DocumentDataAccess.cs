@@ -79,7 +79,9 @@ namespace GalraNo.DataAccess.ICS.SqlServer
         }
 
         /// <summary>
-        /// The documents that the condition picks, by number.
+        /// The documents that the condition picks, by number. The enterprise and practice ids are
+        /// numbers in table document (ECLPatientDataAccess compares them unquoted), so they are
+        /// read back at the fixed widths of the ids: "00042" and "0042".
         /// </summary>
         internal static List<Document> Select(string where, params SmartParam[] parameters)
         {
@@ -87,8 +89,8 @@ namespace GalraNo.DataAccess.ICS.SqlServer
                 r => new Document
                 {
                     DocumentID = r["document_id"].GetSysGuid(),
-                    EnterpriseID = r["enterprise_id"].GetString(),
-                    PracticeID = r["practice_id"].GetString(),
+                    EnterpriseID = r["enterprise_id"].GetString().PadLeft(5, '0'),
+                    PracticeID = r["practice_id"].GetString().PadLeft(4, '0'),
                     DocTypeID = r["doc_type_id"].GetSysGuidSafe(),
                     DocNumber = r["doc_number"].GetInt32Safe(),
                     Description = r["description"].GetString(),

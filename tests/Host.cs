@@ -53,11 +53,7 @@ public sealed class Host : IDisposable
     /// </summary>
     public TResult Call<TContract, TResult>(string name, Guid session, Func<TContract, TResult> call)
     {
-        // Each call opens its own connection: on a kept-alive connection Mono's client now and
-        // then leaves a response that has fully arrived unread, and the call waits until it times out.
-        var binding = new CustomBinding(ServiceHosts.Binding()) { SendTimeout = ServiceHosts.Binding().SendTimeout };
-        binding.Elements.Find<HttpTransportBindingElement>().KeepAliveEnabled = false;
-        var factory = new ChannelFactory<TContract>(binding, new EndpointAddress(new Uri(BaseAddress, name)));
+        var factory = new ChannelFactory<TContract>(ServiceHosts.Binding(), new EndpointAddress(new Uri(BaseAddress, name)));
         TContract channel = factory.CreateChannel();
         try
         {

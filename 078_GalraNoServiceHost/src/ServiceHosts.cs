@@ -119,11 +119,16 @@ namespace GalraNo.ServiceHost
 
         public ServiceHosts(Uri baseAddress)
         {
-            // Under Mono each open host keeps thread-pool threads waiting for requests; with
-            // enough threads from the start, the first calls don't wait for the pool to grow.
+            // Under Mono each open host keeps two thread-pool threads waiting for requests, and a
+            // call waits for a free one; so the pool is made large enough before the hosts open.
+            // The pool's ceiling (a hundred threads a core) is raised first where it is lower, or
+            // the floor would not be taken.
             int workers, ports;
+            ThreadPool.GetMaxThreads(out workers, out ports);
+            ThreadPool.SetMaxThreads(Math.Max(workers, Services.Length * 4), Math.Max(ports, Services.Length * 4));
             ThreadPool.GetMinThreads(out workers, out ports);
             ThreadPool.SetMinThreads(Math.Max(workers, Services.Length * 4), Math.Max(ports, Services.Length * 4));
+            GrowThreadPool(Services.Length * 3);
 
             // Mono's ServiceHost leaves an ambient transaction on the thread that opens it, which
             // would swallow that thread's later database writes; so the hosts open on a thread of
@@ -147,6 +152,48 @@ namespace GalraNo.ServiceHost
                 Dispose();
                 throw failure;
             }
+        }
+
+        /// <summary>
+        /// Starts the given number of pool threads. Mono's pool takes a new floor only as it
+        /// measures work done, and while its threads are all busy it adds one at a time: at most
+        /// ten a second, and only as work is queued or, every half second or (with the processors
+        /// busy) minutes apart, by its monitor.
+        /// </summary>
+        private static void GrowThreadPool(int threads)
+        {
+            // Bursts of short work let the pool take the floor set above as its working limit.
+            for (int round = 0; round < 10; round++)
+            {
+                var done = new CountdownEvent(100);
+                for (int i = 0; i < 100; i++)
+                {
+                    ThreadPool.QueueUserWorkItem(state => done.Signal());
+                }
+
+                done.Wait();
+                Thread.Sleep(20);
+            }
+
+            var release = new ManualResetEvent(false);
+            int started = 0;
+            for (int i = 0; i < threads; i++)
+            {
+                ThreadPool.QueueUserWorkItem(state =>
+                {
+                    Interlocked.Increment(ref started);
+                    release.WaitOne();
+                });
+            }
+
+            // Each item queued lets the pool try to start one more thread.
+            while (Volatile.Read(ref started) < threads)
+            {
+                Thread.Sleep(50);
+                ThreadPool.QueueUserWorkItem(state => { });
+            }
+
+            release.Set();
         }
 
         private void Open(Uri baseAddress)

@@ -34,6 +34,10 @@ public sealed class Host : IDisposable
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
+
+        // Mono's client now and then leaves the answer to a request that waited for "100 Continue"
+        // unread until the call times out; so requests carry their bodies at once.
+        ServicePointManager.Expect100Continue = false;
         BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
         hosts = new ServiceHosts(BaseAddress);
     }

@@ -36,8 +36,11 @@ public sealed class Host : IDisposable
         listener.Stop();
 
         // Mono's client now and then leaves the answer to a request that waited for "100 Continue"
-        // unread until the call times out; so requests carry their bodies at once.
+        // unread until the call times out, and a connection it holds as busy ever after keeps
+        // later calls waiting for one of the two connections it allows a server by default; so
+        // requests carry their bodies at once and may take more connections.
         ServicePointManager.Expect100Continue = false;
+        ServicePointManager.DefaultConnectionLimit = 64;
         BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
         hosts = new ServiceHosts(BaseAddress);
     }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Text;
 using GalraNo.Core;
 using GalraNo.Data;
 using GalraNo.iFX.Core;
@@ -34,13 +35,6 @@ public sealed class Host : IDisposable
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-
-        // Mono's client now and then leaves the answer to a request that waited for "100 Continue"
-        // unread until the call times out, and a connection it holds as busy ever after keeps
-        // later calls waiting for one of the two connections it allows a server by default; so
-        // requests carry their bodies at once and may take more connections.
-        ServicePointManager.Expect100Continue = false;
-        ServicePointManager.DefaultConnectionLimit = 64;
         BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
         hosts = new ServiceHosts(BaseAddress);
     }
@@ -60,7 +54,8 @@ public sealed class Host : IDisposable
     /// </summary>
     public TResult Call<TContract, TResult>(string name, Guid session, Func<TContract, TResult> call)
     {
-        var factory = new ChannelFactory<TContract>(ServiceHosts.Binding(), new EndpointAddress(new Uri(BaseAddress, name)));
+        var binding = new CustomBinding(new TextMessageEncodingBindingElement(MessageVersion.Soap11, Encoding.UTF8), new PlainHttpTransport()) { SendTimeout = ServiceHosts.Binding().SendTimeout };
+        var factory = new ChannelFactory<TContract>(binding, new EndpointAddress(new Uri(BaseAddress, name)));
         TContract channel = factory.CreateChannel();
         try
         {

@@ -1715,7 +1715,7 @@ namespace ImageGear.ART.Forms
 
 							// The file is only opened for reading the first page (index 0) into
 							// the mark. The stream is closed when the using block ends.
-							using (FileStream ImageStream = new FileStream(dlg.FileName, FileMode.Open))
+							using (FileStream ImageStream = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 							{
 								ImGearPage ImagePage = ImGearFileFormats.LoadPage(ImageStream, 0);
 								Mark = new ImGearARTImageEmb(Bounds, ImagePage);
@@ -1978,6 +1978,14 @@ namespace ImageGear.ART.Forms
 							return;
 					}
 					
+					// A cancelled file dialog leaves no mark to add.
+					if (Mark == null)
+					{
+						SetAction(ImGearARTFormsAction.NONE, ImGearARTMarkType.ART_MARKTYPE_UNDEFINED);
+						PageView.Update();
+						return;
+					}
+
 					if (ToolBar.NotifyPreCreateMark != null)
 						ToolBar.NotifyPreCreateMark(m_ARTPage, Mark);
 					Mark = m_ARTPage.MarkGet(m_ARTPage.AddMark(Mark, ImGearARTCoordinatesType.ART_COORD_IMAGE));

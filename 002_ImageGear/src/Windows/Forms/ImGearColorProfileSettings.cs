@@ -790,8 +790,8 @@ namespace ImageGear.Windows.Forms
 		// Apply settings
 		private void ApplySettings()
 		{
-			// Uses the checkbox itself, not m_Enable.
-			ImGearColorProfileManager.EnableProfiles = chkEnableProfiles.Checked;
+			// Uses m_Enable, which the enable box keeps in step and Cancel resets.
+			ImGearColorProfileManager.EnableProfiles = m_Enable;
 			// Both files are reopened on every call, even when unchanged. A bad file shows its
 			// message each time a previewed change is applied.
 			SetRgbProfile( m_RGBProfilePath );

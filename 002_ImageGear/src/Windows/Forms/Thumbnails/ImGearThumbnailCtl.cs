@@ -573,7 +573,13 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 								if (IsDisposed)
 									break;
 
-								ImGearLoadingSelection Selection = MakeSelection(fi.FullName);
+								ImGearLoadingSelection Selection = null;
+								try
+								{
+									Selection = MakeSelection(fi.FullName);
+								}
+								catch
+								{}
 
 								if (Selection != null)
 									PrvFileAppend(Selection); //we are running this method inside a new thread, and this operation is synchronous (block until we return)
@@ -583,7 +589,10 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 
 					// The sort is applied once, after every filter has been processed, rather than
 					// once per file.
-					SortItems(sort);
+					if (InvokeRequired)
+						Invoke((MethodInvoker)delegate { SortItems(sort); });
+					else
+						SortItems(sort);
 				}
 			}
 			catch
@@ -1048,6 +1057,8 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 							return true;
 						}
 					}
+					else
+						isDrop = false;
 				}
 				return false;
 			}
@@ -1105,7 +1116,13 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 					foreach (object junk in dataJunk)
 					{
 						string fileName = junk.ToString();
-						ImGearLoadingSelection Selection = MakeSelection(fileName);
+						ImGearLoadingSelection Selection = null;
+						try
+						{
+							Selection = MakeSelection(fileName);
+						}
+						catch
+						{}
 						if (Selection != null)
 							PrvFileAppend(Selection);
 					}

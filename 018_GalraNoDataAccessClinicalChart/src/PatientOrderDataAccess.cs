@@ -42,8 +42,8 @@ namespace GalraNo.DataAccess.ClinicalChart
 			ORDER BY o.create_timestamp DESC";
 
         /// <summary>
-        /// Filters by person only, with no enterprise or practice condition. This is the query used
-        /// when enterpriseChart is true.
+        /// Filters by person only, with no enterprise or practice condition. Get does not use this
+        /// query.
         /// </summary>
         private const string GetAllOrdersByPersonSql = "SELECT o.order_num, o.enc_id, o.person_id, o.ufo_num, o.delete_ind, o.generated_by, o.order_type, o.test_location, o.ordering_provider, o.enc_timestamp, p.description, o.sign_off_date, l.location_name, o.test_status, o.ngn_status, o.test_desc, o.lab_id, o.ng_order_ind, o.create_timestamp, o.modify_timestamp, o.sign_off_date_tz, o.create_timestamp_tz, o.modify_timestamp_tz, o.created_by, o.modified_by, o.signoff_comments_ind, o.documents_ind, o.enc_timestamp_tz, u.last_name, u.first_name, u.mi, o.intrf_msg, o.practice_id, o.enterprise_id FROM lab_nor o LEFT JOIN provider_mstr p ON o.ordering_provider = p.provider_id LEFT JOIN location_mstr l ON o.test_location = l.location_id LEFT JOIN user_mstr u ON o.sign_off_person = u.user_id WHERE o.person_id = @personID AND o.delete_ind = 'N' ORDER BY o.create_timestamp DESC";
 
@@ -67,7 +67,7 @@ namespace GalraNo.DataAccess.ClinicalChart
 
         /// <summary>
         /// Loads the patient's undeleted orders, keyed by order number. When enterpriseChart is
-        /// true the query filters on person only, ignoring both enterprise and practice; otherwise
+        /// true the query is limited to the current enterprise, ignoring practice; otherwise
         /// it is limited to the current enterprise and practice. An empty result gives an empty
         /// dictionary.
         /// </summary>
@@ -91,9 +91,10 @@ namespace GalraNo.DataAccess.ClinicalChart
 			{
 				if( enterpriseChart )
 				{
-					// Only the person parameter is bound here because this query text declares no
-					// other placeholders.
-					using( DBCommand cmd = client.CreateDBCommand( GetAllOrdersByPersonSql, personParam ) )
+					// Only the enterprise and person parameters are bound here because this query
+					// text declares no practice placeholder.
+					using( DBCommand cmd = client.CreateDBCommand( GetEnterpriseOrdersByPersonSql, enterpriseIDParam,
+						personParam ) )
 					{
 						orders = GetOrders( cmd.ExecuteReader() );
 					}

@@ -55,7 +55,7 @@ namespace GalraNo.DataAccess.ClinicalChart
 			"LEFT JOIN lab_results_obx x ON (r.unique_obr_num = x.unique_obr_num AND (x.delete_ind != 'Y' OR x.delete_ind IS NULL)) " +
 			"WHERE l.order_num = @orderNum " +
 			"AND l.order_num = r.ngn_order_num " +
-			"AND (r.delete_ind != 'Y' OR r.delete_ind IS NULL) " +
+			"AND (r.delete_ind != 'Y' OR r.delete_ind IS NULL){0} " +
 			"ORDER BY r.test_desc, r.create_timestamp DESC, x.result_seq_num, x.result_desc";
 
 		private string m_enterpriseId = string.Empty;

@@ -203,7 +203,7 @@ namespace GalraNo.DataAccess.ClinicalChart
 						// With latestOnly set, TOP 1 combined with the descending timestamp sort
 						// gives only the newest row.
 						sql = (latestOnly ? "SELECT TOP 1 " : "SELECT ") +
-							"seq_no, enc_id, " +
+							"seq_no, enc_id, person_id, " +
 							 DynamicColumnNames(templateTableName) +
 							" FROM " + templateTableName + 
 							" WHERE person_id = @personId " +
@@ -291,9 +291,9 @@ namespace GalraNo.DataAccess.ClinicalChart
 								Logger.Trace("Thread " + Thread.CurrentThread.ManagedThreadId + " Patient vitals data access - failed template schema validation, vitals information will not be available");
 							}
 						}
-						catch
+						catch (Exception e)
 						{
-							
+							Logger.Trace("Thread " + Thread.CurrentThread.ManagedThreadId + " Patient vitals data access exception: " + e.Message + "\n" + e.StackTrace);
 						}
 					}
 				}

@@ -50,10 +50,10 @@ namespace GalraNo.DataAccess.ClinicalChart
     }
 
     /// <summary>
-    /// Also named IPatientGet, while the synchronous contract it mirrors is IPatientExtendedGet,
-    /// and the result type is PatientExtended.
+    /// Async client form of IPatientExtendedGet sharing its contract name; the result type is
+    /// PatientExtended.
     /// </summary>
-    [ServiceContract(Namespace = "http://www.galrano.com", Name = "IPatientGet")]
+    [ServiceContract(Namespace = "http://www.galrano.com", Name = "IPatientExtendedGet")]
     interface IPatientExtendedGetAsync
     {
         [OperationContract(AsyncPattern = true)]
@@ -63,10 +63,9 @@ namespace GalraNo.DataAccess.ClinicalChart
     }
 
     /// <summary>
-    /// Contract name IPatientHistory, not IPatientHistoriesGet, which the synchronous interface is
-    /// named.
+    /// Async client form of IPatientHistoriesGet sharing its contract name.
     /// </summary>
-    [ServiceContract(Namespace = "http://www.galrano.com", Name = "IPatientHistory")]
+    [ServiceContract(Namespace = "http://www.galrano.com", Name = "IPatientHistoriesGet")]
     interface IPatientHistoriesGetAsync
     {
         [OperationContract(AsyncPattern = true)]

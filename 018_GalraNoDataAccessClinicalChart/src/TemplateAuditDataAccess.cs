@@ -42,10 +42,12 @@ namespace GalraNo.DataAccess.ClinicalChart
         {
             // With a Session, its enterprise and practice replace any ids passed to the
             // constructor, so the same instance follows the caller's session.
+            string enterpriseId = m_enterpriseId;
+            string practiceId = m_practiceId;
             if (Session != null)
             {
-                m_enterpriseId = Session.EnterpriseId;
-                m_practiceId = Session.PracticeId;
+                enterpriseId = Session.EnterpriseId;
+                practiceId = Session.PracticeId;
             }
 
             List<SmartParam> parameters = new List<SmartParam>();
@@ -56,14 +58,14 @@ namespace GalraNo.DataAccess.ClinicalChart
             if (!enterpriseChart)
             {
                 whereClause += "AND ta.practice_id = @practiceId ";
-                parameters.Add(new SmartParam("@practiceId", m_practiceId));
+                parameters.Add(new SmartParam("@practiceId", practiceId));
             }
 
             using (DatabaseClient dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
             {
                 // Keys are new Guids on every call, so they carry no meaning and differ between
                 // calls; they only make each audit row a distinct entry.
-                return GetTemplateAudit(dbClient, m_enterpriseId, personId, whereClause, parameters).ToDictionary(xyz => Guid.NewGuid());
+                return GetTemplateAudit(dbClient, enterpriseId, personId, whereClause, parameters).ToDictionary(xyz => Guid.NewGuid());
             }
         }
 

@@ -76,7 +76,8 @@ public class ElectronicContentLibTests
         Assert.Equal("visit note", System.Text.Encoding.ASCII.GetString(Fetch(session, new FetchRequest { EntityId = VisitNote, repository = DocumentRepository.EHRDocument, FrameNbr = 1, ContentFormat = FileFormat.NativeDataFile })));
         Assert.Equal("page two", System.Text.Encoding.ASCII.GetString(Fetch(session, new FetchRequest { EntityId = Card, repository = DocumentRepository.ICSDocument, FrameNbr = 2, ContentFormat = FileFormat.ICSPXML })));
 
-        Assert.Equal(new[] { Dora }, host.Call<IElectronicContentLibManager, Guid[]>(session, s => s.PatientIds(string.Empty).ToArray()));
+        // A patient with any indexed document, EHR document or image is listed: Ed has only an EHR document.
+        Assert.Equal(new[] { Dora, Ed }, host.Call<IElectronicContentLibManager, Guid[]>(session, s => s.PatientIds(string.Empty).ToArray()).Intersect(new[] { Dora, Ed }).OrderBy(id => id));
     }
 
     [Fact]

@@ -1152,10 +1152,10 @@ where patimg.person_id = '{0}' AND patimg.enterprise_id = '{1}' AND patimg.pract
             try
             {
                 var queryStr = new StringBuilder();
-                queryStr.Append(" select distinct iv.person_id from index_value iv");
-                queryStr.Append(" join patient_documents pd on pd.person_id = iv.person_id");
-                queryStr.Append(" join patient_images pimg on pimg.person_id = iv.person_id");
+                queryStr.Append(" select iv.person_id from index_value iv");
                 queryStr.Append(" where not iv.person_id is null");
+                queryStr.Append(" union select pd.person_id from patient_documents pd where not pd.person_id is null");
+                queryStr.Append(" union select pimg.person_id from patient_images pimg where not pimg.person_id is null");
 
                 using (var dbClient = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, Settings.MainDbConnectionString))
                 {

@@ -115,7 +115,7 @@ namespace GalraNo.DataAccess.ECLPatient
                                 // With database storage Location is unset, so the extension comes
                                 // from the file name alone; e.g. "scan.jpg" gives ".JPG", and a
                                 // name without an extension gives an empty format.
-                                FileInfo storageFile = new FileInfo(Path.Combine(result.Location, result.FileName));
+                                FileInfo storageFile = new FileInfo(Path.Combine(result.Location ?? string.Empty, result.FileName));
                                 result.FileFormat = storageFile.Extension.ToUpper();
                             }
                         }

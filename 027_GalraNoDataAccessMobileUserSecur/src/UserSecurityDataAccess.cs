@@ -200,8 +200,13 @@ WHERE
                 }
             }
 
-            // If the user has no group for the practice, permissionSet is still null here and this
-            // line throws a NullReferenceException.
+            // If the user has no group for the practice, permissionSet is still null here and an
+            // empty list is returned.
+            if (permissionSet == null)
+            {
+                return new string[0];
+            }
+
             return permissionSet.GetPermissions();
         }
     }

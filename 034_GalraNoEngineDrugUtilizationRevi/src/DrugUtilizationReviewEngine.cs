@@ -716,7 +716,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
                     patientAllergyDAMList = service.Proxy.GetPatientAllergyDAMList(criteria.PersonId);
                 }
                 // Check for Blank Allergies and Allergy Multum returning blanks
-                if (checkingDAMList != null)
+                if (checkingDAMList != null && checkingDAMList.Any())
                 {
                     foreach (DrugAllergyMaster dam in checkingDAMList)
                     {
@@ -858,7 +858,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
                 ClinicalChart chart = this.Session.GetContext<ClinicalContext>().Chart;
 
                 // The data access is called only when the chart holds at least one diagnosis.
-                if (chart.Diagnosis != null && chart.Diagnosis.Count() > 0)
+                if (chart != null && chart.Diagnosis != null && chart.Diagnosis.Count() > 0)
                 {
                     using (InProcService<DrugUtilizationReviewDataAccess, IDrugUtilizationReviewDataAccess> service = new InProcService<DrugUtilizationReviewDataAccess, IDrugUtilizationReviewDataAccess>())
                     {

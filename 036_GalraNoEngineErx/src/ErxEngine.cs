@@ -280,8 +280,7 @@ namespace GalraNo.Engine.Erx
             NewRxRequestWriter writer = new NewRxRequestWriter(nrx.EnrollmentType);
             writer.Settings = SureScriptsConfig;
 
-            // When WriteXML returns false, nothing is stored and the result still reports the
-            // earlier validation success.
+            // When WriteXML returns false, nothing is stored and the result reports failure.
             if (writer.WriteXML(nrx))
             {
                 string enrollmentType = nrx.EnrollmentType.ToString();
@@ -297,6 +296,16 @@ namespace GalraNo.Engine.Erx
                     das.Proxy.AddToSureScriptsMsgExport(writer.Xml, messageType, nrx.Header.MessageId, "P");
                     das.Proxy.AuditSentMedication(patientMedication, destination.PharmacyId, destination.Name, nrx.Header.MessageId);
                 }
+            }
+            else
+            {
+                validationErrors.Add(
+                    string.Format(
+                        "unable to send medication ({0}) to pharmacy ({1}), message could not be written",
+                        patientMedication.UniqueId,
+                        destination.PharmacyId));
+                results.Errors = validationErrors;
+                results.Succeeded = false;
             }
 
             return results;

@@ -416,16 +416,14 @@ namespace GalraNo.Engine.Erx
             int requestedRefills = 0;
             try
             {
-                // The renewal has already been stored at this point. If the requested quantity
-                // does not convert, the exception leaves that new medication in place, and no
-                // response, history or status is written.
+                // The renewal has already been stored at this point. A requested quantity that
+                // does not convert is logged and counted as 0, so the approval still completes.
                 requestedRefills = Convert.ToInt32(erxRefillDetails.RequestedRefillQuantity);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error(string.Format("unable to convert requested refill quantity of '{0}' ToInt32 for message ({1})",
                     erxRefillDetails.RequestedRefillQuantity, erxRefillDetails.MessageId));
-                throw new Exception("approve refill failed, see inner exception", ex);
             }
 
             // The status becomes approved-with-changes whenever the provider's count differs from
@@ -590,11 +588,11 @@ namespace GalraNo.Engine.Erx
             // In the denial path, the provider's row comes from the practice of the medication
             // found by person and NDC.
             ErxProvider eRxProvider = ListCache.Lists.ErxProviders.Where(p => p.ProviderId == erxRefillDetails.ProviderId
-                && p.PracticeId == patientMedicationToRenew.PracticeId).DefaultIfEmpty().First();
+                && patientMedicationToRenew != null && p.PracticeId == patientMedicationToRenew.PracticeId).DefaultIfEmpty().First();
 
             var supervisingProviderId = Guid.Empty;
             // lookup supervisor on refill request (if supervisor required on eRx)
-            if (eRxProvider.RequireSupervisorInd)
+            if (eRxProvider != null && eRxProvider.RequireSupervisorInd)
             {
                 // In the denial path the supervisor must have all three identifiers: DEA number,
                 // NPI and SPI. This is stricter than the approval path, which accepts any one of

@@ -33,9 +33,9 @@ namespace GalraNo.Engine.Mobile.StandardMedicationSearch
             {
                 mmResults = instance.Proxy.Search(criteria);           
             }
-            // The lambdas capture this counter, so Ids are handed out only when the caller
-            // enumerates the results: 0, 1, 2 and so on, in the order of the filtered rows.
-            // Enumerating a second time continues from the last value instead of restarting at 0.
+            // The lambdas capture this counter, so Ids are handed out when the results are
+            // materialised below: 0, 1, 2 and so on, in the order of the filtered rows.
+            // The list is built once, so enumerating it again yields the same Ids.
             int id = 0;
 
             // The filter applies only when exactly one flag is set. When both flags or neither are
@@ -53,7 +53,7 @@ namespace GalraNo.Engine.Mobile.StandardMedicationSearch
             {
                 results = mmResults.Select(s => new SearchResultMobile { Id = id++, GcnSeqNo = s.GcnSeqNo, GenericMedId = s.GenericMedId, GenericMedName = s.GenericMedName, HiclSeqNo = s.HiclSeqNo, IsGenericInd = s.IsGenericInd, MedDosageFormId = s.MedDosageFormId, MedIdDesc = s.MedIdDesc, MedNameId = s.MedNameId, MedRefDeaClassCode = s.MedRefDeaClassCode, MedRouteDesc = s.MedRouteDesc, MedRouteId = s.MedRouteId, MedStrengthUom = s.MedStrengthUom, MedId = s.MedId, NdcId = s.NdcId, MedName = s.MedName, MedStrength = s.MedStrength, MedDosageFormDesc = s.MedDosageFormDesc });
             }
-            return results;
+            return results.ToList();
         }
 
         /// <summary>

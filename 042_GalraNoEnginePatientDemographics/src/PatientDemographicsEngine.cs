@@ -44,8 +44,7 @@ namespace GalraNo.Engine.PatientDemographics
                 "Thread " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString() +
                 "PatientDemographicsEngine.Get - setting patient property");
             // SingleOrDefault throws if the chart holds more than one patient row for this
-            // practice. With none it gives null, and the patient fields read below do not check
-            // for null.
+            // practice. With none it gives null, and the patient fields read below are skipped.
             var patient = chart.Patients.Where(c => c.PracticeId == Session.PracticeId).SingleOrDefault();
 
             Core.Logging.Logger.Trace(
@@ -112,13 +111,16 @@ namespace GalraNo.Engine.PatientDemographics
             }
             demographics.EmailAddress = person.Email;
             demographics.FirstName = person.FirstName;
-            demographics.FirstOfficeDate = patient.FirstOfficeEncounterDate;
+            if (patient != null)
+                demographics.FirstOfficeDate = patient.FirstOfficeEncounterDate;
             demographics.HomePhone = person.HomePhone;
             demographics.LastName = person.LastName;
-            demographics.LastOfficeDate = patient.LastOfficeEncounterDate;
+            if (patient != null)
+                demographics.LastOfficeDate = patient.LastOfficeEncounterDate;
             demographics.MaritalStatus = person.MaritalStatus;
             demographics.MiddleName = person.MiddleName;
-            demographics.NextOfficeDate = patient.NextOfficeEncounterDate;
+            if (patient != null)
+                demographics.NextOfficeDate = patient.NextOfficeEncounterDate;
             demographics.OtherId = person.OtherIdNumber;
             demographics.PersonId = person.PersonId;
             demographics.PersonNumber = person.PersonNbr;
@@ -159,8 +161,11 @@ namespace GalraNo.Engine.PatientDemographics
             Core.Logging.Logger.Trace(
                 "Thread " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString() +
                 "PatientDemographicsEngine.Get - setting pharmacy information");
-            demographics.PrimaryPharmacyId = patient.PharmacyCode1Id;
-            demographics.SecondaryPharmacyId = patient.PharmacyCode2Id;
+            if (patient != null)
+            {
+                demographics.PrimaryPharmacyId = patient.PharmacyCode1Id;
+                demographics.SecondaryPharmacyId = patient.PharmacyCode2Id;
+            }
             // This reads the pharmacy ids set on the two lines above. With neither set,
             // PharmacyList is left unassigned.
             SetPharmacyList(demographics);
@@ -206,13 +211,14 @@ namespace GalraNo.Engine.PatientDemographics
                 months = ((12 * (now.Year - demographics.DateOfBirth.Year)) + now.Month) - demographics.DateOfBirth.Month;
                 // If this month's day has not reached the birthday's day, the last month is not
                 // complete, so one month comes off and the days are counted from the birthday
-                // through the end of the birth month, then on into the current month.
+                // through the end of the previous month, then on into the current month.
                 if (now.Day < demographics.DateOfBirth.Day)
                 {
                     months--;
-                    // Days left in the birth month plus days into the current month. In the
-                    // example above: 31 - 20 + 5 = 16 days, with 38 months.
-                    days = DateTime.DaysInMonth(demographics.DateOfBirth.Year, demographics.DateOfBirth.Month) - demographics.DateOfBirth.Day + now.Day;
+                    // Days left in the previous month plus days into the current month. In the
+                    // example above: 31 - 20 + 5 = 16 days, with 38 months. A previous month
+                    // shorter than the birthday's day counts as ending on that day.
+                    days = Math.Max(DateTime.DaysInMonth(now.AddMonths(-1).Year, now.AddMonths(-1).Month), demographics.DateOfBirth.Day) - demographics.DateOfBirth.Day + now.Day;
                 }
                 else
                     days = now.Day - demographics.DateOfBirth.Day;

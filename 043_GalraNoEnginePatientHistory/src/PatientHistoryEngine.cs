@@ -168,10 +168,9 @@ namespace GalraNo.Engine.PatientHistory
                     patientEncounter.OpticalIndicator = true;
                 }
 
-                // Picks the newest encounter for this practice and person by BillableTimestamp,
-                // not EncounterTimestamp. The same ordering is used for the billable-only pick, so
-                // both "previous" encounters are judged on the same clock.
-                IOrderedEnumerable<PatientEncounter> lastEncounters = patientEncounters.Where(s => s.PracticeId == Session.PracticeId && s.PersonId == patientEncounter.PersonId).OrderByDescending(s => s.BillableTimestamp);
+                // Picks the newest encounter for this practice and person by EncounterTimestamp.
+                // The billable-only pick below orders by BillableTimestamp.
+                IOrderedEnumerable<PatientEncounter> lastEncounters = patientEncounters.Where(s => s.PracticeId == Session.PracticeId && s.PersonId == patientEncounter.PersonId).OrderByDescending(s => s.EncounterTimestamp);
                 if (lastEncounters != null && lastEncounters.Count() > 0)
                 {
                     lastPatientEncounter = lastEncounters.First();

@@ -212,7 +212,7 @@ namespace GalraNo.Engine.PatientMedication
 
             medToRenew.IsGenericAllowed = !medToRenew.DispenseAsWritten;
 
-            if (medToRenew.RXRefills.ToUpper() == "PRN")
+            if (medToRenew.RXRefills != null && medToRenew.RXRefills.ToUpper() == "PRN")
             {
                 // "PRN" is cut to "PR", which DeaRefillLimitCheck still treats as PRN through its
                 // "PR" prefix test.
@@ -226,9 +226,9 @@ namespace GalraNo.Engine.PatientMedication
                 {
                     try
                     {
-                        // The dosage id is set on the source medication, not on medToRenew, which
-                        // was copied above before this line ran.
-                        patientMedication.CustomDosageId = mmDADisposable.Proxy.SaveCustomDosageOrder(patientMedication.CustomSig, transactionId);
+                        // The dosage id is set on medToRenew, the copy made above, so the renewal
+                        // is stored with it.
+                        medToRenew.CustomDosageId = mmDADisposable.Proxy.SaveCustomDosageOrder(patientMedication.CustomSig, transactionId);
                     }
                     catch (Exception)
                     {

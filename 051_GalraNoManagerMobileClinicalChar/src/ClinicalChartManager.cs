@@ -83,7 +83,7 @@ namespace GalraNo.Manager.Mobile.ClinicalChart
                 }
             }
             
-            return true;
+            return Session.GetContext<ClinicalContext>().Chart != null;
         }
 
 

@@ -274,6 +274,12 @@ namespace GalraNo.Manager.Mobile.PatientDiagnosis
             // deletes to diagnoses already loaded for this patient. The personId argument is not
             // used; the person comes from the cached row.
             var patientDiagnosis = chart.Diagnosis.Where(pd => pd.UniqueId == patientDiagnosisId).Single();
+            if (patientDiagnosis.PracticeId != Session.User.PracticeId
+                || chart.Encounters.Any(e => e.EncounterId == patientDiagnosis.EncounterId && e.LockedIndicator))
+            {
+                Logger.Trace(string.Format("user ({0}) cannot delete diagnosis ({1}) outside the current practice or on a locked encounter", Session.User.UserId, patientDiagnosisId));
+                return;
+            }
 
             var smartTransactionId = SmartTransactionManager.Begin();
 

@@ -432,6 +432,19 @@ namespace GalraNo.Manager.Mobile.PatientProcedure
 
             if (cachedProcedure != null)
             {
+                if (cachedProcedure.PracticeId != Session.User.PracticeId)
+                {
+                    return false;
+                }
+
+                var cachedEncounter = context.Encounters == null
+                    ? null
+                    : context.Encounters.Where(e => e.EncounterId == cachedProcedure.EncounterId).SingleOrDefault();
+                if (cachedEncounter == null || cachedEncounter.LockedIndicator)
+                {
+                    return false;
+                }
+
                 using (
                     var procedureChargeProxy =
                         new InProcService<ProcedureChargeEngine, IProcedureChargeEngine>())

@@ -64,10 +64,9 @@ namespace GalraNo.Engine.Mobile.FavoriteMedicationSearch
             }
 
             int id = 0;
-            // The projection is deferred, so ids are assigned only when the caller enumerates, in
-            // source order starting at 0 (three results get 0, 1, 2). The counter is captured once
-            // and never reset, so enumerating the same sequence again continues from the last
-            // value (3, 4, 5).
+            // The projection is run once, by the ToList below, so ids are assigned in source
+            // order starting at 0 (three results get 0, 1, 2), and enumerating the list again
+            // yields the same ids.
             IEnumerable<SearchResultMobile> results = searchResults.Select(s => new SearchResultMobile
             {
                 GcnSeqNo = s.GcnSeqNo,
@@ -93,7 +92,7 @@ namespace GalraNo.Engine.Mobile.FavoriteMedicationSearch
 
             });
 
-            return results;
+            return results.ToList();
         }
     }
 

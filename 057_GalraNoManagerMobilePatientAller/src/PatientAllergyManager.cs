@@ -335,6 +335,10 @@ namespace GalraNo.Manager.Mobile.PatientAllergy
                     allergy = chart.Allergies.Where(pa => pa.UniqueId == patientAllergyId).SingleOrDefault();
                 }
             }
+            // Allergies of another practice or on a locked encounter are read-only.
+            if (allergy != null && (allergy.PracticeId != Session.User.PracticeId
+                || chart.Encounters.Any(e => e.EncounterId == allergy.EncounterId && e.LockedIndicator)))
+                return;
 
             var transactionId = SmartTransactionManager.Begin();
             try

@@ -68,6 +68,7 @@ public class ChartSectionTests
         Guid session = Login();
         Assert.Equal(2, host.Call<IPatientEmailGet, Dictionary<Guid, PatientEmail>>("PatientEmailDataAccess", session, s => s.Get(Smith, true)).Count);
         Assert.Equal(2, host.Call<IPatientEquipmentReportGet, Dictionary<Guid, PatientEquipmentReport>>("PatientEquipmentReportDataAccess", session, s => s.Get(Smith, true)).Count);
+        // Smith's order in another enterprise is left out.
         Assert.Equal(2, host.Call<IPatientOrderGet, Dictionary<Guid, PatientOrder>>("PatientOrderDataAccess", session, s => s.Get(Smith, true)).Count);
         Assert.Equal(new[] { "Progress Note", "Vital Signs" }, host.Call<ITemplateAuditGet, Dictionary<Guid, TemplateAudit>>("TemplateAuditDataAccess", session, s => s.Get(Smith, true)).Values.Select(a => a.TemplateDisplayName).OrderBy(n => n).ToArray());
         Assert.Empty(host.Call<IPatientEmailGet, Dictionary<Guid, PatientEmail>>("PatientEmailDataAccess", session, s => s.Get(Brown, true)));

@@ -216,6 +216,12 @@ public class ErxTests
         Assert.Equal(new[] { "At least one fill must be approved." },
             host.Call<IRefillEngine, RefillResult>(session, s => s.Approve(new ApprovedRefillRequest { Request = request, Refills = 0 }, Guid.NewGuid())).Errors);
         Assert.Equal(DBNull.Value, host.Scalar("SELECT status FROM erx_refill_request WHERE request_id = '9b9b9b9b-0000-0000-0000-000000000003'"));
+
+        // Patty's chart holds no medication of the requested NDC; the request is denied all the same.
+        RefillResult denied = host.Call<IRefillEngine, RefillResult>(session,
+            s => s.Deny(new DeniedRefillRequest { Request = request, Reason = enumSureScriptsDenyReason.eREFILL_TOO_SOON, Note = "" }, Guid.NewGuid()));
+        Assert.True(denied.Succeeded, string.Join("; ", denied.Errors));
+        Assert.Equal("D", host.Scalar("SELECT status FROM erx_refill_request WHERE request_id = '9b9b9b9b-0000-0000-0000-000000000003'"));
     }
 
     [Fact]

@@ -140,4 +140,18 @@ public class PatientAllergyTests
         Assert.Equal(2, List(session, false).Length);
         Assert.Equal(1, Count("SELECT COUNT(*) FROM patient_encounter WHERE person_id = '" + yoon + "'"));
     }
+
+    [Fact]
+    public void AnAllergyOnALockedEncounterIsNotDeleted()
+    {
+        Guid liv = new Guid("a7000000-0000-0000-0000-000000000003");
+        Guid session = OpenChart(liv);
+        Assert.True(Add(session, "4003", 1, false, liv).SuccessFlag);
+        host.Execute("UPDATE patient_encounter SET locked_ind = 'Y' WHERE person_id = '" + liv + "'");
+        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(liv)));
+        PatientAllergyMobile locked = List(session, false).Single();
+        Assert.True(locked.IsReadOnly);
+        host.Call<IPatientAllergyManager>(session, s => s.Delete(locked.UniqueId, "Entered in error"));
+        Assert.Equal(1, Count("SELECT COUNT(*) FROM patient_allergy WHERE person_id = '" + liv + "'"));
+    }
 }

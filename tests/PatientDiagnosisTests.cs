@@ -101,4 +101,18 @@ public class PatientDiagnosisTests
         Assert.DoesNotContain("ProviderName", details);
         Assert.DoesNotContain("LocationName", details);
     }
+
+    [Fact]
+    public void ADiagnosisOnALockedEncounterIsNotDeleted()
+    {
+        Guid lars = new Guid("a7000000-0000-0000-0000-000000000002");
+        Guid session = OpenChart(lars);
+        host.Call<IPatientDiagnosisManager, DrugInteractionProblem[]>(session, s => s.Add(new PatientDiagnosisMobile { Icd9cmCodeId = "401.9", Description = "401.9", StatusId = Active }).ToArray());
+        host.Execute("UPDATE patient_encounter SET locked_ind = 'Y' WHERE person_id = '" + lars + "'");
+        Assert.True(host.Call<IClinicalChartManager, bool>(session, s => s.LoadChart(lars)));
+        PatientDiagnosisMobile locked = host.Call<IPatientDiagnosisManager, PatientDiagnosisMobile[]>(session, s => s.Get().ToArray()).Single();
+        Assert.True(locked.IsReadOnly);
+        host.Call<IPatientDiagnosisManager>(session, s => s.Delete(lars, locked.UniqueId));
+        Assert.Equal(1, Count("SELECT COUNT(*) FROM patient_diagnosis WHERE person_id = '" + lars + "'"));
+    }
 }

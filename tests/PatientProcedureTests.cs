@@ -60,7 +60,7 @@ public class PatientProcedureTests
     }
 
     [Fact]
-    public void AGroupAddsEachMemberAndALockedEncountersProcedureIsNotUpdated()
+    public void AGroupAddsEachMemberAndALockedEncountersProcedureIsNotUpdatedOrDeleted()
     {
         Guid session = OpenChart(Pike);
         Assert.True(host.Call<IPatientProcedureManager, bool>(session, s => s.Add(new PatientProcedureMobile { ServiceItemId = "FLUSHOT", Units = 1 })));
@@ -72,5 +72,7 @@ public class PatientProcedureTests
         locked.Units = 5;
         Assert.False(host.Call<IPatientProcedureManager, bool>(session, s => s.Update(locked)));
         Assert.Equal(1, Convert.ToInt32(host.Scalar("SELECT units FROM patient_procedure WHERE uniq_id = '" + LockedProcedure + "'")));
+        Assert.False(host.Call<IPatientProcedureManager, bool>(session, s => s.Delete(LockedProcedure)));
+        Assert.Equal("N", host.Scalar("SELECT delete_ind FROM patient_procedure WHERE uniq_id = '" + LockedProcedure + "'"));
     }
 }

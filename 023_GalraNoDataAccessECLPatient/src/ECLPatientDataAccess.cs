@@ -97,7 +97,7 @@ namespace GalraNo.DataAccess.ECLPatient
                                     patientDocument.EncounterTime = dtrdPatientDocument.GetDateTime(0);
 
                                 if (dtrdPatientDocument.IsDBNull(1))
-                                    patientDocument.EncounterTimeTz = (short)0;
+                                    patientDocument.EncounterTimeTz = 0;
                                 else
                                     patientDocument.EncounterTimeTz = dtrdPatientDocument.GetInt16(1);
 
@@ -265,7 +265,7 @@ namespace GalraNo.DataAccess.ECLPatient
                                     patientDocument.EncounterTime = dtrdPatientDocument.GetDateTime(4);
 
                                 if (dtrdPatientDocument.IsDBNull(5))
-                                    patientDocument.EncounterTimeTz = (short)0;
+                                    patientDocument.EncounterTimeTz = 0;
                                 else
                                     patientDocument.EncounterTimeTz = dtrdPatientDocument.GetInt16(5);
 
@@ -441,7 +441,7 @@ where pd.person_id = '{0}'", personID);
                                     patientDocument.EncounterTime = dtrdPatientDocument.GetDateTime(4);
 
                                 if (dtrdPatientDocument.IsDBNull(5))
-                                    patientDocument.EncounterTimeTz = (short)0;
+                                    patientDocument.EncounterTimeTz = 0;
                                 else
                                     patientDocument.EncounterTimeTz = dtrdPatientDocument.GetInt16(5);
 
@@ -605,7 +605,7 @@ where pd.person_id = '{0}' AND pd.enterprise_id = '{1}' AND pd.practice_id = '{2
                                     patientImage.EncounterTime = dtrdPatientImage.GetDateTime(4);
 
                                 if (dtrdPatientImage.IsDBNull(5))
-                                    patientImage.EncounterTimeTz = (short)0;
+                                    patientImage.EncounterTimeTz = 0;
                                 else
                                     patientImage.EncounterTimeTz = dtrdPatientImage.GetInt16(5);
 
@@ -769,7 +769,7 @@ where patimg.person_id = '{0}'", personID);
                                     patientImage.EncounterTime = dtrdPatientImage.GetDateTime(4);
 
                                 if (dtrdPatientImage.IsDBNull(5))
-                                    patientImage.EncounterTimeTz = (short)0;
+                                    patientImage.EncounterTimeTz = 0;
                                 else
                                     patientImage.EncounterTimeTz = dtrdPatientImage.GetInt16(5);
 
@@ -1075,7 +1075,7 @@ where patimg.person_id = '{0}' AND patimg.enterprise_id = '{1}' AND patimg.pract
                                     patientDocument.EncounterTime = dtrdPatientDocument.GetDateTime(0);
 
                                 if (dtrdPatientDocument.IsDBNull(1))
-                                    patientDocument.EncounterTimeTz = (short)0;
+                                    patientDocument.EncounterTimeTz = 0;
                                 else
                                     patientDocument.EncounterTimeTz = dtrdPatientDocument.GetInt16(1);
 

@@ -1166,7 +1166,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
                     // A month is taken as 30 days. Only whole multiples of 30, or one day short of
                     // one, give a month count; every other value gives 0. Example: 60 gives 2, 59
                     // gives round(1.97) = 2, and 45 gives 0.
-                    return (int)Math.Round((decimal)ageInDays / (decimal)30);
+                    return (int)Math.Round((decimal)ageInDays / 30);
                 }
             }
 
@@ -1183,7 +1183,7 @@ namespace GalraNo.Engine.DrugUtilizationReview
                     // A year is taken as 365 days. Only exact multiples, or one day short of one,
                     // give a year count; every other value gives 0. Example: 730 gives 2, 729
                     // gives round(1.997) = 2, and 400 gives 0.
-                    return (int)Math.Round((decimal)ageInDays / (decimal)365);
+                    return (int)Math.Round((decimal)ageInDays / 365);
                 }
             }
 

@@ -27,9 +27,8 @@ namespace GalraNo.Manager.Mobile.MedicationMaster
             {
                 item = service.Proxy.GetMedicationFromSearchResult(msd.MapUp<SearchResultMobile, MedicationMasterSearchResult>()).MapDown<MedicationMaster, MedicationMasterMobile>();
                 // The engine's record is overwritten with the search hit's description, so the
-                // returned name always matches what the client picked from the results. The cast
-                // back to MedicationMasterSearchResult requires that msd really be that type.
-                item.MedicationName = ((MedicationMasterSearchResult)msd).MedIdDesc;
+                // returned name always matches what the client picked from the results.
+                item.MedicationName = msd.MedIdDesc;
             }
             return item;
         }

@@ -258,7 +258,7 @@ namespace GalraNo.Manager.Mobile.PatientDiagnosis
                 dbDiagnosis = diagnosisGet.Proxy.GetByUniqueId(cachedDiagnosis.UniqueId, smartTransactionId);
             }
 
-            PatientSafetyCheck.Check(cachedDiagnosis, (PatientDiagnosis)dbDiagnosis);
+            PatientSafetyCheck.Check(cachedDiagnosis, dbDiagnosis);
         }
 
         public void Delete(Guid personId, Guid patientDiagnosisId)

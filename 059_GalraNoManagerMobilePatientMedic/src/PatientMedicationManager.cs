@@ -1437,7 +1437,7 @@ namespace GalraNo.Manager.Mobile.PatientMedication
             int duration = 1;
             if (stopDate > startDate)
             {
-                duration = (int)(stopDate - startDate).Days + 1;
+                duration = (stopDate - startDate).Days + 1;
             }
 
             CustomDosageOrder customDosageOrder = null;

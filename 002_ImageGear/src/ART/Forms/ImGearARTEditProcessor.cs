@@ -2101,7 +2101,7 @@ namespace ImageGear.ART.Forms
 		public override void MouseMove(Object sender, MouseEventArgs e)
 		{
 			// Modulation of cursors
-			if ((int)(e.Button) == 0)
+			if (e.Button == MouseButtons.None)
 				SetCursor(e.X, e.Y);
 
 			// Change last point

@@ -312,8 +312,8 @@ namespace ImageGear.Windows.Forms
             
             // Convert the new corner back to pixels
             ImGearPoint[] newAbsPoint = new ImGearPoint[1];
-            newAbsPoint[0].X = (int) newLogicalX;
-            newAbsPoint[0].Y = (int) newLogicalY;
+            newAbsPoint[0].X = newLogicalX;
+            newAbsPoint[0].Y = newLogicalY;
             gr = sourceView.CreateGraphics();
             ImGearScrollInfo scrollInfo = sourceView.Display.GetScrollInfo(sourceView);
             sourceView.Display.ConvertCoordinates(sourceView, gr, ImGearCoordConvModes.Gear2ScreenPt, newAbsPoint);

@@ -724,10 +724,10 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 
 		private void SetItemLocation(ImGearThumbnailItem curitm)
 		{
-			int left = (int)leftMargin;
+			int left = leftMargin;
 			// AutoScrollPosition.Y is zero or negative, so positions stay relative to the scrolled
 			// content rather than to the visible area.
-			int top = (int)topMargin + listPanel.AutoScrollPosition.Y;
+			int top = topMargin + listPanel.AutoScrollPosition.Y;
 			int vScrollWidth;
 
 			foreach (ImGearThumbnailItem item in items)
@@ -749,7 +749,7 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 					left += item.Size.Width + xSpacing;
 				else
 				{
-					left = (int)leftMargin;
+					left = leftMargin;
 					top += item.Size.Height + ySpacing;				
 				}
 			}

@@ -65,7 +65,7 @@ namespace GalraNo.DataAccess.ClinicalChart
             {
                 // Keys are new Guids on every call, so they carry no meaning and differ between
                 // calls; they only make each audit row a distinct entry.
-                return GetTemplateAudit(dbClient, enterpriseId, personId, whereClause, parameters).ToDictionary(xyz => Guid.NewGuid());
+                return GetTemplateAudit(dbClient, enterpriseId, personId, whereClause, parameters).ToDictionary(audit => Guid.NewGuid());
             }
         }
 

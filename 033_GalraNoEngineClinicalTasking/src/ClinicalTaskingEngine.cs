@@ -399,7 +399,7 @@ namespace GalraNo.Engine.ClinicalTasking
 		[System.ServiceModel.OperationBehavior(TransactionScopeRequired = false)]
 		public IEnumerable<SimpleUser> SearchUsers(bool byPractice, string search)
 		{
-			var useless = ListCache.Lists.SecurityGroups.Join(
+			var matchingUsers = ListCache.Lists.SecurityGroups.Join(
 				ListCache.Lists.UserGroupXrefs,
 				grp => grp.GroupId,
 				ugXref => ugXref.GroupId,
@@ -421,13 +421,13 @@ namespace GalraNo.Engine.ClinicalTasking
 			// Determines whether this function works in multi-practice mode or is restricted to user's current practice
 			if (byPractice)
 			{
-				useless = useless.Where(user => user.EnterpriseId == base.Session.EnterpriseId && user.practice == base.Session.PracticeId);
+				matchingUsers = matchingUsers.Where(user => user.EnterpriseId == base.Session.EnterpriseId && user.practice == base.Session.PracticeId);
 			}
 
 			// Joins the distinct user ids back to the cached users and returns that
-			var storage = useless.Select(usr => usr.user).Distinct();
+			var userIds = matchingUsers.Select(usr => usr.user).Distinct();
 
-			return storage.Join(
+			return userIds.Join(
 				GalraNo.iFX.Cache.ListCache.Lists.Users,
 				id => id,
 				usr => usr.UserId, (id, usr) => 

@@ -1110,12 +1110,12 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 			// could not get any draggedItems
 			else 
 			{	// assume got some file names
-				Array dataJunk = (Array)e.Data.GetData(DataFormats.FileDrop);
-				if (dataJunk != null)
+				Array droppedFiles = (Array)e.Data.GetData(DataFormats.FileDrop);
+				if (droppedFiles != null)
 				{
-					foreach (object junk in dataJunk)
+					foreach (object droppedFile in droppedFiles)
 					{
-						string fileName = junk.ToString();
+						string fileName = droppedFile.ToString();
 						ImGearLoadingSelection Selection = null;
 						try
 						{

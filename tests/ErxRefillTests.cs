@@ -7,7 +7,7 @@ using GalraNo.Contract.Mobile.UserSecurity;
 using Xunit;
 
 /// <summary>
-/// Pharmacy refill requests (job 14) and their drug-utilisation review (job 9) through
+/// Pharmacy refill requests and their drug-utilisation review through
 /// ErxRefillManager, on the chart that ClinicalChartManager.LoadChart opened.
 /// </summary>
 [Collection("host")]

@@ -14,8 +14,8 @@ using Xunit;
 using Pharmacy = GalraNo.Contract.Pharmacies.Pharmacy;
 
 /// <summary>
-/// E-prescribing (job 13), pharmacy refill requests (job 14) and the SureScripts message reader
-/// (job 25), through the hosted engines.
+/// E-prescribing, pharmacy refill requests and the SureScripts message reader, through the hosted
+/// engines.
 /// </summary>
 [Collection("host")]
 public class ErxTests

@@ -1,4 +1,4 @@
-// Job 26: part 002's ImageGear Windows Forms controls, on the ImageGear stand-in, under Xvfb.
+// Part 002's ImageGear Windows Forms controls, on the ImageGear stand-in, under Xvfb.
 // Each test builds its controls on its own STA thread and pumps that thread's messages.
 using System;
 using System.Diagnostics;

@@ -13,8 +13,8 @@ using Xunit;
 using MedicationInformation = GalraNo.Contract.Mobile.ClinicalChart.MedicationInformation;
 
 /// <summary>
-/// The medication list (job 11), medication search and prescription building (job 12), the
-/// drug-utilisation review (job 9) and e-prescribing (job 13) through PatientMedicationManager,
+/// The medication list, medication search and prescription building, the drug-utilisation
+/// review and e-prescribing through PatientMedicationManager,
 /// on the chart that ClinicalChartManager.LoadChart opened.
 /// </summary>
 [Collection("host")]

@@ -180,7 +180,7 @@ INSERT INTO patient_medication (uniq_id, person_id, ndc_id, gcn_seqno, date_stop
 INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, allergy_id, allergy_type, allergy_type_id, date_onset, allergy_comment) VALUES ('d1d1d1d1-0000-0000-0000-000000000011', '00001', '0001', 'd1d1d1d1-0000-0000-0000-000000000001', '601', 'I', 6, '20240102', 'No response');
 INSERT INTO universal_preferences VALUES ('DURDuplMedReasonRequired', 'Y');
 INSERT INTO dur_audit_override_xref VALUES ('22222222-0000-0000-0000-000000000001', 2, 'Patient tolerated it before', 'Y'), ('22222222-0000-0000-0000-000000000001', 1, 'Benefit outweighs the risk', 'Y'), ('22222222-0000-0000-0000-000000000001', 3, 'Old reason', 'N');
--- Patient documents and images (job 16): Dora is a patient of both practices (an enterprise chart),
+-- Patient documents and images: Dora is a patient of both practices (an enterprise chart),
 -- Ed of the first only.
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('dddddddd-0000-0000-0000-000000000001', 'Dale', 'Dora', NULL, '1960-01-01 00:00:00', NULL, NULL);
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('dddddddd-0000-0000-0000-000000000002', 'Eddy', 'Ed', NULL, '1965-01-01 00:00:00', NULL, NULL);
@@ -333,7 +333,7 @@ INSERT INTO security_groups VALUES (8, '00001', '0001', 'Labs');
 INSERT INTO user_group_xref VALUES (16, 8);
 INSERT INTO security_group_perms VALUES (8, 1, ''), (8, 2, ''), (8, 3, ''), (8, 4, ''), (8, 5, ''), (8, 6, ''), (8, 7, ''), (8, 8, ''), (8, 9, '0000000000000000000000000000000000000000000000000000000000001000000000'), (8, 10, ''), (8, 11, ''), (8, 12, ''), (8, 13, '');
 INSERT INTO security_group_perms VALUES (8, 14, '1111111111111111111111111111111111111111111111111111111111111111111111');
--- Orders and results (job 15): Rita Quill has a lab order in practice 0001 with two panels, a
+-- Orders and results: Rita Quill has a lab order in practice 0001 with two panels, a
 -- lipid panel with a normal and a high result and a glucose panel.
 INSERT INTO lab_nor (order_num, enterprise_id, practice_id, person_id, enc_id, ufo_num, delete_ind, order_type, test_desc, create_timestamp, created_by, modified_by, signoff_comments_ind, documents_ind, create_timestamp_tz) VALUES ('e4e4e4e4-0000-0000-0000-000000000015', '00001', '0001', '66666666-0000-0000-0000-000000000004', 'eeeeeeee-0000-0000-0000-000000000015', 'U15', 'N', 'D', 'Lipid and glucose', '2026-03-02 08:00:00', 12, 12, 'N', 'N', 0);
 INSERT INTO lab_results_obr_p (unique_obr_num, ngn_order_num, obs_batt_id, test_desc, coll_date_time, create_timestamp, order_result_stat, delete_ind, coll_date_time_tz, create_timestamp_tz, date_time_reported, date_time_reported_tz) VALUES ('e5e5e5e5-0000-0000-0000-000000000001', 'e4e4e4e4-0000-0000-0000-000000000015', 'LIPID', 'Lipid panel', '2026-03-02 08:10:00', '2026-03-02 12:00:00', 'F', 'N', 0, 0, '2026-03-02 12:00:00', 0);
@@ -346,7 +346,7 @@ INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a0000000-0000-0000-0000-000000000001', 0);
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a0000000-0000-0000-0000-000000000002', 'Yoon', 'Mi', NULL, '1982-02-02 00:00:00', NULL, NULL);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a0000000-0000-0000-0000-000000000002', 0);
--- Allergies (job 7, PatientAllergyTests): adoc's group 40 grants what cdoc's group 5 does and, in the
+-- Allergies (PatientAllergyTests): adoc's group 40 grants what cdoc's group 5 does and, in the
 -- Modality token (seq_no 8), every right on allergies (position 23). Ada Alder takes sulfamethoxazole
 -- sodium, has today an unlocked mobile encounter and, on a past one, an active and a resolved allergy.
 -- The sulfonamide class (allergy group 4201) holds sulfamethoxazole (4001, its sodium salt 4002 has it
@@ -369,7 +369,7 @@ INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, 
 INSERT INTO patient_allergy (uniq_id, enterprise_id, practice_id, person_id, enc_id, allergy_id, allergy_type_id, date_onset, date_resolved) VALUES ('a3000000-0000-0000-0000-000000000031', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', 'a3000000-0000-0000-0000-0000000000e2', 'A4001', 4, '20200101', ''), ('a3000000-0000-0000-0000-000000000032', '00001', '0001', 'a3000000-0000-0000-0000-000000000001', 'a3000000-0000-0000-0000-0000000000e2', 'A4002', 4, '20100101', '20150101');
 INSERT INTO allergy_rxns_mstr VALUES (4001, 'Hives', NULL, 'N'), (4002, 'Wheezing', NULL, 'N'), (4003, 'Old rash', NULL, 'Y');
 INSERT INTO code_tables VALUES ('Allergy_Severity', '4001', 'Mild', 'N', NULL), ('Allergy_Severity', '4002', 'Severe', 'N', NULL), ('Allergy_Severity', '4003', 'Retired', 'Y', NULL);
--- Document-imaging (ICS) services (job 24): two document types of practice 0001; Ivy, with a person
+-- Document-imaging (ICS) services: two document types of practice 0001; Ivy, with a person
 -- number, a medical record number and an encounter number, and Kay, whose driver licence scan fills
 -- index field a4..f2.
 INSERT INTO doc_type_mstr (doc_type_id, description, doc_type_nbr, enterprise_id, practice_id) VALUES ('a4000000-0000-0000-0000-0000000000d1', 'Consent form', 5001, '00001', '0001'), ('a4000000-0000-0000-0000-0000000000d2', 'Driver licence', 5002, '00001', '0001');
@@ -378,7 +378,7 @@ INSERT INTO patient (enterprise_id, practice_id, person_id, med_rec_nbr) VALUES 
 INSERT INTO patient_encounter (enc_id, enterprise_id, practice_id, person_id, enc_nbr) VALUES ('a4000000-0000-0000-0000-0000000000e1', '00001', '0001', 'a4000000-0000-0000-0000-000000000001', 5001);
 INSERT INTO document (document_id, enterprise_id, practice_id, doc_type_id, doc_number, description, delete_ind) VALUES ('a4000000-0000-0000-0000-0000000000c1', '00001', '0001', 'a4000000-0000-0000-0000-0000000000d2', 5001, 'Licence front', 'N');
 INSERT INTO index_value (document_id, doc_field_id, person_id) VALUES ('a4000000-0000-0000-0000-0000000000c1', 'a4000000-0000-0000-0000-0000000000f2', 'a4000000-0000-0000-0000-000000000002');
--- Refill requests through ErxRefillManager (job 14, ErxRefillTests): rxdoc's group 30 grants what
+-- Refill requests through ErxRefillManager (ErxRefillTests): rxdoc's group 30 grants what
 -- cdoc's group 5 does; Rhea Refill takes amoxicillin and warfarin, and Main Street Pharmacy asks
 -- to refill her amoxicillin twice (the messages are Patty Scriptson's first one, renamed).
 INSERT INTO user_mstr (user_id, login_id, password, first_name, last_name, mi, delete_ind, privacy_level) VALUES (30, 'rxdoc', 'ENC-rxdoc', 'Rex', 'Doe', NULL, 'N', 0);
@@ -392,7 +392,7 @@ INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, 
 INSERT INTO surescripts_msg_import (message_id, msg_type, msg_version, msg_xml, create_timestamp) SELECT 'a2000000-0000-0000-0000-0000000000a' || n, msg_type, msg_version, replace(replace(replace(msg_xml, '9a9a9a9a000000000000000000000001', 'a20000000000000000000000000000a' || n), 'Scriptson', 'Refill'), 'Patty', 'Rhea'), create_timestamp FROM surescripts_msg_import, (SELECT 1 AS n UNION SELECT 2) WHERE message_id = '9a9a9a9a-0000-0000-0000-000000000001';
 INSERT INTO user_todo_list (task_id, enterprise_id, practice_id, user_id, task_subj, task_completed, task_deleted, pat_acct_id, pat_item_type) VALUES ('a2000000-0000-0000-0000-0000000000c1', '00001', '0001', 30, 'Refill request', 'N', 'N', 'a2000000-0000-0000-0000-000000000001', 'R'), ('a2000000-0000-0000-0000-0000000000c2', '00001', '0001', 30, 'Refill request', 'N', 'N', 'a2000000-0000-0000-0000-000000000001', 'R');
 INSERT INTO erx_refill_request (request_id, person_id, provider_id, status, pharmacy_id, message_id, workflow_task_id, ndc_id, dea_class, requested_med, sig, requested_amount, days_supply, requested_refill_quantity, last_fill_date, create_timestamp) SELECT 'a2000000-0000-0000-0000-0000000000b' || n, 'a2000000-0000-0000-0000-000000000001', '22222222-0000-0000-0000-000000000001', NULL, 'f1f1f1f1-0000-0000-0000-000000000001', 'a2000000-0000-0000-0000-0000000000a' || n, 'a2000000-0000-0000-0000-0000000000c' || n, '00001000001', '0', 'Amoxicillin 500 mg capsule', 'Take 1 capsule three times a day', '30', '10', '2', '20260102', '2026-01-05 10:0' || n || ':00' FROM (SELECT 1 AS n UNION SELECT 2);
--- Medication list, prescriptions and e-prescribing through PatientMedicationManager (jobs 9, 11-13; PatientMedicationTests).
+-- Medication list, prescriptions and e-prescribing through PatientMedicationManager (PatientMedicationTests).
 -- mdoc's group 20 grants every right on medications (Encounter token, seq_no 7, position 24) and, in the All token
 -- (seq_no 14), the operations "create encounter" (29) and "sig required" (70). Max Medley has today an unlocked mobile
 -- encounter. Mia Medley is 100 days old and weighs 11.023113109243878 lb (5 kg); her pharmacies are Main Street Pharmacy
@@ -411,10 +411,10 @@ INSERT INTO vital_signs_ (seq_no, enc_id, person_id, create_timestamp, weight_lb
 INSERT INTO patient_medication (uniq_id, enterprise_id, practice_id, person_id, provider_id, location_id, medication_name, brand_name, generic_name, selected_generic_ind, ndc_id, medid, gcn_seqno, hicl_seqno, sig_desc, rx_special_instruction, rx_quantity, rx_refills, start_date, renew_parent_id, create_timestamp) VALUES ('a1000000-0000-0000-0000-000000000021', '00001', '0001', 'a1000000-0000-0000-0000-000000000002', '22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000001', 'Amoxicillin 500 mg capsule', 'Amoxicillin', 'amoxicillin', 'Y', '00001000001', 1001, 5001, 601, 'Take 1 capsule daily', '', '10', '0', datetime('now', 'localtime', 'start of day'), 'a1000000-0000-0000-0000-000000000021', datetime('now', 'localtime'));
 INSERT INTO dosing_pediatric (gcn_seqno, min_age, max_age, min_quantity, max_quantity, dose_units, drug_form) VALUES (2001, 0, 6570, 10, 20, 'MG/KG/DAY', 'suspension');
 INSERT INTO provider_order (provider_order_id, order_group_id, ndc_id, sig_desc, quantity, refills, generic_ok_ind) VALUES ('a1000000-0000-0000-0000-000000000041', 'bbbbbbbb-0000-0000-0000-000000000001', '00001000011', 'Take 1 tablet daily', '30', 3, 'Y');
--- Phone-call note (job 17, PhoneCallTests): Phil Fone, a patient of practice 0001 with no encounter yet.
+-- Phone-call note (PhoneCallTests): Phil Fone, a patient of practice 0001 with no encounter yet.
 INSERT INTO person (person_id, last_name, first_name, middle_name, date_of_birth, home_phone, ssn) VALUES ('a5000000-0000-0000-0000-000000000001', 'Fone', 'Phil', NULL, '1970-03-03 00:00:00', NULL, NULL);
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a5000000-0000-0000-0000-000000000001', 0);
--- A medication added from a search result (issue 13): Ann, with no medications
+-- A medication added from a search result: Ann, with no medications
 INSERT INTO person (person_id, last_name, first_name, date_of_birth, sex) VALUES ('a6000000-0000-0000-0000-000000000001', 'Search', 'Ann', '1975-01-01 00:00:00', 'F');
 INSERT INTO patient (enterprise_id, practice_id, person_id, privacy_level) VALUES ('00001', '0001', 'a6000000-0000-0000-0000-000000000001', 0);
 

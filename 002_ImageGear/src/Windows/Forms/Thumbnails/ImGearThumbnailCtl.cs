@@ -573,13 +573,7 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 								if (IsDisposed)
 									break;
 
-								ImGearLoadingSelection Selection = null;
-								try
-								{
-									Selection = MakeSelection(fi.FullName);
-								}
-								catch
-								{}
+								ImGearLoadingSelection Selection = MakeSelection(fi.FullName);
 
 								if (Selection != null)
 									PrvFileAppend(Selection); //we are running this method inside a new thread, and this operation is synchronous (block until we return)
@@ -601,7 +595,18 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 
 		private ImGearLoadingSelection MakeSelection(string fileName)
 		{
-            using (System.IO.FileStream inputStream = new ImGearLocalFile(fileName).OpenToRead())
+            // A folder, or a file that is locked or cannot be read, gives no selection.
+            System.IO.FileStream openedStream;
+            try
+            {
+                openedStream = new ImGearLocalFile(fileName).OpenToRead();
+            }
+            catch
+            {
+                return null;
+            }
+
+            using (System.IO.FileStream inputStream = openedStream)
             {	//see if we can load this file
                 ImGearFormats fileFormat;
                 IImGearFormat detectedFormat = null;
@@ -1116,13 +1121,7 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 					foreach (object droppedFile in droppedFiles)
 					{
 						string fileName = droppedFile.ToString();
-						ImGearLoadingSelection Selection = null;
-						try
-						{
-							Selection = MakeSelection(fileName);
-						}
-						catch
-						{}
+						ImGearLoadingSelection Selection = MakeSelection(fileName);
 						if (Selection != null)
 							PrvFileAppend(Selection);
 					}

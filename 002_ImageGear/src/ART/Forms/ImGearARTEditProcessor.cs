@@ -1749,9 +1749,11 @@ namespace ImageGear.ART.Forms
 						{
 							ImGearRectangle Bounds =	new ImGearRectangle(	Math.Min(Points[0].X,Points[1].X), Math.Min(Points[0].Y,Points[1].Y),
 																		Math.Abs(Points[1].X - Points[0].X)+1,Math.Abs(Points[1].Y - Points[0].Y)+1);
-							// Every encryption mark created here gets the same fixed password
-							// string.
-							Mark = new ImGearARTEncryption(Bounds, "PASSWORD");
+							// The user gives each encryption mark its password; cancelling creates no mark.
+							InputBox ib = new InputBox("Password", "Please enter password for this part of image.", "", true);
+							if (ib.ShowDialog() == DialogResult.OK)
+								Mark = new ImGearARTEncryption(Bounds, ib.DlgText);
+							ib.Dispose();
 							break;
 						}
 
@@ -1978,7 +1980,7 @@ namespace ImageGear.ART.Forms
 							return;
 					}
 					
-					// A cancelled file dialog leaves no mark to add.
+					// A cancelled file or password dialog leaves no mark to add.
 					if (Mark == null)
 					{
 						SetAction(ImGearARTFormsAction.NONE, ImGearARTMarkType.ART_MARKTYPE_UNDEFINED);

@@ -93,6 +93,12 @@ namespace GalraNo.Tests
                 Assert.False(thumbnails.Item(0).Selected);
                 Assert.Same(second, clicked);
                 Assert.Equal(30, second.Page.DIB.Width);
+
+                // Files dropped without a key are copied: the control only reads them.
+                thumbnails.DragDropOptions = ImGearDragDropOptions.DragDrop;
+                var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { Path.Combine(dir, "a.png") }), 0, 0, 0, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+                Raise(thumbnails, "OnDragOver", drop);
+                Assert.Equal(DragDropEffects.Copy, drop.Effect);
                 form.Close();
             });
         }
@@ -150,6 +156,12 @@ namespace GalraNo.Tests
                 Drag(art, 30, 30, 30, 30);
                 Assert.True(art.Page.MarkIsSelected(rectangle));
                 Assert.False(art.Page.MarkIsSelected(note));
+
+                // An encryption mark takes the password that the user gives it.
+                Click(art.ToolBar, "btnEncryption");
+                WhenShown<InputBox>(box => box.Controls.Find("text", true).Single().Text = "s3cret");
+                Drag(art, 10, 100, 40, 140);
+                Assert.Equal("s3cret", ((ImGearARTEncryption)art.Page.Last()).Password);
                 form.Close();
             });
         }

@@ -1154,7 +1154,8 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 				return;
 
 			// In DragEventArgs.KeyState, bit 4 is Shift and bit 8 is Ctrl. Shift asks for Move and
-			// Ctrl asks for Copy. Otherwise Move is used when the source allows it.
+			// Ctrl asks for Copy. Otherwise Copy is used when the source allows it, as the dropped
+			// files are only read.
 			if ((e.KeyState & 4) == 4 && (e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move)
 			{
 				e.Effect = DragDropEffects.Move;
@@ -1163,9 +1164,9 @@ namespace ImageGear.Windows.Forms.Thumbnails {
 			{
 				e.Effect = DragDropEffects.Copy;
 			}
-			else if ((e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move)
+			else if ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy)
 			{
-				e.Effect = DragDropEffects.Move;
+				e.Effect = DragDropEffects.Copy;
 			}
 			else
 			{

@@ -118,6 +118,26 @@ public class ClinicalTaskingTests
     }
 
     [Fact]
+    public void TasksOfOtherPracticesShowOnlyWithTheShowAllFacilitiesPreference()
+    {
+        Guid jdoe = Login("jdoe", "ENC-secret");
+        DateTime day = new DateTime(2026, 7, 7);
+        host.Execute("INSERT INTO user_todo_list VALUES ('eeeeeeee-0000-0000-0000-000000000071', '00001', '0001', 7, 1, '2026-07-07 00:00:00', 'Here', '', ' ', NULL, '0', NULL, 'Y', NULL, NULL, NULL, ' ', '', '', 7, 7, '2026-03-01 00:00:00', '2026-03-01 00:00:00')");
+        host.Execute("INSERT INTO user_todo_list VALUES ('eeeeeeee-0000-0000-0000-000000000072', '00001', '0002', 7, 1, '2026-07-07 00:00:00', 'At the lake', '', ' ', NULL, '0', NULL, 'Y', NULL, NULL, NULL, ' ', '', '', 7, 7, '2026-03-01 00:00:00', '2026-03-01 00:00:00')");
+        Assert.Equal(new[] { "Here" }, Subjects(jdoe, s => s.GetAllTasks(day, day, false)));
+
+        host.Execute("INSERT INTO universal_preferences VALUES ('ClinicalTasksShowAllFacilities', 'Y')");
+        try
+        {
+            Assert.Equal(new[] { "At the lake", "Here" }, Subjects(jdoe, s => s.GetAllTasks(day, day, false)).OrderBy(t => t));
+        }
+        finally
+        {
+            host.Execute("DELETE FROM universal_preferences WHERE item_name = 'ClinicalTasksShowAllFacilities'");
+        }
+    }
+
+    [Fact]
     public void InvalidTasksAreRefused()
     {
         Guid jdoe = Login("jdoe", "ENC-secret");

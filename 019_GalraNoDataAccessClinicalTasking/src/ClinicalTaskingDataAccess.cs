@@ -173,7 +173,7 @@ namespace GalraNo.DataAccess.ClinicalTasking
 			}
 
 			// Filter out Tasks that don't match the current facility.
-			if ( B_CURRENT_GET_ALL )
+			if ( !B_CURRENT_GET_ALL )
 			{
 				_sqlTasks1.Append( " AND (U.enterprise_id = @current_enterprise_id1 AND U.practice_id = @current_practice_id1)" );
 				_sqlTasks2.Append( " AND (U.enterprise_id = @current_enterprise_id2 AND U.practice_id = @current_practice_id2)" );
@@ -248,7 +248,7 @@ namespace GalraNo.DataAccess.ClinicalTasking
 				taskGetParams.Add( new SmartParam( "@filter_practice_id2", Session.PracticeId ) );
 			}
 			taskGetParams.Add( new SmartParam( "@complex_user_id", Session.UserId ) );
-			if ( B_CURRENT_GET_ALL )
+			if ( !B_CURRENT_GET_ALL )
 			{
 				taskGetParams.Add( new SmartParam( "@current_enterprise_id1", Session.EnterpriseId ) );
 				taskGetParams.Add( new SmartParam( "@current_practice_id1", Session.PracticeId ) );

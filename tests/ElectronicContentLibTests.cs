@@ -1,13 +1,19 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using GalraNo.Contract.ElectronicContentLib;
 using GalraNo.Contract.ImageProcessor;
 using GalraNo.Contract.Mobile.ElectronicContentLib;
 using GalraNo.Contract.Mobile.UserSecurity;
 using GalraNo.Contract.Vault;
+using GalraNo.Core;
+using GalraNo.Data;
 using GalraNo.DataAccess.ECLPatient;
+using GalraNo.iFX.Cache;
+using GalraNo.iFX.Core;
 using Xunit;
 
 [Collection("host")]
@@ -78,6 +84,30 @@ public class ElectronicContentLibTests
 
         // A patient with any indexed document, EHR document or image is listed: Ed has only an EHR document.
         Assert.Equal(new[] { Dora, Ed }, host.Call<IElectronicContentLibManager, Guid[]>(session, s => s.PatientIds(string.Empty).ToArray()).Intersect(new[] { Dora, Ed }).OrderBy(id => id));
+    }
+
+    [Fact]
+    public void AFileStoredInADatabaseComesFromTheDatabaseThatItsLocationNames()
+    {
+        Guid session = Login();
+        string vault = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        using (var db = new DatabaseClient(InstanceMgr.ProcessInstance, Settings.MainDbDriver, "Data Source=" + vault))
+        {
+            db.ExecuteNonQuery("INSERT INTO binarydatadoc (binaryid, binarydata) VALUES (@id, @data)", new SmartParam("@id", VisitNote), new SmartParam("@data", System.Text.Encoding.ASCII.GetBytes("stored note")));
+        }
+
+        host.Execute("INSERT INTO universal_preferences VALUES ('MainDbConnectionString', 'Data Source=" + vault + "'); INSERT INTO system_preferences VALUES ('DoEnableDbStorage', '1')");
+        var cache = (IDictionary)typeof(ListCache).GetField("Loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        cache.Clear();
+        try
+        {
+            Assert.Equal("stored note", System.Text.Encoding.ASCII.GetString(Fetch(session, new FetchRequest { EntityId = VisitNote, repository = DocumentRepository.EHRDocument, FrameNbr = 1, ContentFormat = FileFormat.NativeDataFile })));
+        }
+        finally
+        {
+            host.Execute("DELETE FROM universal_preferences WHERE item_name = 'MainDbConnectionString'; DELETE FROM system_preferences WHERE item_name = 'DoEnableDbStorage'");
+            cache.Clear();
+        }
     }
 
     [Fact]

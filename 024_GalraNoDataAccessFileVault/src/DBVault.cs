@@ -127,7 +127,7 @@ namespace GalraNo.DataAccess.FileVault
 				throw new IOException(ex.Message, ex);
 			}
 
-			// Open a new connection to the database using the default settings
+			// Open a new connection to the database the request names, else using the default settings
 			try
 			{
 				if (String.IsNullOrEmpty(dsn))
@@ -140,7 +140,7 @@ namespace GalraNo.DataAccess.FileVault
 				{
 					client = new DatabaseClient(InstanceMgr.ProcessInstance,
 						Settings.MainDbDriver,
-						Settings.MainDbConnectionString);
+						dsn);
 				}
 			}
 			catch (Exception ex)

@@ -98,6 +98,14 @@ public class DrugUtilizationReviewTests
     }
 
     [Fact]
+    public void AnActiveUnknownDrugWithoutAStopDateRaisesItsStoredAlert()
+    {
+        Guid session = OpenChart(new PatientAllergy[0], new PatientMedication { UniqueId = Guid.NewGuid(), RenewParentId = Guid.NewGuid(), NDC_ID = "UDM0001", BrandName = "Herbal tea" });
+        DrugInteractionProblem alert = Review(session, Amoxicillin(Elder, 65)).Single();
+        Assert.Equal(WarningType.UDMAlert + " Herbal tea", alert.WarningType + " " + alert.CauseText);
+    }
+
+    [Fact]
     public void NewAllergyIsCheckedAgainstTheActiveMedications()
     {
         Guid session = OpenPatientsChart();

@@ -415,14 +415,14 @@ namespace GalraNo.Engine.DrugUtilizationReview
                 IEnumerable<PatientMedication> medList = null;
                 if (prefs.IncludeStoppedToday)
                 {
-                    // Only medications whose NDC starts with "UDM" (case-insensitive) and whose
-                    // stop date is on or after today raise a stored-UDM alert. Stop dates after
-                    // today count only when stopped-today meds are excluded.
-                    medList = medicationList.Where(m => m.StopDate.Date >= DateTime.Now.Date && m.NDC_ID.ToUpper().StartsWith("UDM"));
+                    // Only medications whose NDC starts with "UDM" (case-insensitive) and that have
+                    // no stop date or a stop date on or after today raise a stored-UDM alert. Stop
+                    // dates after today count only when stopped-today meds are excluded.
+                    medList = medicationList.Where(m => (m.StopDate == DateTime.MinValue || m.StopDate.Date >= DateTime.Now.Date) && m.NDC_ID.ToUpper().StartsWith("UDM"));
                 }
                 else
                 {
-                    medList = medicationList.Where(m => m.StopDate.Date > DateTime.Now.Date && m.NDC_ID.ToUpper().StartsWith("UDM"));
+                    medList = medicationList.Where(m => (m.StopDate == DateTime.MinValue || m.StopDate.Date > DateTime.Now.Date) && m.NDC_ID.ToUpper().StartsWith("UDM"));
                 }
 
                 if (medList != null)

@@ -1732,8 +1732,8 @@ namespace GalraNo.Engine.MedicationMaster
 
             if (dosageOrder.AdditionalTextCustom.Length > 0)
             {
-                // This prefixes a space to the standard text and does not add the custom text.
-                customDosageOrder.AdditionalText = String.Format(" {0}", customDosageOrder.AdditionalText);
+                // The custom text follows the standard text after a space.
+                customDosageOrder.AdditionalText = String.Format("{0} {1}", customDosageOrder.AdditionalText, dosageOrder.AdditionalTextCustom);
             }
 
             customDosageOrder.Route = dosageOrder.Route;
